@@ -1,0 +1,7 @@
+namespace Quasarel.AppDonneur.Core.Interfaces
+{
+    public interface ISelectable
+    {
+        bool IsSelected { get; }
+    }
+}

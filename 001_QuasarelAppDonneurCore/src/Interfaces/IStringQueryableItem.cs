@@ -1,0 +1,7 @@
+namespace Quasarel.AppDonneur.Core.Interfaces
+{
+    public interface IStringQueryableItem
+    {
+        string Tag { get; }
+    }
+}

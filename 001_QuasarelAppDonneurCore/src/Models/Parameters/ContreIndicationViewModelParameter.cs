@@ -1,0 +1,7 @@
+namespace Quasarel.AppDonneur.Core.Models.Parameters
+{
+    public class ContreIndicationViewModelParameter
+    {
+        public string CountryCode { get; set; }
+    }
+}

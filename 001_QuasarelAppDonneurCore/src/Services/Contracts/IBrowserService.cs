@@ -1,0 +1,9 @@
+namespace Quasarel.AppDonneur.Core.Services.Contracts
+{
+    public interface IBrowserService
+    {
+        void Open(string url);
+
+        void Close();
+    }
+}

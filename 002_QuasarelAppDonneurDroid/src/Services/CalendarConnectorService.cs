@@ -1,0 +1,126 @@
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Provider;
+using Android.Text.Format;
+using Quasarel.AppDonneur.Core.Services.Contracts;
+using System;
+using System.Threading.Tasks;
+using Xamarin.Essentials;
+using Java.Util;
+
+namespace Quasarel.AppDonneur.Droid.Services
+{
+    public class CalendarConnectorService : ICalendarConnectorService
+    {
+        private Activity Activity;
+
+        public CalendarConnectorService(Activity activity)
+        {
+            Init(activity);
+        }
+
+        public void Init(Activity activity)
+        {
+            Activity = activity;
+        }
+
+        public void AddAppointment(DateTime startTime, DateTime endTime, string subject, string location,
+            string details, bool isAllDay, AppointmentReminder reminder, AppointmentStatus status)
+        {
+            // Hands the event to the calendar app's insert screen, which the user confirms, so
+            // nothing is written from this process.
+            Intent calendarIntent = new Intent(Intent.ActionInsert);
+
+            calendarIntent.SetData(CalendarContract.Events.ContentUri);
+            calendarIntent.SetType("vnd.android.cursor.item/event");
+            // Calendar id 1 is assumed to be the primary calendar.
+            calendarIntent.PutExtra("calendar_id", 1); // Use primary calendar
+
+            calendarIntent.PutExtra("title", subject);
+            calendarIntent.PutExtra("description", details);
+
+            // Times are converted to UTC first because GetDateTimeMS reads their fields as UTC
+            // wall-clock values.
+            calendarIntent.PutExtra("beginTime", GetDateTimeMS(startTime.ToUniversalTime()));
+            calendarIntent.PutExtra("endTime", GetDateTimeMS(endTime.ToUniversalTime()));
+            calendarIntent.PutExtra("eventTimezone", Java.Util.TimeZone.Default);
+            calendarIntent.PutExtra("eventEndTimezone", Java.Util.TimeZone.Default);
+
+            calendarIntent.PutExtra("availability", ConvertAppointmentStatus(status));
+            calendarIntent.PutExtra("eventLocation", location);
+            calendarIntent.PutExtra("allDay", isAllDay ? "1" : "0");
+            calendarIntent.PutExtra("hasAlarm", reminder == AppointmentReminder.None ? "0" : "1");
+            Activity.StartActivity(calendarIntent);
+
+        }
+
+        private String ConvertAppointmentStatus(AppointmentStatus status)
+        {
+
+
+            // Unknown statuses map to an empty string.
+            switch (status)
+            {
+                case AppointmentStatus.Busy:
+                    return "Busy";
+                case AppointmentStatus.Free:
+                    return "Free";
+                case AppointmentStatus.Tentative:
+                    return "Tentative";
+                case AppointmentStatus.Unavailable:
+                    return "Unavailable";
+                default:
+                    return "";
+            }
+        }
+        /// <summary>
+        /// Seconds and milliseconds are not set, so they keep the current clock's values; e.g.
+        /// 14:30 UTC yields a value up to 59.999 s after 14:30:00.
+        /// </summary>
+        private long GetDateTimeMS(DateTime date)
+        {
+            Calendar c = Calendar.GetInstance(Java.Util.TimeZone.GetTimeZone("UTC"));
+            c.Set(CalendarField.Date, date.Day);
+            c.Set(CalendarField.HourOfDay, date.Hour);
+            c.Set(CalendarField.Minute, date.Minute);
+            // Java months are zero-based: DateTime month 3 (March) becomes 2.
+            c.Set(CalendarField.Month, date.Month - 1);
+            c.Set(CalendarField.Year, date.Year);
+
+            return c.TimeInMillis;
+        }
+
+        public async Task<bool> RequestCalendarPermissionAsync()
+        {
+            var status = await Permissions.CheckStatusAsync<Permissions.CalendarWrite>();
+            return status != PermissionStatus.Granted;
+        }
+
+        public async Task<bool> RequestCalendarPermissionIfNecessaryAsync()
+        {
+
+            // Any status except Disabled counts as permitted here, including Denied and Unknown.
+            bool alreadyAccepted = await IsCalendarPermitted();
+            if (!alreadyAccepted)
+            {
+                // No prompt is shown; this only checks the status and returns true when it is not
+                // Granted.
+                bool accepted = await RequestCalendarPermissionAsync();
+                return accepted;
+            }
+            else
+            {
+                return true;
+            }
+
+        }
+
+        public async Task<bool> IsCalendarPermitted()
+        {
+            var status = await Permissions.CheckStatusAsync<Permissions.CalendarWrite>();
+            return status != PermissionStatus.Disabled;
+        }
+
+    }
+}
