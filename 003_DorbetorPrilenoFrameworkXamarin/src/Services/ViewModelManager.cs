@@ -4,6 +4,7 @@ using Dorbetor.Prileno.Framework.Xamarin.ViewModels;
 using Dorbetor.Prileno.Framework.Xamarin.Views;
 using System;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -32,6 +33,38 @@ namespace Dorbetor.Prileno.Framework.Xamarin.Services
             }
 
             return AssociateToView(viewModel, view);
+        }
+
+        /// <summary>
+        /// Nothing is done for a null view.
+        /// </summary>
+        public Task CreateAndAssociateToView(IView view, ILifetimeScope container)
+        {
+            return InvokeForView(nameof(CreateAndAssociateToView), view, new object[] { view, container });
+        }
+
+        public Task CreateAndAssociateToViewWithParameter(IView view, ILifetimeScope container, object parameter)
+        {
+            return InvokeForView(nameof(CreateAndAssociateToViewWithParameter), view, new object[] { view, container, parameter }, parameter?.GetType() ?? typeof(object));
+        }
+
+        /// <summary>
+        /// Calls the generic method of that name, closed over the view model type of the IView&lt;TViewModel&gt; the view implements.
+        /// </summary>
+        private Task InvokeForView(string methodName, IView view, object[] arguments, params Type[] otherTypeArguments)
+        {
+            if (view == null)
+            {
+                return Task.FromResult(0);
+            }
+
+            Type viewModelType = view.GetType().GetInterfaces()
+                .First(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IView<>))
+                .GetGenericArguments()[0];
+            return (Task)typeof(ViewModelManager).GetMethods()
+                .First(m => m.Name == methodName && m.IsGenericMethodDefinition)
+                .MakeGenericMethod(new[] { viewModelType }.Concat(otherTypeArguments).ToArray())
+                .Invoke(this, arguments);
         }
 
         public async Task AssociateToView<TViewModel>(TViewModel viewModel, IView<TViewModel> view) where TViewModel : ViewModelBase

@@ -1,6 +1,8 @@
 using System;
+using System.Linq.Expressions;
 using Xamarin.Forms;
 using Dorbetor.Prileno.Framework.Xamarin.Controls;
+using Dorbetor.Prileno.Framework.Xamarin.Core;
 using Dorbetor.Prileno.Framework.Xamarin.ViewModels;
 
 namespace Dorbetor.Prileno.Framework.Xamarin.Views
@@ -23,5 +25,10 @@ namespace Dorbetor.Prileno.Framework.Xamarin.Views
         /// it twice subscribes them twice.
         /// </summary>
         void Init(TViewModel viewModel);
+        void InitRoot<TRootControl>() where TRootControl : IRootViewControl;
+        bool SetInteraction(ref IInteraction fromViewProperty, Expression<Func<TViewModel, IInteraction>> toViewModelProperty, IInteraction value, EventHandler eventHandler);
+        bool SetInteraction<T>(ref IInteraction<T> fromViewProperty, Expression<Func<TViewModel, IInteraction<T>>> toViewModelProperty, IInteraction<T> value, EventHandler<ValueEventArgs<T>> eventHandler);
+        bool OnBackButtonPressed();
+        void UpdateNavigationVisibility();
     }
 }

@@ -11,6 +11,8 @@ using Dorbetor.Prileno.Framework.Xamarin.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Page = Xamarin.Forms.Page;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 
 namespace Dorbetor.Prileno.Framework.Xamarin.Views
 {

@@ -1,0 +1,9 @@
+namespace Dorbetor.Prileno.Framework.Xamarin.ViewModels
+{
+    /// <summary>
+    /// Marks the view models of the MVVM pattern.
+    /// </summary>
+    public interface IViewModel
+    {
+    }
+}
