@@ -1,5 +1,4 @@
 using System;
-using Dorbetor.Prileno.Framework.Xamarin.Helpers;
 using Dorbetor.Prileno.Framework.Xamarin.Views;
 using Quasarel.AppDonneur.Core.Controls;
 using Quasarel.AppDonneur.Core.Helpers;

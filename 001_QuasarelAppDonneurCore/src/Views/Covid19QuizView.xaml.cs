@@ -1,5 +1,4 @@
 using Quasarel.AppDonneur.Core.ViewModels;
-using Dorbetor.Prileno.Framework.Xamarin.Resources.Assets.Styles;
 using Dorbetor.Prileno.Framework.Xamarin.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -7,8 +7,6 @@ using Quasarel.AppDonneur.Core.Controls;
 using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.Resx;
 using Quasarel.AppDonneur.Core.ViewModels;
-using Dorbetor.Prileno.Framework.Xamarin.Routing.Contracts;
-using Dorbetor.Prileno.Framework.Xamarin.Services.Navigation.Contracts;
 using Dorbetor.Prileno.Framework.Xamarin.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;

@@ -3,7 +3,6 @@ using Quasarel.AppDonneur.Core.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Dorbetor.Prileno.Framework.Xamarin.ViewModels;
-using Dorbetor.Prileno.Framework.Form.Forms.Controls;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
