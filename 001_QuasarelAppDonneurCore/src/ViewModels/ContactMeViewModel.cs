@@ -5,7 +5,6 @@ namespace Quasarel.AppDonneur.Core.ViewModels
     using Quasarel.AppDonneur.Core.Services.Contracts;
     using Quasarel.AppDonneur.Core.ViewModels.Commands;
     using Quasarel.AppDonneur.Core.ViewModels.Core;
-    using Dorbetor.Prileno.Framework.Xamarin.Helpers;
     using Dorbetor.Prileno.Framework.Xamarin.Models;
     using Dorbetor.Prileno.Framework.Xamarin.Services.Contracts;
     using System;
