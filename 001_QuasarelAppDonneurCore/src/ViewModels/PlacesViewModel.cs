@@ -79,7 +79,7 @@ namespace Quasarel.AppDonneur.Core.ViewModels
         public Place DetailPlace => _detailPlaceGroup?.PlacesList.FirstOrDefault();
 
         /// <summary>
-        /// Collect dates of the group's places, in date order.
+        /// Collect dates of the group's places.
         /// </summary>
         public ObservableCollection<PlaceCollectDateTime> PlaceCollectDateTimeList
         {
@@ -137,8 +137,8 @@ namespace Quasarel.AppDonneur.Core.ViewModels
         }
 
         /// <summary>
-        /// Opens the calendar for a collect date (the parameter or the chosen one), else for the
-        /// place's codes.
+        /// Opens the calendar for the place or collect date given, or else for the chosen collect
+        /// date or the shown place.
         /// </summary>
         public ICommand AppointmentCommand => new Command<object>(async item => await GoToCalendar(item));
 
@@ -168,7 +168,7 @@ namespace Quasarel.AppDonneur.Core.ViewModels
                 if (group == _detailPlaceGroup)
                 {
                     WeeklySchedule = weeklySchedule;
-                    PlaceCollectDateTimeList = new ObservableCollection<PlaceCollectDateTime>(collects.OrderBy(c => c.StartDate));
+                    PlaceCollectDateTimeList = new ObservableCollection<PlaceCollectDateTime>(collects);
                     if (PlaceCollectDateTimeList.Count == 1)
                     {
                         SelectedPlaceCollectDateTime = PlaceCollectDateTimeList[0];
@@ -196,15 +196,15 @@ namespace Quasarel.AppDonneur.Core.ViewModels
         private async Task GoToCalendar(object item)
         {
             _analyticsService.LogEvent("Clic carte prendre rdv");
-            var collect = item as PlaceCollectDateTime ?? SelectedPlaceCollectDateTime;
-            var place = item as Place ?? DetailPlace;
             var parameter = new CalendarViewModelParameter { Action = CalendarViewModelParameter.RdvAction.NewRdv };
+            var collect = item as PlaceCollectDateTime ?? (item == null ? SelectedPlaceCollectDateTime : null);
             if (collect != null)
             {
                 parameter.IdCollecte = (int)collect.Id;
             }
             else
             {
+                var place = item as Place ?? DetailPlace;
                 parameter.Place = place;
                 parameter.RegionCode = place.RegionCode;
                 parameter.GroupCode = place.GroupCode;
