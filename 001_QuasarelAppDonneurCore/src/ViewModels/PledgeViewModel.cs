@@ -174,13 +174,13 @@ namespace Quasarel.AppDonneur.Core.ViewModels
                 try
                 {
                     await _profileService.CreatePromesse(await GetPromesse());
-                    await _popupService.ShowPopup(Labels.Success, (Color)Application.Current.Resources["DonorBlue"], Labels.SuccessRequestMessage, null, Labels.OK);
+                    await _popupService.ShowPopup(Labels.Success, Labels.SuccessRequestMessage, null, Labels.OK);
                     ShowPreviousView?.Invoke(null, null);
                 }
                 catch (Exception ex)
                 {
                     Logger.Log(LogLevel.Error, null, ex);
-                    await _popupService.ShowPopup(Labels.Error, (Color)Application.Current.Resources["DonorRed"], Labels.ErrorMessage, null, Labels.OK);
+                    await _popupService.ShowPopup(Labels.Error, Labels.ErrorMessage, null, Labels.OK);
                 }
             }
 
