@@ -15,7 +15,7 @@ using System.Threading.Tasks;
 using Xamarin.CommunityToolkit.Helpers;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Quasarel.AppDonneur.Core.Configuration.Config;
+using static Quasarel.AppDonneur.Core.Configuration.Config;
 using Quasarel.AppDonneur.Core.Configuration;
 
 namespace Quasarel.AppDonneur.Core

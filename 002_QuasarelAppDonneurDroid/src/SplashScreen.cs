@@ -4,7 +4,7 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Util;
 using Quasarel.AppDonneur.Core;
-using Quasarel.AppDonneur.Core.Configuration.Config;
+using static Quasarel.AppDonneur.Core.Configuration.Config;
 using System;
 using Xamarin.Forms.Platform.Android;
 

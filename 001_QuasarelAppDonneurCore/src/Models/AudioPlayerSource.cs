@@ -46,7 +46,7 @@ namespace Quasarel.AppDonneur.Core.Models
         {
             if (IsPlaying)
             {
-                OnPause?.Invoke(this, EventArgs.Empty);
+                OnPause?.Invoke(this, System.EventArgs.Empty);
             }
         }
 
@@ -58,11 +58,11 @@ namespace Quasarel.AppDonneur.Core.Models
         {
             if (!IsPlaying && !IsPaused)
             {
-                OnPlay?.Invoke(this, EventArgs.Empty);
+                OnPlay?.Invoke(this, System.EventArgs.Empty);
             }
             else if (!IsPlaying)
             {
-                OnPlayPause?.Invoke(this, EventArgs.Empty);
+                OnPlayPause?.Invoke(this, System.EventArgs.Empty);
             }
         }
     }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Dorbetor.Prileno.Framework.Xamarin.Models;
 using Xamarin.Forms;
-using Donation = Quasarel.AppDonneur.Core.Networking.WebDonneur.Appointments.Donation;
 
 namespace Quasarel.AppDonneur.Core.Models
 {

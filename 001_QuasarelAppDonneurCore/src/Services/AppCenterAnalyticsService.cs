@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Quasarel.AppDonneur.Core.Configuration.Config;
+using static Quasarel.AppDonneur.Core.Configuration.Config;
 using Quasarel.AppDonneur.Core.Services.Contracts;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Quasarel.AppDonneur.Core.Configuration;
-using Quasarel.AppDonneur.Core.Configuration.Config;
+using static Quasarel.AppDonneur.Core.Configuration.Config;
 using Quasarel.AppDonneur.Core.Services.Contracts;
 using Dorbetor.Prileno.Framework.Xamarin.Models;
 using Dorbetor.Prileno.Framework.Xamarin.Services.Contracts;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using Quasarel.AppDonneur.Core.Configuration.Config;
+using static Quasarel.AppDonneur.Core.Configuration.Config;
 using Quasarel.AppDonneur.Core.Entities.EzPlateformObject;
 using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.Resources;

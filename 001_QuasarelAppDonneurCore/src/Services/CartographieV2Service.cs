@@ -13,7 +13,7 @@ using Quasarel.AppDonneur.Core.Entities.Map;
 using Quasarel.AppDonneur.Core.Exceptions;
 using Quasarel.AppDonneur.Core.Extensions;
 using Quasarel.AppDonneur.Core.Models;
-using Quasarel.AppDonneur.Core.Models.Donation;
+using static Quasarel.AppDonneur.Core.Models.Donation;
 using Quasarel.AppDonneur.Core.Services.Contracts;
 using Quasarel.AppDonneur.Core.Services.Contracts.System;
 using Quasarel.AppDonneur.Core.Services.Core;

@@ -1,5 +1,5 @@
 using Autofac;
-using Quasarel.AppDonneur.Core.Configuration.Config;
+using static Quasarel.AppDonneur.Core.Configuration.Config;
 using Quasarel.AppDonneur.Core.Entities;
 using Quasarel.AppDonneur.Core.Entities.Carto;
 using Quasarel.AppDonneur.Core.Extensions;

@@ -13,7 +13,7 @@ using Dorbetor.Prileno.Framework.Xamarin.Services.Contracts;
 using Autofac;
 using Quasarel.AppDonneur.Core.Services.Contracts;
 using Quasarel.AppDonneur.Core.Services.Core;
-using Quasarel.AppDonneur.Core.Configuration.Config;
+using static Quasarel.AppDonneur.Core.Configuration.Config;
 using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.Extensions;
 using Quasarel.AppDonneur.Core.Exceptions;

@@ -1,4 +1,4 @@
-using Quasarel.AppDonneur.Core.Configuration.Config;
+using static Quasarel.AppDonneur.Core.Configuration.Config;
 using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.Services.Contracts;
 using Quasarel.AppDonneur.Core.Services.Core;

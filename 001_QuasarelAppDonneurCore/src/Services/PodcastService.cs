@@ -1,6 +1,6 @@
 namespace Quasarel.AppDonneur.Core.Services
 {
-    using Quasarel.AppDonneur.Core.Configuration.Config;
+    using static Quasarel.AppDonneur.Core.Configuration.Config;
     using Quasarel.AppDonneur.Core.Models.Podcasts;
     using Quasarel.AppDonneur.Core.Services.Contracts;
     using Quasarel.AppDonneur.Core.Services.Core;

@@ -1,6 +1,6 @@
 namespace Quasarel.AppDonneur.Core.Services
 {
-    using Quasarel.AppDonneur.Core.Configuration.Config;
+    using static Quasarel.AppDonneur.Core.Configuration.Config;
     using Quasarel.AppDonneur.Core.Entities;
     using Quasarel.AppDonneur.Core.Entities.EzPlateformObject;
     using Quasarel.AppDonneur.Core.Models;
@@ -12,7 +12,7 @@ namespace Quasarel.AppDonneur.Core.Services
     using System.Threading.Tasks;
     using System.Linq;
     using System.Xml;
-    using Models.Donation;
+    using static Models.Donation;
 
     /// <summary>
     /// Loads eligibility and COVID questionnaires from the EzPlateform API; the question lists are

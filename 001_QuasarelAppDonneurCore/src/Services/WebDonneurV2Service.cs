@@ -1,5 +1,5 @@
 using Quasarel.AppDonneur.Core.Businesses.Maps.Search;
-using Quasarel.AppDonneur.Core.Configuration.Config;
+using static Quasarel.AppDonneur.Core.Configuration.Config;
 using Quasarel.AppDonneur.Core.Entities.WebDonneur;
 using Quasarel.AppDonneur.Core.Exceptions;
 using Quasarel.AppDonneur.Core.Extensions;

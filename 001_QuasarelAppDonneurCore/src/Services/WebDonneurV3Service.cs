@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Quasarel.AppDonneur.Core.Configuration.Config;
+using static Quasarel.AppDonneur.Core.Configuration.Config;
 using Quasarel.AppDonneur.Core.Entities.WebDonneur;
 using Quasarel.AppDonneur.Core.Helpers;
 using Quasarel.AppDonneur.Core.Models;

@@ -304,7 +304,7 @@ namespace Quasarel.AppDonneur.Core.ViewModels
 		private void RemoveRdvLocalNotification(Appointment appointment)
 		{
             // Récupérer la liste des notifications planifiées dans les propriétés de l'application 
-			Dictionary<int, LocalNotification> localNotificationRDVs = _appPropertiesService.GetValue<Dictionary<int, LocalNotification>>(AppProperties.LOCAL_NOTIFICATIONS_RDV_KEY);
+			Dictionary<int, LocalNotification> localNotificationRDVs = _appPropertiesService.GetValue<Dictionary<int, LocalNotification>>(AppPropertiesConfig.LOCAL_NOTIFICATIONS_RDV_KEY);
             // Si la liste si est produite 
             if(localNotificationRDVs != null)
             {
@@ -321,7 +321,7 @@ namespace Quasarel.AppDonneur.Core.ViewModels
                     localNotificationRDVs.Remove(appointment.Id);
                 }
                 // Mettre à jour le dictionnaire dans les propirétés de l'application 
-                _appPropertiesService.SetValue(AppProperties.LOCAL_NOTIFICATIONS_RDV_KEY, localNotificationRDVs, true);
+                _appPropertiesService.SetValue(AppPropertiesConfig.LOCAL_NOTIFICATIONS_RDV_KEY, localNotificationRDVs, true);
             }
 		}
 

@@ -469,14 +469,14 @@ namespace Quasarel.AppDonneur.Core.ViewModels
             {
                 DateTime d_ref = DateTime.Now, rdv = appointment.TimeSlots.StartLocalDateTime;
                 // Initialiser les notifications existantes suite à la création d'un nouveau rdv
-                Dictionary<int, LocalNotification> localNotificationRDVs = _appPropertiesService.GetValue<Dictionary<int, LocalNotification>>(AppProperties.LOCAL_NOTIFICATIONS_RDV_KEY);
+                Dictionary<int, LocalNotification> localNotificationRDVs = _appPropertiesService.GetValue<Dictionary<int, LocalNotification>>(AppPropertiesConfig.LOCAL_NOTIFICATIONS_RDV_KEY);
                 // A missing entry is stored as an empty dictionary so later reads can count on one
                 // existing.
                 if (localNotificationRDVs == null)
                 {
                     localNotificationRDVs = new Dictionary<int, LocalNotification>();
                 }
-                _appPropertiesService.SetValue(AppProperties.LOCAL_NOTIFICATIONS_RDV_KEY, localNotificationRDVs, true);
+                _appPropertiesService.SetValue(AppPropertiesConfig.LOCAL_NOTIFICATIONS_RDV_KEY, localNotificationRDVs, true);
             }
         }
 	}

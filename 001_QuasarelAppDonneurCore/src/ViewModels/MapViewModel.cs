@@ -19,6 +19,7 @@ using Quasarel.AppDonneur.Core.Resources;
 using Quasarel.AppDonneur.Core.Models.Parameters;
 using Quasarel.AppDonneur.Core.Extensions;
 using Quasarel.AppDonneur.Core.Entities;
+using Location = Xamarin.Essentials.Location;
 
 namespace Quasarel.AppDonneur.Core.ViewModels
 {

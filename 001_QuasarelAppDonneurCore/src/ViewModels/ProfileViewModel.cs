@@ -6,7 +6,7 @@ namespace Quasarel.AppDonneur.Core.ViewModels
     using System.Linq;
     using System.Threading.Tasks;
     using System.Windows.Input;
-    using Quasarel.AppDonneur.Core.Configuration.Config;
+    using static Quasarel.AppDonneur.Core.Configuration.Config;
     using Quasarel.AppDonneur.Core.Models;
     using Quasarel.AppDonneur.Core.Models.Parameters;
     using Quasarel.AppDonneur.Core.Resources;

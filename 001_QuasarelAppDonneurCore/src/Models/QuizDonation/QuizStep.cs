@@ -1,4 +1,4 @@
-using Quasarel.AppDonneur.Core.Configuration.Config;
+using static Quasarel.AppDonneur.Core.Configuration.Config;
 using Quasarel.AppDonneur.Core.Entities.EzPlateformObject;
 using System;
 using System.Collections.Generic;

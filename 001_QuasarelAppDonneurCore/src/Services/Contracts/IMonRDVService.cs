@@ -1,6 +1,6 @@
 using Quasarel.AppDonneur.Core.Entities;
 using Quasarel.AppDonneur.Core.Models;
-using Quasarel.AppDonneur.Core.Models.Donation;
+using static Quasarel.AppDonneur.Core.Models.Donation;
 using Dorbetor.Prileno.Framework.Xamarin.Services.Contracts;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 using Quasarel.AppDonneur.Core.Entities.EzPlateformObject;
 using Quasarel.AppDonneur.Core.Models;
-using Quasarel.AppDonneur.Core.Models.Donation;
+using static Quasarel.AppDonneur.Core.Models.Donation;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 

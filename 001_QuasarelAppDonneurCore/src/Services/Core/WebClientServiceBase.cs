@@ -1,5 +1,6 @@
 using Autofac;
-using Quasarel.AppDonneur.Core.Configuration.Config;
+using IdentityModel.Client;
+using static Quasarel.AppDonneur.Core.Configuration.Config;
 using Quasarel.AppDonneur.Core.Extensions;
 using Quasarel.AppDonneur.Core.Services.Contracts;
 using Quasarel.AppDonneur.Core.Exceptions;
