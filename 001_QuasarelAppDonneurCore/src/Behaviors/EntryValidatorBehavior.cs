@@ -1,6 +1,5 @@
 using System;
 using Quasarel.AppDonneur.Core.Controls;
-using Quasarel.AppDonneur.Core.Globalization;
 using Quasarel.AppDonneur.Core.Models;
 using Xamarin.Forms;
 

@@ -1,4 +1,3 @@
-using Quasarel.AppDonneur.Core.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

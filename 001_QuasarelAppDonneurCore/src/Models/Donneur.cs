@@ -1,4 +1,3 @@
-using Quasarel.AppDonneur.Core.Helpers;
 using Quasarel.AppDonneur.Core.Resources;
 using System;
 using System.Collections.Generic;

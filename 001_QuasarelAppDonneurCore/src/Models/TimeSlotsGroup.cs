@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Quasarel.AppDonneur.Core.Extensions;
 using Quasarel.AppDonneur.Core.Interfaces;
-using Quasarel.AppDonneur.Core.Networking.ApiDonorCentral;
 using Dorbetor.Prileno.Framework.Xamarin.Models;
 
 namespace Quasarel.AppDonneur.Core.Models

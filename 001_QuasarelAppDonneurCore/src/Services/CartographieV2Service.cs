@@ -9,13 +9,11 @@ using System.Threading.Tasks;
 using System.Web;
 using Autofac;
 using Quasarel.AppDonneur.Core.Configuration;
-using Quasarel.AppDonneur.Core.Entities.Map;
 using Quasarel.AppDonneur.Core.Exceptions;
 using Quasarel.AppDonneur.Core.Extensions;
 using Quasarel.AppDonneur.Core.Models;
 using static Quasarel.AppDonneur.Core.Models.Donation;
 using Quasarel.AppDonneur.Core.Services.Contracts;
-using Quasarel.AppDonneur.Core.Services.Contracts.System;
 using Quasarel.AppDonneur.Core.Services.Core;
 using Newtonsoft.Json;
 using Dorbetor.Prileno.Framework.Xamarin.Models;
@@ -24,7 +22,6 @@ using Location = Quasarel.AppDonneur.Core.Entities.Location;
 using SearchLocation = Quasarel.AppDonneur.Core.Entities.SearchLocation;
 using SearchArea = Quasarel.AppDonneur.Core.Entities.SearchArea;
 using Point = Quasarel.AppDonneur.Core.Entities.Point;
-using Quasarel.AppDonneur.Core.Models.Enum;
 
 namespace Quasarel.AppDonneur.Core.Services
 {

@@ -7,7 +7,6 @@ using Quasarel.AppDonneur.Core.Services.Contracts;
 using Quasarel.AppDonneur.Core.Configuration;
 using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.Entities.WebDonneur;
-using Quasarel.AppDonneur.Core.Entities.CMS;
 using Quasarel.AppDonneur.Core.Models.Authentication;
 using Xamarin.Forms;
 using Dorbetor.Prileno.Framework.Xamarin.Services.Contracts;

@@ -8,18 +8,13 @@ using Newtonsoft.Json;
 using Quasarel.AppDonneur.Core.Services.Contracts;
 using Quasarel.AppDonneur.Core.Entities;
 using Quasarel.AppDonneur.Core.Configuration;
-using Quasarel.AppDonneur.Core.Entities.Exceptions;
-using Quasarel.AppDonneur.Core.Entities.CartographieV2V3;
 using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.Services.Core;
 using Dorbetor.Prileno.Framework.Xamarin.Services.Contracts;
 using Quasarel.AppDonneur.Core.Exceptions;
-using Quasarel.AppDonneur.Core.Helpers;
 using Xamarin.Forms.Maps;
-using Quasarel.AppDonneur.Core.Entities.CMS;
 using Dorbetor.Prileno.Framework.Xamarin.Models;
 using Quasarel.AppDonneur.Core.Entities.WebDonneur;
-using Quasarel.AppDonneur.Core.AppDependencies;
 
 namespace Quasarel.AppDonneur.Core.Services
 {

@@ -1,6 +1,5 @@
 using Quasarel.AppDonneur.Core.Configuration;
 using Quasarel.AppDonneur.Core.Entities.EzPlateformObject;
-using Quasarel.AppDonneur.Core.Entities.RdvEntity;
 using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.Resources;
 using Quasarel.AppDonneur.Core.Services.Contracts;

@@ -1,4 +1,3 @@
-using Quasarel.AppDonneur.Core.Businesses.Maps.Search;
 using static Quasarel.AppDonneur.Core.Configuration.Config;
 using Quasarel.AppDonneur.Core.Entities.WebDonneur;
 using Quasarel.AppDonneur.Core.Exceptions;

@@ -3,7 +3,6 @@ namespace Quasarel.AppDonneur.Core.ViewModels
     using Quasarel.AppDonneur.Core.Models;
     using Quasarel.AppDonneur.Core.Resources;
     using Quasarel.AppDonneur.Core.Services.Contracts;
-    using Quasarel.AppDonneur.Core.ViewModels.Commands;
     using Quasarel.AppDonneur.Core.ViewModels.Core;
     using Dorbetor.Prileno.Framework.Xamarin.Helpers;
     using Dorbetor.Prileno.Framework.Xamarin.Models;

@@ -1,6 +1,5 @@
 using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.Services.Contracts;
-using Quasarel.AppDonneur.Core.ViewModels.Commands;
 using Quasarel.AppDonneur.Core.ViewModels.Core;
 using Dorbetor.Prileno.Framework.Xamarin.Models;
 using Dorbetor.Prileno.Framework.Xamarin.Services.Contracts;

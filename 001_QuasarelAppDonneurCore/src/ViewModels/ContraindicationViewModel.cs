@@ -2,7 +2,6 @@ using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.Models.Parameters;
 using Quasarel.AppDonneur.Core.Resources;
 using Quasarel.AppDonneur.Core.Services.Contracts;
-using Quasarel.AppDonneur.Core.ViewModels.Commands;
 using Quasarel.AppDonneur.Core.ViewModels.Core;
 using Dorbetor.Prileno.Framework.Xamarin.Services.Contracts;
 using System;

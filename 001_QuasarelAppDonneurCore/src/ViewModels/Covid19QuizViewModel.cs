@@ -1,7 +1,6 @@
 using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.Resources;
 using Quasarel.AppDonneur.Core.Services.Contracts;
-using Quasarel.AppDonneur.Core.Services.ViewModeService;
 using Dorbetor.Prileno.Framework.Xamarin.Core.Enums;
 using Dorbetor.Prileno.Framework.Xamarin.Models;
 using Dorbetor.Prileno.Framework.Xamarin.Services.Contracts;

@@ -4,14 +4,12 @@ using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.Models.Parameters;
 using Quasarel.AppDonneur.Core.Resources;
 using Quasarel.AppDonneur.Core.Services.Contracts;
-using Quasarel.AppDonneur.Core.Services.FormService;
 using Quasarel.AppDonneur.Core.ViewModels.Core;
 using Dorbetor.Prileno.Framework.Xamarin.Services.Contracts;
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
-using Quasarel.AppDonneur.Core.ViewModels.Models.QuasarelFormModels;
 
 #pragma warning disable CS0618 // Type or member is obsolete
 

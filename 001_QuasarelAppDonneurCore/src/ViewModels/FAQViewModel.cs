@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.Services.Contracts;
-using Quasarel.AppDonneur.Core.Services.Data;
 using Dorbetor.Prileno.Framework.Xamarin.Services.Contracts;
 using Dorbetor.Prileno.Framework.Xamarin.ViewModels;
 using Xamarin.Forms;

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
-using Quasarel.AppDonneur.Core.Config;
 using Quasarel.AppDonneur.Core.Entities.EzPlateformObject;
 using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.Models.Parameters;

@@ -8,7 +8,6 @@ using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.ViewModels.Core;
 using Quasarel.AppDonneur.Core.Services.Contracts;
 using Quasarel.AppDonneur.Core.Resources;
-using Quasarel.AppDonneur.Core.Resources.Core;
 using Dorbetor.Prileno.Framework.Xamarin.Services.Contracts;
 using Dorbetor.Prileno.Framework.Xamarin.ViewModels;
 using Xamarin.Forms;

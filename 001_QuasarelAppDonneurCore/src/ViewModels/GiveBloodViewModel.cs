@@ -1,7 +1,6 @@
 using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.Services.Contracts;
 using Quasarel.AppDonneur.Core.Resources;
-using Quasarel.AppDonneur.Core.Resources.Core;
 using Dorbetor.Prileno.Framework.Xamarin.Services.Contracts;
 using Dorbetor.Prileno.Framework.Xamarin.ViewModels;
 using System;

@@ -1,5 +1,4 @@
 using Quasarel.AppDonneur.Core.Models;
-using Quasarel.AppDonneur.Core.Models.Enum;
 using Quasarel.AppDonneur.Core.Services;
 using Quasarel.AppDonneur.Core.Services.Contracts;
 using Quasarel.AppDonneur.Core.ViewModels.Core;

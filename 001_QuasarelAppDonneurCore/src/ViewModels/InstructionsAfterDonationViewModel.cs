@@ -2,7 +2,6 @@ using System.Threading.Tasks;
 using Dorbetor.Prileno.Framework.Xamarin.Services.Contracts;
 using Quasarel.AppDonneur.Core.Services.Contracts;
 using Quasarel.AppDonneur.Core.Resources;
-using Quasarel.AppDonneur.Core.Resources.Core;
 using Quasarel.AppDonneur.Core.ViewModels.Core;
 
 namespace Quasarel.AppDonneur.Core.ViewModels

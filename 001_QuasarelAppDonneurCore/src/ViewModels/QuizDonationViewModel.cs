@@ -1,6 +1,4 @@
 using Quasarel.AppDonneur.Core.Entities.EzPlateformObject;
-using Quasarel.AppDonneur.Core.Enums;
-using Quasarel.AppDonneur.Core.Helpers;
 using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.Models.Parameters;
 using Quasarel.AppDonneur.Core.Models.QuizDonation;

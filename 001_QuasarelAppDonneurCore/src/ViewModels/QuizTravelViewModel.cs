@@ -4,7 +4,6 @@ using Quasarel.AppDonneur.Core.Models.QuizDonation;
 using Quasarel.AppDonneur.Core.Resources;
 using Quasarel.AppDonneur.Core.Services.Contracts;
 using Quasarel.AppDonneur.Core.ViewModels.Core;
-using Quasarel.AppDonneur.Core.ViewModels.Core.Interfaces;
 using Dorbetor.Prileno.Framework.Xamarin.Services.Contracts;
 using System;
 using System.Collections.ObjectModel;

@@ -9,7 +9,6 @@ using Dorbetor.Prileno.Framework.Xamarin.ViewModels;
 using Xamarin.Forms;
 using Quasarel.AppDonneur.Core.Services.Contracts;
 using Quasarel.AppDonneur.Core.Resources;
-using Quasarel.AppDonneur.Core.Models.Interfaces;
 
 namespace Quasarel.AppDonneur.Core.ViewModels
 {

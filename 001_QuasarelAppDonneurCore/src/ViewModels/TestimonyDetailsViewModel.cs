@@ -6,7 +6,6 @@ using System.Windows.Input;
 using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.Models.Parameters;
 using Quasarel.AppDonneur.Core.Services.Contracts;
-using Quasarel.AppDonneur.Core.Tools;
 using Quasarel.AppDonneur.Core.ViewModels.Core;
 using Dorbetor.Prileno.Framework.Xamarin.Services.Contracts;
 using Xamarin.Forms;

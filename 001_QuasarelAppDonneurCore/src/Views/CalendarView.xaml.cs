@@ -2,7 +2,6 @@ using System;
 using Dorbetor.Prileno.Framework.Xamarin.Helpers;
 using Dorbetor.Prileno.Framework.Xamarin.Views;
 using Quasarel.AppDonneur.Core.Controls;
-using Quasarel.AppDonneur.Core.Helpers;
 using Quasarel.AppDonneur.Core.ViewModels;
 using Dorbetor.Prileno.Framework.Xamarin.ViewModels;
 using Xamarin.Forms;

@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Quasarel.AppDonneur.Core.Controls;
-using Quasarel.AppDonneur.Core.Helpers;
 using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.ViewModels;
 using Dorbetor.Prileno.Framework.Xamarin;

@@ -1,6 +1,5 @@
 using System;
 using Quasarel.AppDonneur.Core.ViewModels;
-using Quasarel.AppDonneur.Core.ViewModels.PopupsViewModels;
 using Dorbetor.Prileno.Framework.Core.Views;
 using Dorbetor.Prileno.Framework.Xamarin.ViewModels;
 using Dorbetor.Prileno.Framework.Xamarin.Views;

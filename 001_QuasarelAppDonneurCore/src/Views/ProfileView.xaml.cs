@@ -5,7 +5,6 @@ using System.Linq;
 using Autofac;
 using Quasarel.AppDonneur.Core.Controls;
 using Quasarel.AppDonneur.Core.Models;
-using Quasarel.AppDonneur.Core.Resx;
 using Quasarel.AppDonneur.Core.ViewModels;
 using Dorbetor.Prileno.Framework.Xamarin.Routing.Contracts;
 using Dorbetor.Prileno.Framework.Xamarin.Services.Navigation.Contracts;

@@ -5,8 +5,6 @@ using Dorbetor.Prileno.Framework.Xamarin.Extensions;
 using Dorbetor.Prileno.Framework.Xamarin.Views;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms;
-using Quasarel.AppDonneur.Core.Model.Country;
-using Quasarel.AppDonneur.Core.Model.Quiz;
 
 namespace Quasarel.AppDonneur.Core.Views
 {

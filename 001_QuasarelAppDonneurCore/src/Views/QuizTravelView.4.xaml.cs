@@ -1,7 +1,4 @@
-using Quasarel.AppDonneur.Core.Constants;
 using Quasarel.AppDonneur.Core.Controls;
-using Quasarel.AppDonneur.Core.Enums;
-using Quasarel.AppDonneur.Core.Popups;
 using Quasarel.AppDonneur.Core.Services;
 using Quasarel.AppDonneur.Core.ViewModels;
 using Dorbetor.Prileno.Framework.Xamarin.Views;

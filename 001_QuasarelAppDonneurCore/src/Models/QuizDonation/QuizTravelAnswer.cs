@@ -1,4 +1,3 @@
-using Quasarel.AppDonneur.Core.Configuration.Constants;
 using Quasarel.AppDonneur.Core.Extensions;
 using System;
 using System.Collections.ObjectModel;

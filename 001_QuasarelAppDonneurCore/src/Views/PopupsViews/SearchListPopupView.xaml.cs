@@ -1,6 +1,5 @@
 using Quasarel.AppDonneur.Core.ViewModels;
 using Quasarel.AppDonneur.Core.Interfaces;
-using Quasarel.AppDonneur.Core.Assets;
 using Rg.Plugins.Popup.Services;
 using Dorbetor.Prileno.Framework.Xamarin.Extensions;
 using System.Linq;
