@@ -139,7 +139,7 @@ namespace Quasarel.AppDonneur.Core.Services
                 // Falls back to the geocoding service only when the site search finds nothing.
                 if (suggestions.Any() == false)
                 {
-                    suggestions.AddRange(await _ignLook4Service.SuggestAutoComplete(textToSearch));
+                    suggestions = suggestions.Concat(await _ignLook4Service.SuggestAutoComplete(textToSearch));
                 }
 
                 return suggestions;
