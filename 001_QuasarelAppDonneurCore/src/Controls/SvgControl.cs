@@ -70,7 +70,7 @@ namespace Quasarel.AppDonneur.Core.Controls
                     // 150x75.
                     var scale = minLength / maxLength;
 
-                    var matrix = SKMatrix.MakeScale(scale, scale);
+                    var matrix = SKMatrix.CreateScale(scale, scale);
 
                     _canvas.DrawPicture(picture, ref matrix);
                 }

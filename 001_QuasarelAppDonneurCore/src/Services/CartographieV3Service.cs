@@ -117,7 +117,7 @@ namespace Quasarel.AppDonneur.Core.Services
             UriBuilder actionBuilder = new UriBuilder(actionUri).SetQuery(parameters);
 
             CartoMapSpanV3 result = await Get<CartoMapSpanV3>(actionBuilder.Uri.ToString(),
-                getFromCache: false);
+                IsSecure: false);
             // Map framing is never cached, so every call makes a request.
             return result.ToMapSpan();
         }
@@ -158,7 +158,7 @@ namespace Quasarel.AppDonneur.Core.Services
             UriBuilder actionBuilder = new UriBuilder(actionUri).SetQuery(parameters);
 
             CartoPlacesResultV3 result = await Get<CartoPlacesResultV3>(actionBuilder.Uri.ToString(),
-                getFromCache: false);
+                IsSecure: false);
             // The response may hold other places, so the result is filtered on group and location
             // code. Null is returned if nothing matches.
             return result.ConcatenatedPlaces.FirstOrDefault(p => p.GroupCode == groupCode && p.LpCode == lpCode);
@@ -184,7 +184,7 @@ namespace Quasarel.AppDonneur.Core.Services
 
             IEnumerable<CartoInputSearchResultV3> result =
                await Get<IEnumerable<CartoInputSearchResultV3>>(actionBuilder.Uri.ToString(),
-                   getFromCache: false);
+                   IsSecure: false);
 
             return result.Select(r => new GeoCodingSuggestion(r));
         }
@@ -291,7 +291,7 @@ namespace Quasarel.AppDonneur.Core.Services
             UriBuilder actionBuilder = new UriBuilder(actionUri).SetQuery(parameters);
 
             CartoPlacesResultV3 result = await Get<CartoPlacesResultV3>(actionBuilder.Uri.ToString(),
-                getFromCache: false);
+                IsSecure: false);
             IEnumerable<Place> places = result.ConcatenatedPlaces;
             foreach (Place place in places)
             {

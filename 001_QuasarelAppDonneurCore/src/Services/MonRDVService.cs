@@ -447,7 +447,7 @@ namespace Quasarel.AppDonneur.Core.Services
                 await _cacheService.AddOrUpdateAsync(cacheKey,
                     groupCollects,
                     CacheMode.InMemory,
-                    absoluteExpiration: TimeSpan.FromMinutes(10));
+                    cacheDuration: TimeSpan.FromMinutes(10));
             }
         }
 

@@ -65,14 +65,14 @@ namespace Quasarel.AppDonneur.Core.Services
             var url = Config.AppConfig.AuthAppServerUrl + _tokenRoute;
             var clientId = Config.AppConfig.AuthAppClientId;
             var scope = Config.AppConfig.AuthAppScope;
-            TokenClient client = new TokenClient(url, clientId, Config.AppConfig.AuthAppClientSecret, null, AuthenticationStyle.PostValues);
+            TokenClient client = new TokenClient(new HttpClient(), new TokenClientOptions { Address = url, ClientId = clientId, ClientSecret = Config.AppConfig.AuthAppClientSecret, ClientCredentialStyle = ClientCredentialStyle.PostBody });
 
-            var response = await client.RequestClientCredentialsAsync(scope);
+            var response = await client.RequestClientCredentialsTokenAsync(scope);
             // On failure the previous app token is kept. The exception carries the server JSON and
             // the inner exception.
             if (response == null || response.IsError)
             {
-                string messsage = $"An error occured while authenticating the app:\n'{response?.Json}',\n'{response?.Exception}',\n'{response?.Exception?.Message}',\nclient.Address='{client.Address}'";
+                string messsage = $"An error occured while authenticating the app:\n'{response?.Json}',\n'{response?.Exception}',\n'{response?.Exception?.Message}',\nclient.Address='{url}'";
                 throw new Exception(messsage, response?.Exception);
             }
             CurrentAppAccessToken = response.AccessToken;

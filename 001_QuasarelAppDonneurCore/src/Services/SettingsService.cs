@@ -74,7 +74,7 @@ namespace Quasarel.AppDonneur.Core.Services
             if (isPersonalDataRestartNeeded)
             {
                 // Redémarrage de l'analytics seulement quand un des paramètres des diagnostics ou de l'analyse a changé.
-                _analyticsService.Restart(personalDataSettings.IsDiagnosticsEnabled, personalDataSettings.IsAnalyicsEnabled);
+                _analyticsService.Restart(personalDataSettings.IsAnalyicsEnabled, personalDataSettings.IsDiagnosticsEnabled);
             }
         }
     }

@@ -173,7 +173,7 @@ namespace Quasarel.AppDonneur.Core.Services
             var actionUri = new Uri($"{_baseUri}/{_getDonorDonation}");
 
             var result = await this.Get<IDictionary<string, IEnumerable<Donation>>>(actionUri.ToString(),
-                requireAuthentication: true);
+                IsSecure: true);
 
             return result;
         }
@@ -182,7 +182,7 @@ namespace Quasarel.AppDonneur.Core.Services
         {
             var actionUri = new Uri($"{_baseUri}{_getPreferences}");
 
-            var result = await this.Get<Preference>(actionUri.ToString(), requireAuthentication: true);
+            var result = await this.Get<Preference>(actionUri.ToString(), IsSecure: true);
 
             return result;
         }
@@ -428,7 +428,7 @@ namespace Quasarel.AppDonneur.Core.Services
             // The response must be a JSON object carrying a "donneur" property.
             var actionUri = new Uri($"{_baseUri}{_getDonneurActionName}");
 
-            var result = await this.Get<JObject>(actionUri.ToString(), requireAuthentication: true);
+            var result = await this.Get<JObject>(actionUri.ToString(), IsSecure: true);
 
             return result["donneur"].ToObject<Donneur>();
         }

@@ -133,7 +133,7 @@ namespace Quasarel.AppDonneur.Core.Services
             var actionUri = new Uri($"{_baseUri}{_getDonorDonation}");
 
             var result = await this.Get<IDictionary<string, IEnumerable<Donation>>>(actionUri.ToString(),
-                requireAuthentication: true);
+                IsSecure: true);
 
             // The history is stored on the cached profile only when one exists. Without a profile
             // the result is just returned.
@@ -150,7 +150,7 @@ namespace Quasarel.AppDonneur.Core.Services
         {
             var actionUri = new Uri($"{_baseUri}{_getPreferences}");
 
-            var preference = await Get<DonneurPreferencesV4>(actionUri.ToString(), requireAuthentication: true);
+            var preference = await Get<DonneurPreferencesV4>(actionUri.ToString(), IsSecure: true);
 
             // The v4 preference payload is converted to the shared Preference model so callers are
             // unaffected by the API version.
@@ -194,7 +194,7 @@ namespace Quasarel.AppDonneur.Core.Services
             if (Profile != null)
             {
                 var actionUriProfil = new Uri($"{_baseUri}{_getDonneurProfilActionName}");
-                var resultProfil = await Get<DonneurProfilV4>(actionUriProfil.ToString(), requireAuthentication: true);
+                var resultProfil = await Get<DonneurProfilV4>(actionUriProfil.ToString(), IsSecure: true);
 
                 Profile.BP = resultProfil.BoitePostale;
                 Profile.CP = resultProfil.CodePostal;
@@ -245,7 +245,7 @@ namespace Quasarel.AppDonneur.Core.Services
         public async Task<IEnumerable<FavoritePlace>> GetFavoritePlacesAsync()
         {
             var actionUri = new Uri($"{_baseUri}{_lieuFavoriActionName}");
-            var result = await Get<IEnumerable<FavoritePlaceEnsembleV4>>(actionUri.ToString(), requireAuthentication: true);
+            var result = await Get<IEnumerable<FavoritePlaceEnsembleV4>>(actionUri.ToString(), IsSecure: true);
 
             var places = new List<FavoritePlace>();
             // Null entries in the response are skipped.
@@ -437,10 +437,10 @@ namespace Quasarel.AppDonneur.Core.Services
             // Two sequential authenticated calls are made. The base donor comes from Informations
             // and its address and contact fields are then overwritten from Profil.
             var uriInfos =  new Uri($"{_baseUri}{_getDonneurActionName}");
-            var donneurInfoV4 = await Get<DonneurInfoV4>(uriInfos.ToString(), requireAuthentication: true);
+            var donneurInfoV4 = await Get<DonneurInfoV4>(uriInfos.ToString(), IsSecure: true);
 
             var uriProfil = new Uri($"{_baseUri}{_getDonneurProfilActionName}");
-            var donneurProfilV4 = await Get<DonneurProfilV4>(uriProfil.ToString(), requireAuthentication: true);
+            var donneurProfilV4 = await Get<DonneurProfilV4>(uriProfil.ToString(), IsSecure: true);
 
             var donneur = donneurInfoV4.ToDonneur();
 

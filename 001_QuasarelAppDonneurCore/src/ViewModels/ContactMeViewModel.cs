@@ -203,8 +203,8 @@ namespace Quasarel.AppDonneur.Core.ViewModels
                         await _popupService.ShowPopup(
                             "Erreur",
                             "Nous n'avons pas pu mettre à jour vos informations",
-                            buttonText: "Ok",
-                            textAlignment: TextAlignment.Center);
+                            textButton: "Ok",
+                            messageTextAlignment: TextAlignment.Center);
                     }
                 }
             }

@@ -189,7 +189,7 @@ namespace Quasarel.AppDonneur.Core.ViewModels
                                     Labels.Yes,
                                     Labels.No,
                                     AddConfirmDeleteCallback,
-                                    iconFilePath: "ic_warning.png");
+                                    pathImage: "ic_warning.png");
             }
             else
             {

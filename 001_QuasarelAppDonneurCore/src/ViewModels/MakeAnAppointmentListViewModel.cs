@@ -355,7 +355,7 @@ namespace Quasarel.AppDonneur.Core.ViewModels
 				var appointmentDetails = String.Format(Labels.CalendarEventSubjectRdv, appointment.PlaceOfAppointment.CompleteAddress, Config.AppConfig.ContreIndicationsUrl, modificationUrl, annulationUrl);
 				// Local start and default end times are passed, so the event shows at the slot's
 				// local hour.
-				_calendarConnectorService.AddAppointment(appointment.TimeSlots.StartLocalDateTime, appointment.TimeSlots.DefaultEndLocalDatetime, subject, appointment.PlaceOfAppointment.CompleteAddress, appointmentDetails);
+				_calendarConnectorService.AddAppointment(appointment.TimeSlots.StartLocalDateTime, appointment.TimeSlots.DefaultEndLocalDatetime, subject, appointment.PlaceOfAppointment.CompleteAddress, appointmentDetails, false, AppointmentReminder.none, AppointmentStatus.busy);
 			}
 		}
 

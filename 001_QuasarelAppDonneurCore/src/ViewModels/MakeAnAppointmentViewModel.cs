@@ -187,7 +187,7 @@ namespace Quasarel.AppDonneur.Core.ViewModels
 			{
 				// The birthday error is checked first so that its dedicated popup takes precedence
 				// over the generic one.
-				await _popupService.ShowPopupFormError(birthdayDateError: true);
+				await _popupService.ShowPopupFormError(dateError: true);
 				IsBusy = false;
 				return;
 			}

@@ -606,7 +606,7 @@ namespace Quasarel.AppDonneur.Core.ViewModels
 
             try
             {
-                allPlaceGroups.AddRange(await _placeService.SearchInSquare(_filter, new SearchArea(zone), UserPosition.ToPoint(), resultCountForced: MAX_COLLECT_POINTS_ON_MAP));
+                allPlaceGroups.AddRange(await _placeService.SearchInSquare(_filter, new SearchArea(zone), UserPosition.ToPoint(), limit: MAX_COLLECT_POINTS_ON_MAP));
                 // On an exception the previous AllPlacesList is kept, and the message below is
                 // based on that old list.
                 AllPlacesList = new ObservableCollection<PlacesGroup>(allPlaceGroups);

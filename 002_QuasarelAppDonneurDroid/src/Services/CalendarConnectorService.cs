@@ -50,7 +50,7 @@ namespace Quasarel.AppDonneur.Droid.Services
             calendarIntent.PutExtra("availability", ConvertAppointmentStatus(status));
             calendarIntent.PutExtra("eventLocation", location);
             calendarIntent.PutExtra("allDay", isAllDay ? "1" : "0");
-            calendarIntent.PutExtra("hasAlarm", reminder == AppointmentReminder.None ? "0" : "1");
+            calendarIntent.PutExtra("hasAlarm", reminder == AppointmentReminder.none ? "0" : "1");
             Activity.StartActivity(calendarIntent);
 
         }
@@ -62,13 +62,13 @@ namespace Quasarel.AppDonneur.Droid.Services
             // Unknown statuses map to an empty string.
             switch (status)
             {
-                case AppointmentStatus.Busy:
+                case AppointmentStatus.busy:
                     return "Busy";
-                case AppointmentStatus.Free:
+                case AppointmentStatus.free:
                     return "Free";
-                case AppointmentStatus.Tentative:
+                case AppointmentStatus.tentative:
                     return "Tentative";
-                case AppointmentStatus.Unavailable:
+                case AppointmentStatus.outofoffice:
                     return "Unavailable";
                 default:
                     return "";

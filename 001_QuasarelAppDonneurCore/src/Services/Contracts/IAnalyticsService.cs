@@ -15,7 +15,7 @@ namespace Quasarel.AppDonneur.Core.Services.Contracts
         /// <summary>
         /// options carries extra string key and value pairs sent with the event.
         /// </summary>
-        void LogEvent(string eventName, IDictionary<string, string> options);
+        void LogEvent(string eventName, IDictionary<string, string> options = null);
 
         void LogNavigation(string screenName);
 

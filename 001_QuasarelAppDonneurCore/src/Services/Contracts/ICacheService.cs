@@ -12,13 +12,13 @@ namespace Quasarel.AppDonneur.Core.Services.Contracts
         /// </summary>
         Task<T> GetSafeAsync<T>(string key, CacheMode mode = CacheMode.User, bool rethrowError = false);
 
-        Task AddOrUpdateAsync<T>(string key, T value, CacheMode cacheMode, TimeSpan? cacheDuration = null);
+        Task AddOrUpdateAsync<T>(string key, T value, CacheMode cacheMode = CacheMode.User, TimeSpan? cacheDuration = null);
 
         /// <summary>
         /// fetch is called to fill the cache; a null cacheDuration leaves the expiry to the
         /// implementation.
         /// </summary>
-        Task<T> GetOrFetchAsync<T>(string key, Func<Task<T>> fetch, CacheMode cacheMode, TimeSpan? cacheDuration = null);
+        Task<T> GetOrFetchAsync<T>(string key, Func<Task<T>> fetch, CacheMode cacheMode = CacheMode.User, TimeSpan? cacheDuration = null);
 
         Task<T> GetAsync<T>(string key, CacheMode cacheMode);
 

@@ -13,7 +13,7 @@ namespace Quasarel.AppDonneur.Core.Services.Contracts
 
         void Cancel(int id);
 
-        void Cancel(int[] ids);
+        void Cancel(params int[] ids);
 
     }
 }

@@ -8,6 +8,6 @@ namespace Quasarel.AppDonneur.Core.Services.Contracts
     /// </summary>
     public interface IMustUpgradeService
     {
-        Task<MustUpgradeInfos> GetMustUpgrade(bool force);
+        Task<MustUpgradeInfos> GetMustUpgrade(bool force = false);
     }
 }

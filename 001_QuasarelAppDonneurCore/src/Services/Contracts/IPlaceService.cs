@@ -32,7 +32,7 @@ namespace Quasarel.AppDonneur.Core.Services.Contracts
         /// Works out the map area to show around center for the given screen size and donation
         /// types.
         /// </summary>
-        Task<MapSpan> GetMapSquare(Position center, double mapHeight, double mapWidth, string city = null, string zipCode = null, bool GiveBlood = true, bool GivePlasma = true, bool GivePlatelets = true);
+        Task<MapSpan> GetMapSquare(Position center, double mapHeight, double mapWidth, string city = null, string zipCode = null, bool giveBlood = true, bool givePlasma = true, bool givePlatelet = true);
 
         /// <summary>
         /// Turns a saved favourite back into a full Place.

@@ -37,7 +37,7 @@ namespace Quasarel.AppDonneur.Core.Services.Contracts
         /// <summary>
         /// The two flags choose which errors the form popup lists.
         /// </summary>
-        Task ShowPopupFormError(bool mdpError, bool dateError);
+        Task ShowPopupFormError(bool mdpError = false, bool dateError = false);
 
         Task ShowDialogLinkButtons(string title, Color titleColor, string message, IList<LinkButton> linkButtons, string title2 = null, string message2 = null, string moreInformation = null);
 
