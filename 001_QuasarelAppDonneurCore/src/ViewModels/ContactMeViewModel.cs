@@ -4,7 +4,6 @@ namespace Quasarel.AppDonneur.Core.ViewModels
     using Quasarel.AppDonneur.Core.Resources;
     using Quasarel.AppDonneur.Core.Services.Contracts;
     using Quasarel.AppDonneur.Core.ViewModels.Core;
-    using Dorbetor.Prileno.Framework.Xamarin.Helpers;
     using Dorbetor.Prileno.Framework.Xamarin.Models;
     using Dorbetor.Prileno.Framework.Xamarin.Services.Contracts;
     using System;

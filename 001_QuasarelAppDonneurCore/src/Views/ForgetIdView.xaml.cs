@@ -1,6 +1,5 @@
 using System;
 using Quasarel.AppDonneur.Core.ViewModels;
-using Dorbetor.Prileno.Framework.Core.Views;
 using Dorbetor.Prileno.Framework.Xamarin.ViewModels;
 using Dorbetor.Prileno.Framework.Xamarin.Views;
 using Xamarin.CommunityToolkit.Effects;
