@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using static Quasarel.AppDonneur.Core.Views.FAQViews.FAQSectionView;
 
 
 using Quasarel.AppDonneur.Core.Entities.EzPlateformObject;
