@@ -8,7 +8,9 @@ using Quasarel.AppDonneur.Core.ViewModels;
 using System.Reactive.Disposables;
 using Quasarel.AppDonneur.Core.Resources;
 using Quasarel.AppDonneur.Core.Extensions;
+using Quasarel.AppDonneur.Core.Enums;
 using Quasarel.AppDonneur.Core.Controls;
+using rd.app.donneur.entity.Entity;
 using Akavache;
 
 namespace Quasarel.AppDonneur.Core.Views

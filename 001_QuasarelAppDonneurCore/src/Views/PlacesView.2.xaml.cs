@@ -1,5 +1,6 @@
 using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.ViewModels;
+using Quasarel.AppDonneur.Core.Views.Behavior;
 using SkiaSharp.Extended.Svg;
 using Dorbetor.Prileno.Lib.Commons.DTO;
 using System.IO;
