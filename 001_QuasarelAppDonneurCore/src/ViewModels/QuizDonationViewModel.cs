@@ -1,4 +1,5 @@
 using Quasarel.AppDonneur.Core.Entities.EzPlateformObject;
+using Quasarel.AppDonneur.Core.Enums;
 using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.Models.Parameters;
 using Quasarel.AppDonneur.Core.Models.QuizDonation;
