@@ -1,3 +1,4 @@
+using System;
 using Quasarel.AppDonneur.Core.Configuration;
 using Xamarin.Essentials;
 
@@ -12,8 +13,15 @@ namespace Quasarel.AppDonneur.Core.Configuration
         {
             IConfig selectedConfig = null;
 
-            // Only the production settings are ever chosen here, whatever the build.
-            selectedConfig = new ConfigProd();
+            // The local stand-in servers when QUASAREL_SERVER holds their base address, else production.
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("QUASAREL_SERVER")))
+            {
+                selectedConfig = new ConfigProd();
+            }
+            else
+            {
+                selectedConfig = new ConfigLocal();
+            }
 
             AppConfig = selectedConfig;
         }

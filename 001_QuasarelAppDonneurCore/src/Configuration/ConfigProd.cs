@@ -3,7 +3,7 @@ using System;
 namespace Quasarel.AppDonneur.Core.Configuration
 {
     /// <summary>
-    /// Production settings, the set Config always selects.
+    /// Production settings, the set Config selects unless QUASAREL_SERVER is set.
     /// </summary>
     public class ConfigProd : IConfig
     {
