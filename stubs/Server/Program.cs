@@ -3,7 +3,7 @@
 // CMS content, appointments, map v3, must-upgrade status, URL shortener and podcasts.
 // Every answer is computed from data.json (dates are days relative to today); what the app writes
 // is kept in memory until the server stops. The app reaches it through QUASAREL_SERVER (ConfigLocal).
-// Start: dotnet run --project stubs/Server -- --urls http://127.0.0.1:5080 [--data other.json]
+// Start: dotnet run --project stubs/Server -- --urls http://127.0.0.1:5080 [--data other.json] [--status:InMaintenance=true]
 using System.Globalization;
 using System.Security;
 using System.Security.Cryptography;
@@ -27,6 +27,8 @@ var revoked = new HashSet<string>();
 var shortUrls = new List<string>();
 var gate = new SemaphoreSlim(1);
 var nextDonor = donors.Count;
+// Status fields may be set from the command line too, e.g. --status:InMaintenance=true --status:MinVersion=9.0
+foreach (var (k, v) in app.Configuration.GetSection("status").AsEnumerable(true)) data["status"]![k] = bool.TryParse(v, out var on) ? on : v;
 const string NameId = "http://schemas.xmlsoap.org/ws/2005/05/identity/claims/nameidentifier";
 
 // Collects and their slots, from each place's collects: open days, hours and the slot length per donation type.
@@ -222,7 +224,7 @@ cms.MapGet("content-load/faq", () => J(Keyed(data["faq"]!.AsArray().Select(s => 
         ["Titre"] = S(c!["Titre"]),
         ["Question_list"] = Keyed(c["questions"]!.AsArray().Select(q => new JsonObject
         {
-            ["Id_question"] = S(q!["Id_question"]), ["Question"] = S(q["Question"]), ["Reponse"] = new JsonObject { ["Xml"] = Xml(null, [S(q["Reponse"])]) },
+            ["Id_question"] = S(q!["Id_question"]), ["Question"] = S(q["Question"]), ["Reponse"] = S(q["Reponse"]),
             ["Mots_cles"] = Keyed(q["keywords"]!.AsArray().Select(k => new JsonObject { ["Value"] = S(k) })),
         })),
     })),
