@@ -93,7 +93,7 @@ app.MapPost("/connect/authorize", async (HttpRequest r) =>
 });
 app.MapGet("/connect/endsession", (HttpRequest r) =>
 {
-    foreach (var hint in new[] { "id_token_hint", "access_token" }) if (r.Query[hint] != "") revoked.Add(r.Query[hint]!);
+    foreach (var hint in new[] { "id_token_hint", "access_token" }) if (r.Query[hint].ToString() != "") revoked.Add(r.Query[hint].ToString());
     string back = r.Query["post_logout_redirect_uri"].ToString(), state = r.Query["state"].ToString();
     if (back == "") return Results.Content("<p>Vous êtes déconnecté.</p>", "text/html; charset=utf-8");
     return Results.Redirect(state == "" ? back : $"{back}?state={Uri.EscapeDataString(state)}");
@@ -324,7 +324,7 @@ carto.MapGet("SamplingCollection/SearchInSquare", (HttpRequest r) =>
 });
 carto.MapGet("SamplingCollection/SearchByFileNumber", (HttpRequest r) => PlacesResult(places.Where(p => (int)p["Id"]! == (int)Num(r, "FileNumber")), r));
 carto.MapGet("SamplingLocation/SearchByGroupLocationCode", (HttpRequest r) => PlacesResult(places.Where(p => S(p["LpCode"]) == r.Query["SamplingLocationCode"]
-    && S(p["GroupCode"]) == r.Query["GroupCode"] && (r.Query["RegionCode"] == "" || S(p["RegionCode"]) == r.Query["RegionCode"])), r));
+    && S(p["GroupCode"]) == r.Query["GroupCode"] && (r.Query["RegionCode"].ToString() == "" || S(p["RegionCode"]) == r.Query["RegionCode"])), r));
 carto.MapGet("city/searchbyinput", (string? searchString) =>
 {
     var q = Fold(searchString ?? "").Trim();
@@ -561,9 +561,8 @@ JsonObject PlaceJson(JsonObject p, HttpRequest r)
 {
     var o = Pick(p, "Id", "RegionCode", "GroupCode", "LpCode", "Name", "Address1", "Address2", "ZipCode", "City", "PhoneNumber", "Latitude", "Longitude");
     var types = p["types"]!.AsArray().Select(S).ToList();
-    var address = $"{S(p["Address1"])}, {S(p["ZipCode"])} {S(p["City"])}";
     o["RegionName"] = S(data["regions"]![S(p["RegionCode"])]);
-    o["FullAddress"] = address; o["CompleteAddress"] = address; o["IsFixed"] = (bool)p["fixed"]!;
+    o["FullAddress"] = $"{S(p["Address1"])}, {S(p["ZipCode"])} {S(p["City"])}"; o["IsFixed"] = (bool)p["fixed"]!;
     o["GiveBlood"] = types.Contains("Sang"); o["GivePlasma"] = types.Contains("Plasma"); o["GivePlatelet"] = types.Contains("Plaquettes");
     double ulat = Num(r, "UserLatitude"), ulon = Num(r, "UserLongitude");
     o["Distance"] = ulat == 0 && ulon == 0 ? 0 : Math.Round(Km(ulat, ulon, Lat(p), Lon(p)), 2);
