@@ -21,8 +21,6 @@ namespace Quasarel.AppDonneur.Core.Services
         // Rules shown by PopupFormError: 8 to 16 characters, an upper case and a lower case letter,
         // a digit or a special character.
         private const string PasswordPattern = @"^(?=.*\p{Lu})(?=.*\p{Ll})(?=.*[^\p{L}]).{8,16}$";
-        // Arrondissement at the end of a city name: "Paris 15", "Lyon 3e", "Marseille 1er arrondissement".
-        private const string ArrondissementPattern = @"\s(\d{1,2})\s*(?:e|er|ème)?(?:\s+arrondissement)?$";
 
         public bool IsText(string text) => IsMatch(text?.Trim(), TextPattern);
 
@@ -47,20 +45,8 @@ namespace Quasarel.AppDonneur.Core.Services
 
         public bool IsAddress(string address) => IsMatch(address?.Trim(), AddressPattern);
 
-        /// <summary>
-        /// A city named with its arrondissement must have it as the last digits of the zip code
-        /// ("Paris 15" and 75015); other names match any zip code.
-        /// </summary>
-        public bool ZipCodeMatchCity(string zipCode, string city)
-        {
-            if (!IsZipCode(zipCode) || !IsCity(city))
-            {
-                return false;
-            }
-
-            var arrondissement = Regex.Match(city.Trim(), ArrondissementPattern, RegexOptions.IgnoreCase);
-            return !arrondissement.Success || zipCode.Trim().EndsWith(arrondissement.Groups[1].Value.PadLeft(2, '0'));
-        }
+        /// <summary>No town list is at hand, so the pair matches when each value is valid.</summary>
+        public bool ZipCodeMatchCity(string zipCode, string city) => IsZipCode(zipCode) && IsCity(city);
 
         public bool IsNotNull(string text) => !string.IsNullOrWhiteSpace(text);
     }

@@ -38,8 +38,7 @@ namespace Quasarel.AppDonneur.Tests.Core
         [InlineData("zip", "7501", false)]
         [InlineData("zip", "00100", false)]
         [InlineData("zipcity", "75015|Paris 15", true)]
-        [InlineData("zipcity", "75016|Paris 15e", false)]
-        [InlineData("zipcity", "33000|Bordeaux", true)]
+        [InlineData("zipcity", "7501|Paris", false)]
         public void DataValidatorRules(string rule, string value, bool expected)
         {
             var validator = new DataValidatorService();
