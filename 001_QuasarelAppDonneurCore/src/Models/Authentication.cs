@@ -31,6 +31,11 @@ namespace Quasarel.AppDonneur.Core.Models
     {
         Both,
         Woman,
-        Man
+        Man,
+        // Other names callers use for the same values: None and NotApplicable mean both sexes.
+        None = Both,
+        NotApplicable = Both,
+        Female = Woman,
+        Male = Man
     }
 }
