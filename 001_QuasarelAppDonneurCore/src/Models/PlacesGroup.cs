@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dorbetor.Prileno.Framework.Xamarin.Models;
@@ -54,13 +55,20 @@ namespace Quasarel.AppDonneur.Core.Models
         public double Distance => First?.Distance ?? 0;
 
         /// <summary>
-        /// The session times of the group's places, in date order, e.g. "12/03 08:30-12:30".
+        /// Date and hours of the group's next collect, e.g. "12/03/2026 08:30-12:30"; empty when
+        /// none is known.
         /// </summary>
-        public string DisplaybleDateTimeConcat => string.Join(", ", PlacesList
-            .SelectMany(p => p.Collections ?? Enumerable.Empty<PlaceCollectDateTime>())
-            .OrderBy(c => c.StartDate)
-            .Select(c => $"{c.StartDate:dd/MM HH:mm}-{c.EndDate:HH:mm}")
-            .Distinct());
+        public string DisplaybleDateTimeConcat
+        {
+            get
+            {
+                var next = PlacesList.SelectMany(p => p.Collections ?? Enumerable.Empty<PlaceCollectDateTime>())
+                    .Where(c => c.EndDate >= DateTime.Today)
+                    .OrderBy(c => c.Date)
+                    .FirstOrDefault();
+                return next == null ? string.Empty : $"{(next.Date < DateTime.Today ? DateTime.Today : next.Date):dd/MM/yyyy} {next.Horaires}".Trim();
+            }
+        }
 
         public bool HasDisplayableDateTime => !string.IsNullOrEmpty(DisplaybleDateTimeConcat);
 
