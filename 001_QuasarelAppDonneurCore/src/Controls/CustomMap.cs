@@ -64,6 +64,16 @@ namespace Quasarel.AppDonneur.Core.Controls
                 default(MapSpan), BindingMode.TwoWay, null,
                 (bindable, oldValue, newValue) => ((CustomMap)bindable).MoveToRegion((MapSpan)newValue));
 
+        /// <summary>
+        /// The item (a pin's BindingContext) whose pin is selected; setting it raises OnPinSelected
+        /// for that pin, and clearing it raises OnPinUnselected for the pin that was selected.
+        /// </summary>
+        public static readonly BindableProperty SelectedItemProperty =
+            BindableProperty.Create(
+                nameof(SelectedItem),
+                typeof(object), typeof(CustomMap),
+                propertyChanged: (bindable, oldValue, newValue) => ((CustomMap)bindable).OnSelectedItemChanged(oldValue, newValue));
+
         public static readonly BindableProperty ShouldGetUserLocationProperty =
             BindableProperty.Create(
                 nameof(ShouldGetUserLocation),
@@ -85,6 +95,11 @@ namespace Quasarel.AppDonneur.Core.Controls
         }
 
         public event EventHandler CameraMoving;
+
+        /// <summary>
+        /// Raised when the camera has stopped on a new visible region.
+        /// </summary>
+        public event EventHandler CameraMoved;
 
         public event EventHandler<CustomPinSelectedEventArgs> OnPinSelected;
 
@@ -126,6 +141,12 @@ namespace Quasarel.AppDonneur.Core.Controls
             set => SetValue(RegionProperty, value);
         }
 
+        public object SelectedItem
+        {
+            get => GetValue(SelectedItemProperty);
+            set => SetValue(SelectedItemProperty, value);
+        }
+
         public bool ShouldGetUserLocation
         {
             get => (bool)GetValue(ShouldGetUserLocationProperty);
@@ -136,6 +157,35 @@ namespace Quasarel.AppDonneur.Core.Controls
         {
             get => (Position)GetValue(UserPositionProperty);
             set => SetValue(UserPositionProperty, value);
+        }
+
+        /// <summary>
+        /// Replaces all pins with these, on the main thread (callers build them on a worker).
+        /// </summary>
+        public void SetCustomPins(List<CustomPin> pins)
+        {
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                Pins.Clear();
+                foreach (var pin in pins)
+                    Pins.Add(pin);
+            });
+        }
+
+        protected override void OnPropertyChanged(string propertyName = null)
+        {
+            base.OnPropertyChanged(propertyName);
+            if (propertyName == nameof(VisibleRegion))
+                CameraMoved?.Invoke(this, EventArgs.Empty);
+        }
+
+        private void OnSelectedItemChanged(object oldValue, object newValue)
+        {
+            CustomPin PinOf(object item) => Pins.OfType<CustomPin>().FirstOrDefault(p => p.BindingContext == item);
+            if (newValue != null)
+                OnPinSelected?.Invoke(this, new CustomPinSelectedEventArgs { Pin = PinOf(newValue), IsProgramatical = true });
+            else if (oldValue != null)
+                OnPinUnselected?.Invoke(this, new CustomPinSelectedEventArgs { Pin = PinOf(oldValue), IsProgramatical = true });
         }
 
         private static void OnActualWidthPropertyChanged(BindableObject bindable, object oldvalue, object newvalue)

@@ -1,0 +1,21 @@
+using Xamarin.Forms;
+
+namespace Quasarel.AppDonneur.Core.Controls
+{
+    /// <summary>
+    /// An ItemsControl whose tapped item becomes SelectedItem.
+    /// </summary>
+    public class ItemsSelectableControl : ItemsControl
+    {
+        public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(ItemsSelectableControl), null, BindingMode.TwoWay);
+
+        public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
+
+        protected override View CreateItemView(object item)
+        {
+            var view = base.CreateItemView(item);
+            view.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => SelectedItem = item) });
+            return view;
+        }
+    }
+}
