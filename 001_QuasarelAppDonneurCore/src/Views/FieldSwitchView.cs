@@ -13,7 +13,8 @@ namespace Quasarel.AppDonneur.Core.Views
         public FieldSwitchView()
         {
             SetBinding(IsToggledProperty, new Binding("IsToggled", BindingMode.TwoWay));
-            var title = new Label { Style = (Style)Application.Current.Resources["LabelFormFieldTitle"], VerticalOptions = LayoutOptions.Center, HorizontalOptions = LayoutOptions.FillAndExpand };
+            var title = new Label { VerticalOptions = LayoutOptions.Center, HorizontalOptions = LayoutOptions.FillAndExpand };
+            title.SetDynamicResource(StyleProperty, "LabelFormFieldTitle");
             title.SetBinding(Label.TextProperty, "Title");
             var toggle = new Switch { VerticalOptions = LayoutOptions.Center };
             toggle.SetBinding(Switch.IsToggledProperty, new Binding(nameof(IsToggled), BindingMode.TwoWay, source: this));
