@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Specialized;
 using Xamarin.Forms;
@@ -6,7 +7,8 @@ namespace Quasarel.AppDonneur.Core.Controls
 {
     /// <summary>
     /// A stack of one view per item of ItemsSource, made from ItemTemplate with the item as
-    /// binding context; rebuilt when the source or its content changes.
+    /// binding context; rebuilt when the source or its content changes. A tapped item is passed
+    /// to ItemClicked.
     /// </summary>
     public class ItemsControl : StackLayout
     {
@@ -15,6 +17,8 @@ namespace Quasarel.AppDonneur.Core.Controls
 
         public static readonly BindableProperty ItemTemplateProperty = BindableProperty.Create(nameof(ItemTemplate), typeof(DataTemplate), typeof(ItemsControl),
             propertyChanged: (b, o, n) => ((ItemsControl)b).Refresh());
+
+        public event EventHandler<object> ItemClicked;
 
         public IEnumerable ItemsSource { get => (IEnumerable)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
 
@@ -33,8 +37,11 @@ namespace Quasarel.AppDonneur.Core.Controls
             var content = ItemTemplate.CreateContent();
             var view = content is ViewCell cell ? cell.View : (View)content;
             view.BindingContext = item;
+            view.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => OnItemTapped(item)) });
             return view;
         }
+
+        protected virtual void OnItemTapped(object item) => ItemClicked?.Invoke(this, item);
 
         protected void Refresh()
         {

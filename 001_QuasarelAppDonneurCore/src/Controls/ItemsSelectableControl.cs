@@ -11,11 +11,10 @@ namespace Quasarel.AppDonneur.Core.Controls
 
         public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
 
-        protected override View CreateItemView(object item)
+        protected override void OnItemTapped(object item)
         {
-            var view = base.CreateItemView(item);
-            view.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => SelectedItem = item) });
-            return view;
+            SelectedItem = item;
+            base.OnItemTapped(item);
         }
     }
 }

@@ -19,15 +19,11 @@ namespace Quasarel.AppDonneur.Core.Controls
 
         protected override int MaxItemCount => MaxItems;
 
-        protected override View CreateItemView(object item)
+        protected override void OnItemTapped(object item)
         {
-            var view = base.CreateItemView(item);
-            view.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() =>
-            {
-                if (ItemCommand?.CanExecute(item) == true)
-                    ItemCommand.Execute(item);
-            }) });
-            return view;
+            if (ItemCommand?.CanExecute(item) == true)
+                ItemCommand.Execute(item);
+            base.OnItemTapped(item);
         }
     }
 }
