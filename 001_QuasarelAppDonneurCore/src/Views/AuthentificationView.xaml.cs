@@ -17,11 +17,13 @@ namespace Quasarel.AppDonneur.Core.Views
     {
         ICommand _goToForgetId;
         ICommand _goToForgetPassword;
+        ICommand _goToRequestAccess;
         public AuthentificationView()
         {
             Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SetUseSafeArea(On<Xamarin.Forms.PlatformConfiguration.iOS>(), true);
             InitializeComponent();
             ForgotLayout.BindingContext = this;
+            RequestAccess.BindingContext = this;
            
         }
 
@@ -38,6 +40,8 @@ namespace Quasarel.AppDonneur.Core.Views
         public ICommand NavigateToForgetId => _goToForgetId ?? (_goToForgetId = new Command(async () => await GoToForgetId()));
 
         public ICommand NavigateToForgetPassword => _goToForgetPassword ?? (_goToForgetPassword = new Command(async () => await GoToForgetPassword()));
+
+        public ICommand NavigateToRequestAccess => _goToRequestAccess ?? (_goToRequestAccess = new Command(async () => await App.Container.Resolve<INavigationService>().NavigateToInsideParentAsync<RequestAccessViewModel>()));
 
         private async Task GoToForgetId()
         {
