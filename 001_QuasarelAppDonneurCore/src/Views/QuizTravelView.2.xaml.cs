@@ -5,12 +5,9 @@ using Dorbetor.Prileno.Framework.Xamarin.Extensions;
 using Dorbetor.Prileno.Framework.Xamarin.Views;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms;
-using Quasarel.AppDonneur.Core.Model.Country;
-using Quasarel.AppDonneur.Core.Model.Quiz;
 
 namespace Quasarel.AppDonneur.Core.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class QuizTravelView : ViewBase<QuizTravelViewModel, Quasarel.AppDonneur.Core.Controls.RootViewControl>
     {
         private FlexLayout progressStepperContainer;
@@ -110,8 +107,8 @@ namespace Quasarel.AppDonneur.Core.Views
                 new Binding("SelectedContreIndicationCountry", BindingMode.TwoWay));
             CountryComboBox.Style = (Style)FindResource("AutoCompletePopupStyle");
             CountryComboBox.HintLabelStyle = (Style)FindResource("LabelNormalBoldMidnightBlue");
-            CountryComboBox.SetValue(AutoCompletePopup.ItemTemplateProperty, new DataTemplate(LoadCountryItemTemplate));
-            CountryComboBox.SetValue(AutoCompletePopup.SelectedItemTemplateProperty, new DataTemplate(LoadSelectedCountryItemTemplate));
+            CountryComboBox.SetValue(AutoCompletePopup.ItemTemplateProperty, CreateCountryCellTemplate());
+            CountryComboBox.SetValue(AutoCompletePopup.SelectedItemTemplateProperty, CreateCountryItemTemplate());
             countryLayout.Children.Add(CountryComboBox);
             formLayout.Children.Add(countryLayout);
 
@@ -135,8 +132,8 @@ namespace Quasarel.AppDonneur.Core.Views
                 new Binding("SelectedContreIndicationRegion", BindingMode.TwoWay));
             RegionComboBox.Style = (Style)FindResource("AutoCompletePopupStyle");
             RegionComboBox.HintLabelStyle = (Style)FindResource("LabelNormalBoldMidnightBlue");
-            RegionComboBox.SetValue(AutoCompletePopup.ItemTemplateProperty, new DataTemplate(LoadRegionItemTemplate));
-            RegionComboBox.SetValue(AutoCompletePopup.SelectedItemTemplateProperty, new DataTemplate(LoadSelectedRegionItemTemplate));
+            RegionComboBox.SetValue(AutoCompletePopup.ItemTemplateProperty, CreateRegionCellTemplate());
+            RegionComboBox.SetValue(AutoCompletePopup.SelectedItemTemplateProperty, CreateRegionItemTemplate());
             regionLayout.Children.Add(RegionComboBox);
             formLayout.Children.Add(regionLayout);
 
@@ -220,10 +217,10 @@ namespace Quasarel.AppDonneur.Core.Views
             };
             answersControl.SetBinding(ItemsControl.ItemsSourceProperty, "QuizTravelAnswerList");
             answersControl.SetValue(StackLayout.SpacingProperty, 10d);
-            answersControl.SetValue(ItemsControl.ItemTemplateProperty, new DataTemplate(LoadAnswerItemTemplate));
+            answersControl.SetValue(ItemsControl.ItemTemplateProperty, CreateAnswerItemTemplate());
             resultList.Header = answersControl;
 
-            resultList.ItemTemplate = new DataTemplate(LoadContreIndicationItemTemplate);
+            resultList.ItemTemplate = LoadDataTemplate();
 
             var footerLayout = new StackLayout
             {

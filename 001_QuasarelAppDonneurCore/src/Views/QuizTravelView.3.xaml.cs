@@ -97,6 +97,83 @@ namespace Quasarel.AppDonneur.Core.Views
         }
 
         /// <summary>
+        /// Selected region, shown in the closed combo box.
+        /// </summary>
+        private DataTemplate CreateRegionItemTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                var label = new Label
+                {
+                    Style = (Style)FindStaticResource("LabelNormalBoldMidnightBlue"),
+                    FontSize = 14d
+                };
+                label.SetBinding(Label.TextProperty, new Binding("RegionName"));
+
+                var stack = new StackLayout
+                {
+                    VerticalOptions = LayoutOptions.Center,
+                    Padding = new Thickness(5d)
+                };
+                stack.Children.Add(label);
+
+                return stack;
+            });
+        }
+
+        /// <summary>
+        /// One travel answer: eligibility icon, place and return date on the eligibility colours.
+        /// </summary>
+        private DataTemplate CreateAnswerItemTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                var image = new Image
+                {
+                    WidthRequest = 24d,
+                    HeightRequest = 24d,
+                    HorizontalOptions = LayoutOptions.Center,
+                    VerticalOptions = LayoutOptions.Center,
+                    Aspect = Aspect.AspectFit
+                };
+                image.SetBinding(Image.SourceProperty, new Binding("EligibiltyImageSource"));
+
+                var placeLabel = new Label { Style = (Style)FindStaticResource("LabelNormalBold") };
+                placeLabel.SetBinding(Label.TextProperty, new Binding("PlaceString"));
+                placeLabel.SetBinding(Label.TextColorProperty, new Binding("EligibiltyTextColor"));
+
+                var returnDateLabel = new Label { Style = (Style)FindStaticResource("LabelNormal") };
+                returnDateLabel.SetBinding(Label.TextProperty, new Binding("ReturnDateString"));
+                returnDateLabel.SetBinding(Label.TextColorProperty, new Binding("EligibiltyTextColor"));
+
+                var texts = new StackLayout();
+                texts.Children.Add(placeLabel);
+                texts.Children.Add(returnDateLabel);
+                Grid.SetColumn(texts, 1);
+
+                var grid = new Grid { Margin = new Thickness(0d), Padding = new Thickness(0d, 20d, 20d, 20d) };
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(60d) });
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+                grid.Children.Add(image);
+                grid.Children.Add(texts);
+
+                var frame = new Frame
+                {
+                    BorderColor = Color.Transparent,
+                    HasShadow = false,
+                    IsClippedToBounds = false,
+                    Padding = new Thickness(0d),
+                    Margin = new Thickness(30d, 0d),
+                    CornerRadius = 10f,
+                    Content = grid
+                };
+                frame.SetBinding(VisualElement.BackgroundColorProperty, new Binding("EligibiltyBackgroundColor"));
+
+                return frame;
+            });
+        }
+
+        /// <summary>
         /// Looks up the page's own resources first, then falls back to the application-wide ones.
         /// It returns null when the key exists in neither, and the casts at the call sites then
         /// give a null font or style.

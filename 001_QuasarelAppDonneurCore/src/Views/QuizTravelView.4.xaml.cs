@@ -1,7 +1,4 @@
-using Quasarel.AppDonneur.Core.Constants;
 using Quasarel.AppDonneur.Core.Controls;
-using Quasarel.AppDonneur.Core.Enums;
-using Quasarel.AppDonneur.Core.Popups;
 using Quasarel.AppDonneur.Core.Services;
 using Quasarel.AppDonneur.Core.ViewModels;
 using Dorbetor.Prileno.Framework.Xamarin.Views;
@@ -30,29 +27,28 @@ namespace Quasarel.AppDonneur.Core.Views
                     Spacing = 20,
                 };
 
-                // A missing style key here throws when the cell is built, not when the view loads.
                 var labelTravelText = new Label
                 {
-                    Style = (Style)this.Resources["LabelNormalMidnightBlue"],
+                    Style = (Style)FindResource("LabelNormalMidnightBlue"),
                 };
 
                 labelTravelText.SetBinding(Label.TextProperty, "QuizTravelText");
 
                 var labelBcTexteCourt = new Label
                 {
-                    Style = (Style)this.Resources["LabelNormalBoldMidnightBlue"],
+                    Style = (Style)FindResource("LabelNormalBoldMidnightBlue"),
                 };
 
                 labelBcTexteCourt.SetBinding(Label.TextProperty, "DonPossibleTexteCourt");
 
                 var labelMoreInfos = new Label
                 {
-                    Style = (Style)this.Resources["LabelNormalMidnightBlue"],
+                    Style = (Style)FindResource("LabelNormalMidnightBlue"),
                 };
 
                 var moreInfos = new Span
                 {
-                    Text = this.Translate("QuizTravelMoreInfos"),
+                    Text = Translate("QuizTravelMoreInfos"),
                 };
 
                 var noteMiseAJourFormattedText = new FormattedString();
