@@ -8,6 +8,9 @@ namespace Quasarel.AppDonneur.Core.Views
 
     public partial class PodcastsListView : Dorbetor.Prileno.Framework.Xamarin.Views.ViewBase<Quasarel.AppDonneur.Core.ViewModels.PodcastsListViewModel, Quasarel.AppDonneur.Core.Controls.RootViewControl>
     {
+        private ListView lstPodcast;
+        private ListView lstSubscribe;
+
         /// <summary>
         /// Builds the page in code. The panels are added to one grid in order, so later children
         /// (details, subscription, player, busy indicator) draw over earlier ones when visible.

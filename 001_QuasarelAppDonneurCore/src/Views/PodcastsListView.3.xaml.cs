@@ -9,11 +9,13 @@ using Xamarin.Forms.Xaml;
 
 namespace Quasarel.AppDonneur.Core.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PodcastsListView : ViewBase<PodcastsListViewModel, RootViewControl>
     {
-        private sealed partial class cy
+        private sealed partial class PodcastItemTemplate
         {
+            internal object[] parentValues;
+            internal PodcastsListView root;
+
             /// <summary>
             /// Builds one card cell per podcast item: cover on the left, and on the right play or
             /// pause with the title, then the duration and date line.

@@ -7,9 +7,18 @@ using Xamarin.Forms.Xaml;
 
 namespace Quasarel.AppDonneur.Core.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PodcastsListView : ViewBase<PodcastsListViewModel, RootViewControl>
     {
+        private sealed class SubscribeItemTemplate
+        {
+            internal object[] parentValues;
+            internal PodcastsListView root;
+
+            internal object LoadDataTemplate() => root.LoadDataTemplate();
+        }
+
+        private object GetValueFromDictionary(string key) => GetStaticResource(key);
+
         /// <summary>
         /// Builds one podcast cell. Each call creates fresh controls and a fresh tap recognizer, so
         /// cells share no views.

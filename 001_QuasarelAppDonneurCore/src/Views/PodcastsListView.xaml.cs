@@ -9,8 +9,6 @@ namespace Quasarel.AppDonneur.Core.Views
     using Quasarel.AppDonneur.Core.Models;
     using Quasarel.AppDonneur.Core.Services;
     using Xamarin.Essentials;
-    using XamForms.Controls;
-    using Microsoft.AppCenter.Crashes;
     using Xamarin.Forms.Xaml;
     using Grid = Xamarin.Forms.Grid;
 
