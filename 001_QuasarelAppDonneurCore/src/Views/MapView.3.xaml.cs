@@ -1,24 +1,19 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 using Xamarin.Forms.Xaml;
-using Dorbetor.Prileno.Framework.Core.Model;
 using Dorbetor.Prileno.Framework.Xamarin;
 using Dorbetor.Prileno.Framework.Xamarin.Views;
 using Quasarel.AppDonneur.Core.ViewModels;
 using System.Reactive.Disposables;
 using Quasarel.AppDonneur.Core.Resources;
 using Quasarel.AppDonneur.Core.Extensions;
-using Quasarel.AppDonneur.Core.Enums;
 using Quasarel.AppDonneur.Core.Controls;
-using rd.app.donneur.entity.Entity;
-using Akavache;
 
 namespace Quasarel.AppDonneur.Core.Views
 {
 	/// <summary>
 	/// A view that handles the list & map view UI component
 	/// </summary>
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class MapView : ViewBase<MapViewModel, RootViewControl>
 	{
 		#region Constants

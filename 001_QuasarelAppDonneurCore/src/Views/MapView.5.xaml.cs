@@ -5,7 +5,6 @@ using Dorbetor.Prileno.Framework.Xamarin.Views;
 
 namespace Quasarel.AppDonneur.Core.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MapView : ViewBase<ViewModels.MapViewModel, Controls.RootViewControl>
     {
         private DataTemplate CreateAutoCompleteSuggestionTemplate()

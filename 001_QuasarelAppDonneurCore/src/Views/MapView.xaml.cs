@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Autofac;
 using Quasarel.AppDonneur.Core.Controls;
+using Quasarel.AppDonneur.Core.Converters;
 using Quasarel.AppDonneur.Core.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
@@ -13,6 +14,7 @@ using Quasarel.AppDonneur.Core.Models.EventArgs;
 using Quasarel.AppDonneur.Core.Services.Contracts;
 using Dorbetor.Prileno.Framework.Xamarin.Core;
 using Dorbetor.Prileno.Framework.Xamarin.Views;
+using TranslateExtension = Dorbetor.Prileno.Framework.Xamarin.Extensions.TranslateExtension;
 
 namespace Quasarel.AppDonneur.Core.Views
 {
@@ -232,6 +234,341 @@ namespace Quasarel.AppDonneur.Core.Views
         private void SearchBar_CancelButtonClicked(object sender, System.EventArgs e)
         {
             ViewModel.IsAutoCompleteVisible = false;
+        }
+
+        private MapView rootView;
+        private Grid mainLayout;
+        private CustomMap map;
+        private Grid MapOverlay;
+        private Frame containerListOfPlace;
+        private ContentView viewSliderIndicator;
+        private StackLayout ViewAllPlace;
+        private Grid ViewAllPlaceDragToSlideContainer;
+        private Label titleInformation;
+        private Grid scrollList;
+        private ListView listOfPlace;
+        private BoxView viewDummyFooter;
+        private Grid ViewDetailsPlace;
+        private PlacesView viewPlaceDetails;
+        private Grid viewPanOverlay;
+        private Grid SearchAutoCompleteGrid;
+        private ListView AutoCompleteListView;
+        private CustomCancelSearchBar SearchBar;
+        private FramedIconControl filter;
+        private FramedIconControl BtCenter;
+
+        /// <summary>
+        /// Builds the page in code; children are added in z-order, so later ones (search results,
+        /// busy indicator, search bar) draw above the map and the slide-up panel.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            Resources = new ResourceDictionary();
+            Resources.Add("InverseBoolean", new InverseBooleanConverter());
+            NavigationPage.SetHasNavigationBar(this, false);
+            NavigationPage.SetBackButtonTitle(this, string.Empty);
+            SetValue(HasNavigationBarProperty, true);
+
+            rootView = this;
+
+            mainLayout = new Grid { RowSpacing = 0 };
+            mainLayout.RowDefinitions.Add(new RowDefinition { Height = new GridLength(65) });
+            mainLayout.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
+
+            map = new CustomMap
+            {
+                AutomationId = "MapControl",
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.Start,
+                MapType = MapType.Street,
+                BackgroundColor = Color.White
+            };
+            Grid.SetRowSpan(map, 2);
+            map.CameraMoving += Map_CameraMoving;
+            map.OnPinSelected += Map_OnPinSelected;
+            map.OnPinUnselected += Map_OnPinUnselected;
+            map.SetBinding(CustomMap.ActualHeightProperty, "MapHeight", BindingMode.OneWayToSource);
+            map.SetBinding(CustomMap.ActualWidthProperty, "MapWidth", BindingMode.OneWayToSource);
+            mainLayout.Children.Add(map);
+
+            var mapMessageGrid = new Grid { VerticalOptions = LayoutOptions.Start };
+            mapMessageGrid.SetBinding(VisualElement.IsVisibleProperty, "IsMapMessageVisible");
+            Grid.SetRow(mapMessageGrid, 1);
+            var mapMessageLabel = new Label
+            {
+                TextColor = (Color)Application.Current.Resources["DonorRed"],
+                VerticalOptions = LayoutOptions.Center
+            };
+            mapMessageLabel.SetBinding(Label.TextProperty, "MapMessage");
+            mapMessageGrid.Children.Add(new Frame
+            {
+                Padding = new Thickness(10),
+                Margin = new Thickness(20),
+                HorizontalOptions = LayoutOptions.Center,
+                VerticalOptions = LayoutOptions.Start,
+                Content = mapMessageLabel
+            });
+            mainLayout.Children.Add(mapMessageGrid);
+
+            MapOverlay = new Grid
+            {
+                BackgroundColor = (Color)Application.Current.Resources["WhiteSmoke"],
+                Opacity = 0,
+                IsVisible = false
+            };
+            Grid.SetRowSpan(MapOverlay, 2);
+            mainLayout.Children.Add(MapOverlay);
+
+            containerListOfPlace = new Frame
+            {
+                HorizontalOptions = LayoutOptions.Fill,
+                BackgroundColor = Color.White,
+                HasShadow = false,
+                CornerRadius = 20,
+                Padding = new Thickness(0)
+            };
+            Grid.SetRow(containerListOfPlace, 0);
+            Grid.SetRowSpan(containerListOfPlace, 2);
+
+            var listOfPlaceLayout = new Grid { RowSpacing = 0 };
+            listOfPlaceLayout.RowDefinitions.Add(new RowDefinition { Height = new GridLength(40) });
+            listOfPlaceLayout.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
+
+            viewSliderIndicator = new ContentView
+            {
+                VerticalOptions = LayoutOptions.Fill,
+                HorizontalOptions = LayoutOptions.Fill,
+                Content = new BoxView
+                {
+                    CornerRadius = new CornerRadius(3),
+                    HeightRequest = 6,
+                    WidthRequest = 50,
+                    VerticalOptions = LayoutOptions.Center,
+                    HorizontalOptions = LayoutOptions.Center,
+                    BackgroundColor = (Color)Application.Current.Resources["GreySeparator"]
+                }
+            };
+            listOfPlaceLayout.Children.Add(viewSliderIndicator);
+
+            ViewAllPlace = new StackLayout
+            {
+                Padding = new Thickness(0),
+                Spacing = 0
+            };
+            ViewAllPlace.SetBinding(VisualElement.IsVisibleProperty, "IsListOfPlaceVisible");
+            Grid.SetRow(ViewAllPlace, 1);
+
+            ViewAllPlaceDragToSlideContainer = new Grid
+            {
+                RowSpacing = 20,
+                Padding = new Thickness(20, 0)
+            };
+            ViewAllPlaceDragToSlideContainer.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            ViewAllPlaceDragToSlideContainer.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1) });
+            ViewAllPlaceDragToSlideContainer.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            ViewAllPlaceDragToSlideContainer.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+
+            var titleLayout = new StackLayout { Spacing = 5 };
+            titleInformation = new Label
+            {
+                HorizontalOptions = LayoutOptions.Fill,
+                FontSize = 16,
+                Text = "Les lieux de collectes autour de moi",
+                Style = (Style)Application.Current.Resources["LabelNormalBoldMidnightBlue"],
+                VerticalOptions = LayoutOptions.Center,
+                AutomationId = "labelPlaceList"
+            };
+            titleLayout.Children.Add(titleInformation);
+            var resultsNumberLabel = new Label
+            {
+                HorizontalOptions = LayoutOptions.Fill,
+                Style = (Style)Application.Current.Resources["LabelNormalMidnightBlue"],
+                VerticalOptions = LayoutOptions.Center,
+                AutomationId = "labelPlaceList"
+            };
+            resultsNumberLabel.SetBinding(Label.TextProperty, "ResultsNumberString");
+            titleLayout.Children.Add(resultsNumberLabel);
+            ViewAllPlaceDragToSlideContainer.Children.Add(titleLayout);
+
+            var titleSeparator = new BoxView
+            {
+                VerticalOptions = LayoutOptions.End,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                Style = (Style)Application.Current.Resources["BoxViewSeparator"],
+                Margin = new Thickness(-20, 0)
+            };
+            Grid.SetColumnSpan(titleSeparator, 2);
+            Grid.SetRow(titleSeparator, 1);
+            ViewAllPlaceDragToSlideContainer.Children.Add(titleSeparator);
+            ViewAllPlace.Children.Add(ViewAllPlaceDragToSlideContainer);
+
+            scrollList = new Grid { VerticalOptions = LayoutOptions.Fill };
+            listOfPlace = new ListView
+            {
+                AutomationId = "ListOfPlaceControl",
+                HasUnevenRows = true,
+                VerticalOptions = LayoutOptions.Fill,
+                BackgroundColor = Color.White,
+                SeparatorVisibility = SeparatorVisibility.None,
+                ItemTemplate = new DataTemplate(new CollectItemTemplate().LoadDataTemplate)
+            };
+            listOfPlace.ItemSelected += OnItemSelected;
+            listOfPlace.SetBinding(ListView.ItemsSourceProperty, "FilteredPlacesList");
+            viewDummyFooter = new BoxView
+            {
+                HeightRequest = 100,
+                VerticalOptions = LayoutOptions.Start,
+                IsVisible = true
+            };
+            listOfPlace.Footer = viewDummyFooter;
+            scrollList.Children.Add(listOfPlace);
+            ViewAllPlace.Children.Add(scrollList);
+            listOfPlaceLayout.Children.Add(ViewAllPlace);
+
+            ViewDetailsPlace = new Grid { BackgroundColor = Color.White };
+            ViewDetailsPlace.SetBinding(VisualElement.IsVisibleProperty, "IsDetailsPlaceVisible");
+            Grid.SetRow(ViewDetailsPlace, 1);
+            viewPlaceDetails = new PlacesView();
+            viewPlaceDetails.TitleClicked += DetailsHeaderClicked;
+            viewPlaceDetails.TitlePanUpdated += DetailsHeaderPanUpdated;
+            viewPlaceDetails.SetBinding(BindingContextProperty, "PlacesViewModel");
+            viewPlaceDetails.SetBinding(PlacesView.CloseClickCommandProperty, new Binding("BindingContext.ClosePlaceCommand", source: ViewDetailsPlace));
+            ViewDetailsPlace.Children.Add(viewPlaceDetails);
+            listOfPlaceLayout.Children.Add(ViewDetailsPlace);
+
+            viewPanOverlay = new Grid
+            {
+                Margin = new Thickness(0, 60, 0, 0),
+                BackgroundColor = new Color(0, 0, 0, 0)
+            };
+            Grid.SetRow(viewPanOverlay, 1);
+            listOfPlaceLayout.Children.Add(viewPanOverlay);
+
+            containerListOfPlace.Content = listOfPlaceLayout;
+            mainLayout.Children.Add(containerListOfPlace);
+
+            SearchAutoCompleteGrid = new Grid
+            {
+                VerticalOptions = LayoutOptions.Fill,
+                BackgroundColor = Color.White
+            };
+            Grid.SetRowSpan(SearchAutoCompleteGrid, 2);
+            SearchAutoCompleteGrid.SizeChanged += SearchAutoCompleteGrid_SizeChanged;
+            SearchAutoCompleteGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(60) });
+            SearchAutoCompleteGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
+
+            AutoCompleteListView = new ListView
+            {
+                HasUnevenRows = true,
+                ItemTemplate = CreateAutoCompleteSuggestionTemplate()
+            };
+            Grid.SetRow(AutoCompleteListView, 1);
+            AutoCompleteListView.SetBinding(ListView.ItemsSourceProperty, "AutoCompleteSuggestions");
+            SearchAutoCompleteGrid.Children.Add(AutoCompleteListView);
+
+            var noResultFrame = new Frame
+            {
+                Padding = new Thickness(10),
+                Margin = new Thickness(20),
+                HorizontalOptions = LayoutOptions.Center,
+                VerticalOptions = LayoutOptions.Start,
+                Content = new Label
+                {
+                    Text = (string)((IMarkupExtension)new TranslateExtension { Text = "NoResultForPlace" }).ProvideValue(null),
+                    TextColor = (Color)Application.Current.Resources["DonorRed"],
+                    VerticalOptions = LayoutOptions.Center
+                }
+            };
+            Grid.SetRow(noResultFrame, 1);
+            noResultFrame.SetBinding(VisualElement.IsVisibleProperty, "IsAutoCompleteNoResultVisible");
+            SearchAutoCompleteGrid.Children.Add(noResultFrame);
+
+            var autoCompleteIndicator = new ActivityIndicator
+            {
+                Color = (Color)Application.Current.Resources["DonorRed"],
+                IsRunning = true,
+                HeightRequest = 70,
+                WidthRequest = 70,
+                VerticalOptions = LayoutOptions.Center,
+                HorizontalOptions = LayoutOptions.Center
+            };
+            Grid.SetRowSpan(autoCompleteIndicator, 2);
+            autoCompleteIndicator.SetBinding(VisualElement.IsVisibleProperty, "IsLoadingAutoComplete");
+            SearchAutoCompleteGrid.Children.Add(autoCompleteIndicator);
+            mainLayout.Children.Add(SearchAutoCompleteGrid);
+
+            var busyIndicator = new BusyIndicator();
+            busyIndicator.SetBinding(VisualElement.IsVisibleProperty, "IsBusy");
+            Grid.SetRowSpan(busyIndicator, 2);
+            mainLayout.Children.Add(busyIndicator);
+
+            var searchLayout = new Grid
+            {
+                Margin = new Thickness(0, 5, 0, 0),
+                Padding = new Thickness(20, 10),
+                ColumnSpacing = 15
+            };
+            Grid.SetRow(searchLayout, 0);
+            searchLayout.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            searchLayout.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            searchLayout.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+
+            SearchBar = new CustomCancelSearchBar
+            {
+                HorizontalOptions = LayoutOptions.Fill,
+                Placeholder = (string)((IMarkupExtension)new TranslateExtension { Text = "SearchPlace" }).ProvideValue(null),
+                FontFamily = (string)Application.Current.Resources["QuasarelFont"],
+                Margin = new Thickness(0),
+                HeightRequest = 40,
+                VerticalOptions = LayoutOptions.Center,
+                PlaceholderColor = (Color)Application.Current.Resources["MidnightBlue"]
+            };
+            SearchBar.SetValue(CustomCancelSearchBar.FontSizeProperty, 14d);
+            SearchBar.SetBinding(CustomCancelSearchBar.TextProperty, "TextSearch");
+            SearchBar.SetBinding(CustomCancelSearchBar.SearchCommandProperty, "SearchCommand");
+            SearchBar.SetBinding(CustomCancelSearchBar.IsCancelVisibleProperty, "IsAutoCompleteVisible");
+            SearchBar.SearchBarFocused += SearchBar_Focused;
+            SearchBar.SearchBarUnfocused += SearchBar_Unfocused;
+            SearchBar.TextChanged += SearchBar_TextChanged;
+            SearchBar.CancelButtonClicked += SearchBar_CancelButtonClicked;
+            searchLayout.Children.Add(SearchBar);
+
+            filter = new FramedIconControl
+            {
+                HorizontalOptions = LayoutOptions.End,
+                VerticalOptions = LayoutOptions.Center,
+                WidthRequest = 30,
+                HeightRequest = 30,
+                CornerRadius = 10,
+                BackgroundColor = Color.White
+            };
+            Grid.SetColumn(filter, 1);
+            filter.SetValue(FramedIconControl.ImageHeightRequestProperty, 20d);
+            filter.SetValue(FramedIconControl.ImageWidthRequestProperty, 20d);
+            filter.SetValue(FramedIconControl.ImageSourceProperty, "ic_filter.png");
+            filter.SetBinding(FramedIconControl.ClickedCommandProperty, "OpenFilter");
+            searchLayout.Children.Add(filter);
+
+            BtCenter = new FramedIconControl
+            {
+                HorizontalOptions = LayoutOptions.End,
+                VerticalOptions = LayoutOptions.Center,
+                Margin = new Thickness(0),
+                HeightRequest = 30,
+                WidthRequest = 30,
+                BorderColor = (Color)Application.Current.Resources["GreySeparator"],
+                BackgroundColor = Color.White,
+                CornerRadius = 10
+            };
+            BtCenter.SetBinding(FramedIconControl.ClickedCommandProperty, "CenterMapOnUserCommand");
+            Grid.SetColumn(BtCenter, 2);
+            BtCenter.SetValue(FramedIconControl.ImageSourceProperty, "ic_loc");
+            BtCenter.SetValue(FramedIconControl.ImageHeightRequestProperty, 20d);
+            BtCenter.SetValue(FramedIconControl.ImageWidthRequestProperty, 20d);
+            searchLayout.Children.Add(BtCenter);
+            mainLayout.Children.Add(searchLayout);
+
+            SetValue(ContentProperty, mainLayout);
         }
     }
 }
