@@ -1,8 +1,5 @@
 using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.ViewModels;
-using Quasarel.AppDonneur.Core.Views.Behavior;
-using SkiaSharp.Extended.Svg;
-using Dorbetor.Prileno.Lib.Commons.DTO;
 using System.IO;
 using System.Reactive.Subjects;
 using System.Windows.Input;
@@ -12,14 +9,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Quasarel.AppDonneur.Core.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PlacesView : ContentView
     {
-        /// <summary>
-        /// The hosting page supplies this command to react when the user closes the view.
-        /// </summary>
-        public ICommand CloseClickCommand { get; set; }
-
         /// <summary>
         /// Registered under the name "CloseClickCommand" so the hosting page can bind it in XAML;
         /// the default is null, so no command exists until the host binds one.

@@ -35,6 +35,8 @@ namespace Quasarel.AppDonneur.Core.Views
         public PlacesView()
         {
             InitializeComponent();
+            listCollectEvt.ItemTemplate = new DataTemplate(LoadDataTemplate);
+            BindableLayout.SetItemTemplate(placesList, PlaceItemTemplate);
         }
         #endregion Constructors
 
