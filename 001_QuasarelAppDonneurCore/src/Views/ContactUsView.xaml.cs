@@ -1,7 +1,7 @@
 using Xamarin.Forms;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Xamarin.Forms.PlatformConfiguration;
+using Page = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;
 using Quasarel.AppDonneur.Core.Controls;
-using Quasarel.AppDonneur.Core.Helpers;
 using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.ViewModels;
 using Dorbetor.Prileno.Framework.Xamarin;

@@ -14,7 +14,6 @@ using Quasarel.AppDonneur.Core.Models.QuizDonation;
 
 namespace Quasarel.AppDonneur.Core.Views
 {
-    [XamlFilePath("Views\\QuizDonationView.xaml")]
     public partial class QuizDonationView : ViewBase<QuizDonationViewModel, RootViewControl>
     {
         private IInteraction<List<QuizStep>> _interactionQuizStep;
