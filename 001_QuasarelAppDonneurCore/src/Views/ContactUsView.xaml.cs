@@ -1,6 +1,5 @@
 using Xamarin.Forms;
-using Xamarin.Forms.PlatformConfiguration;
-using Page = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;
+using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Quasarel.AppDonneur.Core.Controls;
 using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.ViewModels;
@@ -8,6 +7,8 @@ using Dorbetor.Prileno.Framework.Xamarin;
 using System;
 using Dorbetor.Prileno.Framework.Xamarin.Views;
 using Dorbetor.Prileno.Framework.Xamarin.Services;
+using Xamarin.Forms.PlatformConfiguration;
+using Page = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;
 
 namespace Quasarel.AppDonneur.Core.Views
 {
