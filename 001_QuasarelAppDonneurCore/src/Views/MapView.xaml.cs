@@ -8,6 +8,7 @@ using Quasarel.AppDonneur.Core.Converters;
 using Quasarel.AppDonneur.Core.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
+using Xamarin.Forms.Xaml;
 using Quasarel.AppDonneur.Core.Extensions;
 using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.Models.EventArgs;

@@ -4,6 +4,7 @@ using Dorbetor.Prileno.Framework.Xamarin.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
+using Application = Xamarin.Forms.Application;
 
 namespace Quasarel.AppDonneur.Core.Views
 {
