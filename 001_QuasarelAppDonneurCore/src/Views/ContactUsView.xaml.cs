@@ -7,6 +7,8 @@ using Dorbetor.Prileno.Framework.Xamarin;
 using System;
 using Dorbetor.Prileno.Framework.Xamarin.Views;
 using Dorbetor.Prileno.Framework.Xamarin.Services;
+using Xamarin.Forms.PlatformConfiguration;
+using Page = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;
 
 namespace Quasarel.AppDonneur.Core.Views
 {
