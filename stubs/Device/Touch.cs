@@ -48,16 +48,7 @@ namespace Quasarel.TextDevice
                     if (line.Length == 0) continue;
                     lock (gate)
                     {
-                        string answer;
-                        // What is not on the screen yet may come: the user waits for it up to 10 s.
-                        for (DateTime end = DateTime.Now.AddSeconds(10); ;)
-                        {
-                            Settle();
-                            try { answer = UiThread.Run(() => Do(line)); }
-                            catch (Exception e) { answer = "!! " + e.InnerException; }
-                            if (answer?.StartsWith(Missing) != true || DateTime.Now > end) break;
-                            Thread.Sleep(300);
-                        }
+                        string answer = Command(line);
                         if (answer != null) output.WriteLine(answer);
                         Show(line == "screen");
                     }
@@ -65,8 +56,22 @@ namespace Quasarel.TextDevice
             }
         }
 
+        /// <summary>Does one touch (waiting up to 10 s for what it names to come on the screen); returns what it answers, or null.</summary>
+        public static string Command(string line)
+        {
+            string answer;
+            for (DateTime end = DateTime.Now.AddSeconds(10); ;)
+            {
+                Settle();
+                try { answer = UiThread.Run(() => Do(line)); }
+                catch (Exception e) { answer = "!! " + e.InnerException; }
+                if (answer?.StartsWith(Missing) != true || DateTime.Now > end) return answer;
+                Thread.Sleep(300);
+            }
+        }
+
         /// <summary>Waits (at most 15 s) until the main thread is idle and the screen stays the same for 0.4 s; returns it.</summary>
-        static string Settle()
+        public static string Settle()
         {
             string before = null;
             for (int i = 0, same = 0; i < 75; i++)
