@@ -1,3 +1,4 @@
+using Quasarel.AppDonneur.Core.Interfaces;
 using System.Collections.ObjectModel;
 using Xamarin.Forms;
 
@@ -7,9 +8,11 @@ namespace Quasarel.AppDonneur.Core.Models
     /// A donation centre of the contact page: its title and its details, as HTML and as
     /// formatted lines.
     /// </summary>
-    public class HomeOfDonation
+    public class HomeOfDonation : IStringQueryableItem
     {
         public string Title { get; set; }
+
+        public string Tag => Title;
 
         public string DetailsHtml { get; set; }
 
