@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Quasarel.AppDonneur.Core.Configuration.Config;
+using static Quasarel.AppDonneur.Core.Configuration.Config;
 using Quasarel.AppDonneur.Core.Entities.WebDonneur;
-using Quasarel.AppDonneur.Core.Helpers;
 using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.Services.Contracts;
 using Quasarel.AppDonneur.Core.Services.Core;
@@ -173,7 +172,7 @@ namespace Quasarel.AppDonneur.Core.Services
             var actionUri = new Uri($"{_baseUri}/{_getDonorDonation}");
 
             var result = await this.Get<IDictionary<string, IEnumerable<Donation>>>(actionUri.ToString(),
-                requireAuthentication: true);
+                IsSecure: true);
 
             return result;
         }
@@ -182,7 +181,7 @@ namespace Quasarel.AppDonneur.Core.Services
         {
             var actionUri = new Uri($"{_baseUri}{_getPreferences}");
 
-            var result = await this.Get<Preference>(actionUri.ToString(), requireAuthentication: true);
+            var result = await this.Get<Preference>(actionUri.ToString(), IsSecure: true);
 
             return result;
         }
@@ -428,7 +427,7 @@ namespace Quasarel.AppDonneur.Core.Services
             // The response must be a JSON object carrying a "donneur" property.
             var actionUri = new Uri($"{_baseUri}{_getDonneurActionName}");
 
-            var result = await this.Get<JObject>(actionUri.ToString(), requireAuthentication: true);
+            var result = await this.Get<JObject>(actionUri.ToString(), IsSecure: true);
 
             return result["donneur"].ToObject<Donneur>();
         }

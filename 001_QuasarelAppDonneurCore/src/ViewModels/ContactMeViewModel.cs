@@ -3,7 +3,6 @@ namespace Quasarel.AppDonneur.Core.ViewModels
     using Quasarel.AppDonneur.Core.Models;
     using Quasarel.AppDonneur.Core.Resources;
     using Quasarel.AppDonneur.Core.Services.Contracts;
-    using Quasarel.AppDonneur.Core.ViewModels.Commands;
     using Quasarel.AppDonneur.Core.ViewModels.Core;
     using Dorbetor.Prileno.Framework.Xamarin.Models;
     using Dorbetor.Prileno.Framework.Xamarin.Services.Contracts;
@@ -203,8 +202,8 @@ namespace Quasarel.AppDonneur.Core.ViewModels
                         await _popupService.ShowPopup(
                             "Erreur",
                             "Nous n'avons pas pu mettre à jour vos informations",
-                            buttonText: "Ok",
-                            textAlignment: TextAlignment.Center);
+                            textButton: "Ok",
+                            messageTextAlignment: TextAlignment.Center);
                     }
                 }
             }

@@ -2,9 +2,6 @@ using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.Resources;
 using Quasarel.AppDonneur.Core.Services.Contracts;
 using Quasarel.AppDonneur.Core.ViewModels.Core;
-using Quasarel.AppDonneur.Core.ViewModels.Models;
-using Quasarel.AppDonneur.Core.ViewModels.Statics;
-using Quasarel.AppDonneur.Core.Views.FAQViews;
 using Dorbetor.Prileno.Framework.Xamarin.Services.Contracts;
 using System;
 using System.Collections.Generic;
@@ -14,7 +11,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using static Quasarel.AppDonneur.Core.Views.FAQViews.FAQSectionView;
 
 
 using Quasarel.AppDonneur.Core.Entities.EzPlateformObject;

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
-using Quasarel.AppDonneur.Core.Config;
 using Quasarel.AppDonneur.Core.Entities.EzPlateformObject;
 using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.Models.Parameters;
@@ -190,7 +189,7 @@ namespace Quasarel.AppDonneur.Core.ViewModels
                                     Labels.Yes,
                                     Labels.No,
                                     AddConfirmDeleteCallback,
-                                    iconFilePath: "ic_warning.png");
+                                    pathImage: "ic_warning.png");
             }
             else
             {

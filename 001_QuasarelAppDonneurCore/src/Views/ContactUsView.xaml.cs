@@ -1,13 +1,14 @@
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Quasarel.AppDonneur.Core.Controls;
-using Quasarel.AppDonneur.Core.Helpers;
 using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.ViewModels;
 using Dorbetor.Prileno.Framework.Xamarin;
 using System;
 using Dorbetor.Prileno.Framework.Xamarin.Views;
 using Dorbetor.Prileno.Framework.Xamarin.Services;
+using Xamarin.Forms.PlatformConfiguration;
+using Page = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;
 
 namespace Quasarel.AppDonneur.Core.Views
 {

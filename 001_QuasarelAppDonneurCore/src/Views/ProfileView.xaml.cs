@@ -5,13 +5,13 @@ using System.Linq;
 using Autofac;
 using Quasarel.AppDonneur.Core.Controls;
 using Quasarel.AppDonneur.Core.Models;
-using Quasarel.AppDonneur.Core.Resx;
 using Quasarel.AppDonneur.Core.ViewModels;
 using Dorbetor.Prileno.Framework.Xamarin.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
+using Application = Xamarin.Forms.Application;
 
 namespace Quasarel.AppDonneur.Core.Views
 {
