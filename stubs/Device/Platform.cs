@@ -160,7 +160,7 @@ namespace Quasarel.TextDevice
             return response.IsSuccessStatusCode ? await response.Content.ReadAsStreamAsync().ConfigureAwait(false) : null;
         }
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("no image cache on the text device");
+        public IIsolatedStorageFile GetUserStoreForApplication() => new AppStore();
 
         public void OpenUriAction(Uri uri) => OpenUri(uri);
 
@@ -216,6 +216,19 @@ namespace Quasarel.TextDevice
     }
 
     /// <summary>Application.Properties kept as Android keeps them: a DataContract file in the app's private folder.</summary>
+    /// <summary>The app's private storage, where Forms keeps the images it downloads (UriImageSource's cache).</summary>
+    public sealed class AppStore : IIsolatedStorageFile
+    {
+        static string Full(string path) => Path.Combine(Path.GetTempPath(), "quasarel-device", "store", path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
+    }
+
     public sealed class PropertiesStore : IDeserializer
     {
         static readonly DataContractSerializer serializer = new DataContractSerializer(typeof(Dictionary<string, object>));
