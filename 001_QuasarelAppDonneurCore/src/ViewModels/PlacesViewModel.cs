@@ -66,6 +66,7 @@ namespace Quasarel.AppDonneur.Core.ViewModels
                 if (SetProperty(ref _detailPlaceGroup, value))
                 {
                     PlaceCollectDateTimeList = null;
+                    SelectedPlaceCollectDateTime = null;
                     WeeklySchedule = null;
                     NotifyPropertyChanged(nameof(DetailPlace));
                     UpdateIsFavoritePlace();
