@@ -61,6 +61,9 @@ namespace Quasarel.AppDonneur.Tests
             Environment.SetEnvironmentVariable("QUASAREL_SERVER", ServerUrl);
             var data = Path.Combine(Path.GetTempPath(), "quasarel-tests", Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("QUASAREL_DATA", data);
+            // Akavache's stores are process-wide: they are opened again in the new data folder.
+            foreach (var store in typeof(Akavache.BlobCache).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Where(f => f.FieldType == typeof(Akavache.IBlobCache)))
+                store.SetValue(null, null);
             if (!platform)
             {
                 CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.GetCultureInfo("fr-FR");
