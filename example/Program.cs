@@ -26,7 +26,7 @@ static class Program
         UiThread.Run(() =>
         {
             var app = new App(DeviceServices.RegisterSpecific, deeplink);
-            Application.Current = app;
+            Lifecycle.Load(app);
             app.SendStart();
         });
         Touch.Run(Console.In, Console.Out);
@@ -39,9 +39,8 @@ static class Program
         if (text.StartsWith(Config.AppConfig.ClassicUserAuthLoginReturnUrl) || text.StartsWith(Config.AppConfig.ClassicUserAuthLogoutReturnUrl))
         {
             App.AuthDeeplinkUrl = text;
-            // Back in front: the page shown appears again.
-            var page = TextScreen.CurrentPage();
-            while (page?.Parent is Page parent && !(parent is NavigationPage)) page = parent;
+            // Back in front: the pages shown appear again, from the main page down.
+            var page = Application.Current.MainPage;
             page?.SendDisappearing();
             page?.SendAppearing();
         }

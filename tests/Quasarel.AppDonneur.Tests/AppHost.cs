@@ -79,7 +79,7 @@ namespace Quasarel.AppDonneur.Tests
                 while (PopupNavigation.Instance.PopupStack.Count > 0) PopupNavigation.Instance.PopAsync().Wait();
                 Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = CultureInfo.GetCultureInfo("fr-FR");
                 var app = new App(DeviceServices.RegisterSpecific, deeplink == null ? null : new Uri(deeplink));
-                Application.Current = app;
+                Lifecycle.Load(app);
                 app.SendStart();
             });
             var screen = Touch.Settle();
