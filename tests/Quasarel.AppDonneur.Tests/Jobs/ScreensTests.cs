@@ -26,7 +26,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
                 App.AuthDeeplinkUrl = http.PostAsync(AppHost.ServerUrl + "/connect/authorize", new FormUrlEncodedContent(fields)).Result.Headers.Location.ToString();
             // Back in front, the pages appear again.
-            UiThread.Run(() => Application.Current.MainPage.SendAppearing());
+            UiThread.Run(() => { Application.Current.MainPage.SendDisappearing(); Application.Current.MainPage.SendAppearing(); });
 
             // HomeView waits half a second before opening the sign-in screen again.
             System.Threading.Thread.Sleep(700);
@@ -44,6 +44,18 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             // The player shows the podcast and its show, the details the pause button.
             Assert.Contains("Pause", screen);
             Assert.Contains("Les voix du don", screen);
+        }
+    
+
+        [Fact]
+        public void PlaceDetailsOpenFromTheMapList()
+        {
+            Assert.Contains("Maison du don Saint-Antoine", AppHost.Start());
+            var screen = AppHost.Do("tap Maison du don Saint-Antoine");
+            // A fixed site: its opening hours, its collect (the only one, so chosen) and the booking.
+            Assert.Contains("lundi 08:30 - 12:30 / 13:30 - 17:00", screen);
+            Assert.Contains("[Prendre rendez-vous]", screen);
+            Assert.Contains("Date et heure du rendez-vous", AppHost.Do("tap Prendre rendez-vous"));
         }
     }
 }
