@@ -58,9 +58,9 @@ namespace Quasarel.AppDonneur.Core.Controls
                 await _player.SeekTo(TimeSpan.FromSeconds(_slider.Value));
             };
 
-            var play = PlayerButton("M0,0L22.652,15.996998 0,31.999996z", () => Source?.Play());
+            var play = PlayerButton("Lecture", "M0,0L22.652,15.996998 0,31.999996z", () => Source?.Play());
             play.SetBinding(IsVisibleProperty, new Binding("Source.IsPlaying", converter: new InverseBooleanConverter(), source: this));
-            var pause = PlayerButton("M17.94,0L29.150001,0 29.150001,32 17.94,32z M0,0L11.210002,0 11.210002,32 0,32z", () => Source?.Pause());
+            var pause = PlayerButton("Pause", "M17.94,0L29.150001,0 29.150001,32 17.94,32z M0,0L11.210002,0 11.210002,32 0,32z", () => Source?.Pause());
             pause.SetBinding(IsVisibleProperty, new Binding("Source.IsPlaying", source: this));
             var buttons = new StackLayout
             {
@@ -69,11 +69,11 @@ namespace Quasarel.AppDonneur.Core.Controls
                 Spacing = 15,
                 Children =
                 {
-                    PlayerButton("M0,0L4,0 4,32 0,32z M4,16L26,0 26,32z", () => PreviousClickedCommand?.Execute(null)),
+                    PlayerButton("Précédent", "M0,0L4,0 4,32 0,32z M4,16L26,0 26,32z", () => PreviousClickedCommand?.Execute(null)),
                     play,
                     pause,
-                    PlayerButton("M0,0L22,16 0,32z M22,0L26,0 26,32 22,32z", () => NextClickedCommand?.Execute(null)),
-                    PlayerButton("M0,0L28,0 28,28 0,28z", Stop)
+                    PlayerButton("Suivant", "M0,0L22,16 0,32z M22,0L26,0 26,32 22,32z", () => NextClickedCommand?.Execute(null)),
+                    PlayerButton("Arrêt", "M0,0L28,0 28,28 0,28z", Stop)
                 }
             };
 
@@ -113,10 +113,11 @@ namespace Quasarel.AppDonneur.Core.Controls
             return view;
         }
 
-        private FramedPathControl PlayerButton(string pathData, Action onClick)
+        private FramedPathControl PlayerButton(string name, string pathData, Action onClick)
         {
             var button = new FramedPathControl
             {
+                AutomationId = name,
                 HeightRequest = 40,
                 WidthRequest = 40,
                 CornerRadius = 20,
