@@ -62,6 +62,9 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             screen = AppHost.Do("tap " + Left);
             Assert.Contains("Les réserves nationales couvrent moins de douze jours", screen);
             Assert.DoesNotContain(Left, screen);
+
+            AppHost.Do("back");
+            Assert.Contains("onglet: *Puis-je donner ?*", AppHost.Do("tap Puis-je donner ?"));
         }
 
         [Theory]
