@@ -70,6 +70,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         [Theory]
         [InlineData("En ce moment", "Aucune actualité pour le moment.", "Les réserves de sang sont basses")]
         [InlineData("Contactez-nous", "Connexion internet indisponible", "Sélectionner une Maison du don")]
+        [InlineData("Podcasts", "Une erreur est survenue.", "Mon premier don | 7:00")]
         public void LoadFailureShowsRefreshWhichLoadsOnceTheServerAnswers(string entry, string error, string loaded)
         {
             AppHost.Start();
