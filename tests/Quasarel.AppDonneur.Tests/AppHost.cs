@@ -46,7 +46,8 @@ namespace Quasarel.AppDonneur.Tests
                 }
         }
 
-        static void StopServer()
+        /// <summary>Stops the stand-in server: the app is offline until StartServer.</summary>
+        public static void StopServer()
         {
             if (server == null) return;
             server.Kill();

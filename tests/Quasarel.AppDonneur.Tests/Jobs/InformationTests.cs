@@ -33,14 +33,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         }
 
         /// <summary>The stand-in server stops (the device is offline for the app) until AppHost.StartServer.</summary>
-        static void ServerDown()
-        {
-            var field = typeof(AppHost).GetField("server", BindingFlags.NonPublic | BindingFlags.Static);
-            var server = (Process)field.GetValue(null);
-            server.Kill();
-            server.WaitForExit();
-            field.SetValue(null, null);
-        }
+        static void ServerDown() => AppHost.StopServer();
 
         [Fact]
         public void NewsListThenDetailsPagedToEitherEnd()
