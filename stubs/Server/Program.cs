@@ -237,7 +237,7 @@ cms.MapGet("content-load/donner/{type?}", (string? type) => data["quizzes"]![typ
         var q = data["quizQuestions"]![S(k)]!.AsObject();
         var o = Pick(q, "Titre_question", "Texte_question", "Texte_information");
         o["Choix_femme_homme"] = new JsonObject { ["Selection"] = new JsonObject { ["0"] = (int?)q["gender"] ?? 0 } };
-        o["Block_lien_list"] = new JsonObject();
+        o["Block_lien_list"] = Keyed((q["links"]?.AsArray() ?? []).Select(l => l!.DeepClone().AsObject()));
         o["Reponse_list"] = Keyed(q["answers"]!.AsArray().Select(a => a!.DeepClone().AsObject()));
         return o;
     })),

@@ -185,7 +185,7 @@ namespace Quasarel.AppDonneur.Core.ViewModels
 
         public ICommand PlasmaSelectedCommand => new Command(async () => await GoToNextStepAfterTypeSelection(Models.Donation.EDonationType.Plasma));
 
-        public ICommand PlateletsSelectedCommand => new Command(async () => await GoToNextStepAfterTypeSelection(Models.Donation.EDonationType.Plasma));
+        public ICommand PlateletsSelectedCommand => new Command(async () => await GoToNextStepAfterTypeSelection(Models.Donation.EDonationType.Plaquettes));
 
         public IInteraction<List<QuizStep>> QuizStepInteraction { get; set; }
 

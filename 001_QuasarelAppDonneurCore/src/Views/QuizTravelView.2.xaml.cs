@@ -151,6 +151,7 @@ namespace Quasarel.AppDonneur.Core.Views
 
             var datePicker = new DatePicker
             {
+                StyleId = "datePicker",
                 HeightRequest = 50,
                 TextColor = (Color)FindResource("MidnightBlue")
             };

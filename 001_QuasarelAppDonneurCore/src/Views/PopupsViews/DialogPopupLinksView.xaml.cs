@@ -74,6 +74,7 @@ namespace Quasarel.AppDonneur.Core.Views.PopupsViews
             {
                 _titlePopUp = value;
                 this.OnPropertyChanged();
+                this.OnPropertyChanged(nameof(TitleIsVisible));
             }
         }
 

@@ -1,0 +1,193 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Quasarel.TextDevice;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Quasarel.AppDonneur.Tests.Jobs
+{
+    public class QuizTests
+    {
+        /// <summary>Taps the n-th (from 1) button reading this text, as when the same answer stands under several questions.</summary>
+        static string Tap(string text, int n)
+        {
+            AppHost.Do("screen");
+            UiThread.Run(() => TextScreen.Spots().Where(s => s.Touch != null && s.Text?.Trim() == text).ElementAt(n - 1).Touch());
+            return AppHost.Do("screen");
+        }
+
+        /// <summary>Home, tab "Puis-je donner ?", the donation type, and the first step answered (a man of age and weight).</summary>
+        static string FirstStepAnswered(string type)
+        {
+            AppHost.Start();
+            AppHost.Do("tap Puis-je donner ?");
+            AppHost.Do("tap " + type);
+            AppHost.Do("tap Un homme");
+            Tap("Oui", 1);
+            Tap("Oui", 2);
+            return AppHost.Do("tap Suivant");
+        }
+
+        /// <summary>From the platelets quiz's last step, "Oui" to travels: the travel step.</summary>
+        static string TravelStep()
+        {
+            FirstStepAnswered("Don de plaquettes");
+            Tap("Non", 1);
+            return Tap("Oui", 2);
+        }
+
+        /// <summary>The taps choosing the place, the return date so many days ago, and the result.</summary>
+        static string Trip(int daysAgo, params string[] taps)
+        {
+            foreach (var tap in taps) AppHost.Do("tap " + tap);
+            AppHost.Do("pick datePicker " + DateTime.Today.AddDays(-daysAgo).ToString("dd/MM/yyyy"));
+            return AppHost.Do("tap Suivant");
+        }
+
+        [Fact]
+        public void BloodQuizAnsweredStepByStepEndsOnTheMap()
+        {
+            AppHost.Start();
+            AppHost.Do("tap Puis-je donner ?");
+            var screen = AppHost.Do("tap Don de sang");
+            Assert.Contains("POIDS", screen);
+            Assert.Contains("Information Poids", AppHost.Do("tap Plus d'informations"));
+            AppHost.Do("tap OK");
+            AppHost.Do("tap Une femme");
+            Tap("Oui", 1);
+            Tap("Oui", 2);
+            screen = AppHost.Do("tap Suivant");
+            Assert.Contains("GROSSESSE", screen);
+            Assert.Contains("POIDS", AppHost.Do("tap Précédent"));
+            AppHost.Do("tap Suivant");
+            Tap("Non", 1);
+            Tap("Non", 2);
+            Tap("Non", 3);
+            Assert.Contains("VOYAGES", AppHost.Do("tap Suivant"));
+            AppHost.Do("tap Non");
+            screen = AppHost.Do("tap Suivant");
+            Assert.Contains("vous pouvez donner", screen);
+            screen = Tap("Où donner ?", 1);
+            Assert.Contains("onglet: *Où donner ?*", screen);
+            Assert.Contains("résultats", screen);
+        }
+
+        [Theory]
+        [InlineData("Don de sang", true, false)]
+        [InlineData("Don de plasma", false, false)]
+        [InlineData("Don de plaquettes", true, true)]
+        public void EachDonationTypeLoadsItsOwnSteps(string type, bool dental, bool travel)
+        {
+            var screen = FirstStepAnswered(type);
+            Assert.DoesNotContain("GROSSESSE", screen);
+            Assert.Equal(dental, screen.Contains("SOINS DENTAIRES"));
+            Assert.Equal(travel, screen.Contains("VOYAGES"));
+        }
+
+        [Fact]
+        public void ExcludingAnswerShowsItsDialogWithLinksAndLeavesTheStepIncomplete()
+        {
+            AppHost.Start();
+            AppHost.Do("tap Puis-je donner ?");
+            AppHost.Do("tap Don de sang");
+            Assert.Contains("ATTENTION", AppHost.Do("tap Suivant"));
+            AppHost.Do("tap OK");
+            AppHost.Do("tap Une femme");
+            Tap("Oui", 2);
+            var screen = AppHost.Do("tap Non");
+            Assert.Contains("Don impossible", screen);
+            Assert.Contains("Le don est ouvert aux personnes de 18 à 70 ans.", screen);
+            AppHost.Do("tap Les conditions pour donner");
+            Assert.Contains("ouvre: https://donor-org.example/conditions-du-don", AppHost.Outside());
+            AppHost.Do("tap OK");
+            screen = AppHost.Do("tap Suivant");
+            Assert.Contains("ATTENTION", screen);
+            Assert.Contains("POIDS", screen);
+        }
+
+        [Fact]
+        public void TravelStepGivesTheDateOneMayGiveAgainThenAnotherTripLetsTheQuizEnd()
+        {
+            TravelStep();
+            var screen = Trip(10, "Sélectionner un Pays", "Brésil", "Sélectionner une Région", "Amazonas");
+            Assert.Contains("Brésil, Amazonas", screen);
+            Assert.Contains("Don possible 4 mois après votre retour (Paludisme).", screen);
+            screen = AppHost.Do("tap Suivant");
+            Assert.Contains("Don ajourné", screen);
+            Assert.Contains($"à partir du {DateTime.Today.AddDays(-10 + 4 * 31):dd/MM/yyyy}", screen);
+            AppHost.Do("tap OK");
+            Assert.Contains("ATTENTION", AppHost.Do("tap Suivant"));
+            AppHost.Do("tap OK");
+
+            Tap("Oui", 2);
+            screen = Trip(0, "Sélectionner un Pays", "Belgique");
+            Assert.Contains("Belgique, Toutes les régions", screen);
+            Assert.Contains("Vous pouvez donner.", screen);
+            AppHost.Do("tap Suivant");
+            Assert.Contains("vous pouvez donner", AppHost.Do("tap Suivant"));
+        }
+
+        [Fact]
+        public void TravelResultWeighsTheRegionAndTheReturnDate()
+        {
+            TravelStep();
+            // A delay over by now, one still running, the country outside its listed regions; back returns to the choices.
+            Assert.Contains("Vous pouvez donner.", Trip(40, "Sélectionner un Pays", "Brésil", "Sélectionner une Région", "Rio de Janeiro"));
+            AppHost.Do("back");
+            Assert.Contains("28 jours après votre retour (Dengue)", Trip(10));
+            AppHost.Do("back");
+            Assert.Contains("Vous pouvez donner.", Trip(10, "Rio de Janeiro", "Autres régions"));
+        }
+
+        [Fact]
+        public void ContraindicationsByCountryThenRegionFromTheMenu()
+        {
+            AppHost.Start();
+            AppHost.Do("tap Menu");
+            AppHost.Do("tap Contre-indication");
+            AppHost.Do("tap Sélectionner un Pays");
+            var screen = AppHost.Do("tap France");
+            Assert.Contains("Sélectionner une région", screen);
+            AppHost.Do("tap Sélectionner une Région");
+            screen = AppHost.Do("tap Guyane");
+            Assert.Contains("Paludisme", screen);
+            Assert.Contains("Dengue", screen);
+            AppHost.Do("tap France");
+            screen = AppHost.Do("tap Belgique");
+            Assert.DoesNotContain("Paludisme", screen);
+            Assert.Contains("Aucune contre-indication", screen);
+        }
+
+        [Fact]
+        public void ContraindicationsDeepLinkOpensTheCountry()
+        {
+            var screen = AppHost.Start("quasarel://contre-indications-voyage?CountryCode=TH");
+            Assert.Contains("onglet: *Menu*", screen);
+            Assert.Contains("Thaïlande", screen);
+            Assert.Contains("Paludisme (zones frontalières)", screen);
+        }
+
+        [Fact]
+        public void ContraindicationsWithoutDataSaySoAndRetry()
+        {
+            var data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "stubs", "Server", "data.json"))).AsObject();
+            data.Remove("contraindications");
+            var file = Path.Combine(Path.GetTempPath(), "quiz-nodata.json");
+            File.WriteAllText(file, data.ToJsonString());
+            try
+            {
+                AppHost.StartServer("--data", file);
+                AppHost.Start();
+                AppHost.Do("tap Menu");
+                AppHost.Do("tap Contre-indication");
+                AppHost.Do("tap Sélectionner un Pays");
+                var screen = AppHost.Do("tap Sénégal");
+                Assert.Contains("Les contre-indications ne sont pas disponibles pour le moment.", screen);
+            }
+            finally { AppHost.StartServer(); }
+            Assert.Contains("Paludisme", AppHost.Do("tap Actualiser"));
+        }
+    }
+}
