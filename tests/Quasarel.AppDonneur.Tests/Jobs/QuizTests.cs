@@ -113,6 +113,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             TravelStep();
             var screen = Trip(10, "Sélectionner un Pays", "Brésil", "Sélectionner une Région", "Amazonas");
             Assert.Contains("Brésil, Amazonas", screen);
+            Assert.Contains($"Retour le {DateTime.Today.AddDays(-10):dd/MM/yyyy}", screen);
             Assert.Contains("Don possible 4 mois après votre retour (Paludisme).", screen);
             screen = AppHost.Do("tap Suivant");
             Assert.Contains("Don ajourné", screen);
@@ -127,6 +128,10 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             Assert.Contains("Vous pouvez donner.", screen);
             AppHost.Do("tap Suivant");
             Assert.Contains("vous pouvez donner", AppHost.Do("tap Suivant"));
+            screen = AppHost.Do("tap Recommencer le questionnaire");
+            Assert.Contains("[Don de plaquettes]", screen);
+            // The answered steps are gone: back at the quiz's root leaves for the first tab.
+            Assert.Contains("onglet: *Où donner ?*", AppHost.Do("back"));
         }
 
         [Fact]
