@@ -108,12 +108,16 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         }
 
         [Fact]
-        public void TravelStepGivesTheDateOneMayGiveAgainThenAnotherTripLetsTheQuizEnd()
+        public void TravelStepGivesTheDateOneMayGiveAgainThenTheQuizEnds()
         {
             TravelStep();
-            var screen = Trip(10, "Sélectionner un Pays", "Brésil", "Sélectionner une Région", "Amazonas");
-            Assert.Contains("Brésil, Amazonas", screen);
-            Assert.Contains($"Retour le {DateTime.Today.AddDays(-10):dd/MM/yyyy}", screen);
+            var screen = Trip(0, "Sélectionner un Pays", "Belgique");
+            Assert.Contains("Belgique, Toutes les régions", screen);
+            Assert.Contains("Vous pouvez donner.", screen);
+            AppHost.Do("tap Ajouter un autre voyage");
+            screen = Trip(10, "Sélectionner un Pays", "Brésil", "Sélectionner une Région", "Amazonas");
+            Assert.Contains("Belgique, Toutes les régions", screen);
+            Assert.Contains($"Brésil, Amazonas\nRetour le {DateTime.Today.AddDays(-10):dd/MM/yyyy}", screen);
             Assert.Contains("Don possible 4 mois après votre retour (Paludisme).", screen);
             screen = AppHost.Do("tap Suivant");
             Assert.Contains("Don ajourné", screen);
@@ -123,13 +127,10 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             AppHost.Do("tap OK");
 
             Tap("Oui", 2);
-            screen = Trip(0, "Sélectionner un Pays", "Belgique");
-            Assert.Contains("Belgique, Toutes les régions", screen);
-            Assert.Contains("Vous pouvez donner.", screen);
+            Assert.Contains("Vous pouvez donner.", Trip(0, "Sélectionner un Pays", "Belgique"));
             AppHost.Do("tap Suivant");
             Assert.Contains("vous pouvez donner", AppHost.Do("tap Suivant"));
-            screen = AppHost.Do("tap Recommencer le questionnaire");
-            Assert.Contains("[Don de plaquettes]", screen);
+            Assert.Contains("[Don de plaquettes]", AppHost.Do("tap Recommencer le questionnaire"));
             // The answered steps are gone: back at the quiz's root leaves for the first tab.
             Assert.Contains("onglet: *Où donner ?*", AppHost.Do("back"));
         }
