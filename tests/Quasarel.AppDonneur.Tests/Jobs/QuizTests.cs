@@ -158,7 +158,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             Assert.Contains("Sélectionner une région", screen);
             AppHost.Do("tap Sélectionner une Région");
             screen = AppHost.Do("tap Guyane");
-            Assert.Contains("Paludisme", screen);
+            Assert.Contains("Paludisme | Note de mise à jour | Mise à jour trimestrielle | Don possible sans ajournement | Don de plasma possible", screen);
             Assert.Contains("Dengue", screen);
             AppHost.Do("tap France");
             screen = AppHost.Do("tap Belgique");
