@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Quasarel.TextDevice;
-using Xamarin.Forms;
 using Xunit;
 
 namespace Quasarel.AppDonneur.Tests.Jobs
@@ -178,9 +177,12 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         [Fact]
         public void ContraindicationsWithoutDataSaySoAndRetry()
         {
-            var data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "stubs", "Server", "data.json"))).AsObject();
+            // The server's data without its contraindications: their route then fails.
+            var root = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "QuasarelAppDonneur.sln"))) root = Path.GetDirectoryName(root);
+            var data = JsonNode.Parse(File.ReadAllText(Path.Combine(root, "stubs", "Server", "data.json"))).AsObject();
             data.Remove("contraindications");
-            var file = Path.Combine(Path.GetTempPath(), "quiz-nodata.json");
+            var file = Path.GetTempFileName();
             File.WriteAllText(file, data.ToJsonString());
             try
             {
