@@ -12,7 +12,6 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         /// <summary>Taps the n-th (from 1) button reading this text, as when the same answer stands under several questions.</summary>
         static string Tap(string text, int n)
         {
-            AppHost.Do("screen");
             UiThread.Run(() => TextScreen.Spots().Where(s => s.Touch != null && s.Text?.Trim() == text).ElementAt(n - 1).Touch());
             return AppHost.Do("screen");
         }
