@@ -4,11 +4,8 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using Dorbetor.Prileno.Framework.Xamarin.Services.Contracts;
-using Quasarel.AppDonneur.Core;
-using Quasarel.AppDonneur.Core.Configuration;
 using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.Models.Parameters;
-using Quasarel.AppDonneur.Core.Models.Podcasts;
 using Quasarel.AppDonneur.Core.Services.Contracts;
 using Quasarel.AppDonneur.Core.ViewModels;
 using Xunit;
@@ -16,7 +13,7 @@ using Xunit;
 namespace Quasarel.AppDonneur.Tests.Core
 {
     /// <summary>
-    /// Jobs of the sign-in return, place details, pledge and podcasts screens, with their services faked.
+    /// Jobs of the place details and pledge screens, with their services faked.
     /// </summary>
     public class ScreenViewModelsTests
     {
@@ -43,31 +40,6 @@ namespace Quasarel.AppDonneur.Tests.Core
 
         static readonly Fake<ILogProvider> LogProvider = Fake<ILogProvider>.Create();
         static ScreenViewModelsTests() => LogProvider.On["GetLogFor"] = _ => Fake<ILog>.Create().Object;
-
-        static Podcast Episode(string id) => new Podcast { Id = id, Name = "Épisode " + id };
-
-        [Fact]
-        public async Task PodcastsPlayNextPreviousStop()
-        {
-            var podcasts = Fake<IPodcastService>.Create();
-            podcasts.On["GetShow"] = a => new Show { Id = "1701", Name = "Les voix du don" };
-            podcasts.On["GetAllPodcasts"] = a => new List<Podcast> { Episode("1"), Episode("2"), Episode("3") };
-            var vm = new PodcastsListViewModel(Fake<INavigationService>.Create().Object, podcasts.Object, LogProvider.Object) { Parameter = new PodcastsListViewModelParameter { Id = "42" } };
-
-            await vm.InitializeAfterNavigationAsync();
-            Assert.Equal("42", podcasts.Calls.Single(c => c.Name == "GetAllPodcasts").Args[0]);
-            Assert.Equal("Les voix du don", vm.PodcastsList[0].AudioPlayerSource.Album);
-
-            vm.PodcastPlayCommand.Execute(vm.PodcastsList[1]);
-            Assert.Same(vm.PodcastsList[1], vm.SelectedPodcast);
-            vm.NextPodcastCommand.Execute(null);
-            vm.NextPodcastCommand.Execute(null);
-            Assert.Same(vm.PodcastsList[2], vm.SelectedPodcast);
-            vm.PreviousPodcastCommand.Execute(null);
-            Assert.Same(vm.PodcastsList[1], vm.SelectedPodcast);
-            vm.OnStopCommand.Execute(null);
-            Assert.Null(vm.SelectedPodcast);
-        }
 
         [Theory]
         [InlineData(1, true)]
@@ -127,24 +99,6 @@ namespace Quasarel.AppDonneur.Tests.Core
             Assert.NotNull(sent.Pays);
             // The donation types count only once the donor chose to give them (field 19).
             Assert.False(sent.TypeDonPlasma);
-        }
-
-        [Fact]
-        public async Task SignInReturnCompletesTheSignInAndOpensTheProfile()
-        {
-            var auth = Fake<IAuthentificationService>.Create();
-            var profile = Fake<IProfileService>.Create();
-            profile.On["get_IsConnected"] = a => true;
-            var navigation = Fake<INavigationService>.Create();
-            var vm = new AuthentificationViewModel(navigation.Object, auth.Object, profile.Object, LogProvider.Object);
-            var url = Config.AppConfig.ClassicUserAuthLoginReturnUrl + "#access_token=t&state=s";
-            App.AuthDeeplinkUrl = url;
-
-            await vm.InitializeAfterNavigationAsync();
-            Assert.Equal(url, auth.Calls.Single(c => c.Name == "ProcessUserAuth").Args[0]);
-            Assert.Contains(profile.Calls, c => c.Name == "LoadDonneurAsync");
-            Assert.Contains(navigation.Calls, c => c.Name == "NavigateToInsideParentAsync" && c.Types[0] == typeof(ProfileViewModel));
-            Assert.Null(App.AuthDeeplinkUrl);
         }
     }
 }

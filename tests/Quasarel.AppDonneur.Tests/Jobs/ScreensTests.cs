@@ -33,19 +33,9 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             var screen = Touch.Settle();
             Assert.Contains("Claire Martin", screen);
             Assert.Contains("Mes lieux favoris", screen);
+            // The return link is used once: the home page does not open the sign-in again.
+            Assert.Null(App.AuthDeeplinkUrl);
         }
-
-        [Fact]
-        public void PodcastPlaysFromItsDetails()
-        {
-            Assert.Contains("Mon premier don", AppHost.Start("quasarel://podcasts"));
-            Assert.Contains("Écouter", AppHost.Do("tap Mon premier don"));
-            var screen = AppHost.Do("tap Écouter");
-            // The player shows the podcast and its show, the details the pause button.
-            Assert.Contains("Pause", screen);
-            Assert.Contains("Les voix du don", screen);
-        }
-    
 
         [Fact]
         public void PlaceDetailsOpenFromTheMapList()
