@@ -48,6 +48,33 @@ namespace Quasarel.TextDevice
             }
         }
 
+        static Page Inner(Page page)
+        {
+            switch (page)
+            {
+                case NavigationPage n: return n.CurrentPage;
+                case TabbedPage t: return t.CurrentPage;
+                case CarouselPage c: return c.CurrentPage;
+                case MasterDetailPage m: return m.IsPresented ? m.Master : m.Detail;
+                case FlyoutPage f: return f.IsPresented ? f.Flyout : f.Detail;
+                default: return null;
+            }
+        }
+
+        static List<Page> attached = new List<Page>();
+
+        /// <summary>As Android's page renderers do when pages go on or off the window: the pages shown, from the root to the
+        /// current one, appear; those no longer shown disappear (innermost first).</summary>
+        public static void Attach()
+        {
+            var shown = new List<Page>();
+            Page page = Application.Current?.MainPage;
+            for (page = page?.Navigation.ModalStack.LastOrDefault() ?? page; page != null; page = Inner(page)) shown.Add(page);
+            foreach (Page gone in attached.Except(shown).Reverse()) gone.SendDisappearing();
+            foreach (Page p in shown) p.SendAppearing();
+            attached = shown;
+        }
+
         /// <summary>Everything on the screen; the popups' spots have higher layers.</summary>
         public static List<Spot> Spots()
         {
@@ -146,7 +173,8 @@ namespace Quasarel.TextDevice
                     Add(spots, layer, time, Field(time.StyleId, DateTime.Today.Add(time.Time).ToString(time.Format ?? "t")) + " v", time.StyleId, touch);
                     return;
                 case Switch toggle:
-                    Add(spots, layer, toggle, toggle.IsToggled ? "(oui)" : "(non)", toggle.StyleId, touch);
+                    // Named by its x:Name, else by the label before it (as the phone's screen reader does).
+                    Add(spots, layer, toggle, toggle.IsToggled ? "(oui)" : "(non)", toggle.StyleId ?? (toggle.Parent as Layout<View>)?.Children.TakeWhile(v => v != toggle).OfType<Label>().LastOrDefault()?.Text, touch);
                     return;
                 case CheckBox check:
                     Add(spots, layer, check, check.IsChecked ? "[x]" : "[ ]", check.StyleId, touch);
@@ -165,9 +193,10 @@ namespace Quasarel.TextDevice
                     AddItems(spots, items, layer);
                     return;
             }
-            if (touch != outer && element is View && !(element is Layout) && !(element is ContentView))
+            // A tappable view with no text, or a tappable frame around one image (outside list items).
+            if (touch != outer && element is View && (element is ContentView c ? c.Content is Image && outer == null : !(element is Layout)))
             {
-                string name = element.StyleId ?? element.AutomationId ?? (((element as Image)?.Source ?? (element as ImageButton)?.Source) as FileImageSource)?.File ?? element.GetType().Name;
+                string name = element.StyleId ?? element.AutomationId ?? (((element as Image)?.Source ?? (element as ImageButton)?.Source ?? ((element as ContentView)?.Content as Image)?.Source) as FileImageSource)?.File ?? element.GetType().Name;
                 Add(spots, layer, element, "[" + name + "]", name, touch);
             }
             foreach (Element child in ((IElementController)element).LogicalChildren) Walk(spots, child, layer, touch);

@@ -20,7 +20,7 @@ namespace Quasarel.TextDevice
         public static Action PopPopup;
 
         const string Missing = "introuvable: ";
-        const string Help = "commandes: screen | tap TEXTE | type CHAMP TEXTE | pick CHAMP CHOIX | back | link URI | sleep | resume | quit (CHAMP entre guillemets s'il a des espaces)";
+        const string Help = "commandes: screen | tap TEXTE | type CHAMP TEXTE | enter CHAMP | pick CHAMP CHOIX | back | link URI | sleep | resume | quit (CHAMP entre guillemets s'il a des espaces)";
 
         /// <summary>Shows the screen and runs the touches read from input until quit or the end of input.</summary>
         public static void Run(TextReader input, TextWriter output)
@@ -87,7 +87,7 @@ namespace Quasarel.TextDevice
 
         static string Screen()
         {
-            try { return TextScreen.Render(); }
+            try { TextScreen.Attach(); return TextScreen.Render(); }
             catch (Exception e) { return "(écran illisible: " + e.Message + ")"; }
         }
 
@@ -108,6 +108,13 @@ namespace Quasarel.TextDevice
                     if (!(Field(words[1]) is InputView input)) return Missing + words[1];
                     input.Text = string.Join(" ", words.Skip(2));
                     return null;
+                case "enter":
+                    switch (words.Count < 2 ? null : Field(words[1]))
+                    {
+                        case SearchBar search: ((ISearchBarController)search).OnSearchButtonPressed(); return null;
+                        case Entry entry: entry.SendCompleted(); return null;
+                        default: return words.Count < 2 ? Help : Missing + words[1];
+                    }
                 case "pick":
                     return words.Count < 3 ? Help : Pick(words[1], string.Join(" ", words.Skip(2)));
                 case "back": return Back();

@@ -567,10 +567,13 @@ JsonObject PlaceJson(JsonObject p, HttpRequest r)
     double ulat = Num(r, "UserLatitude"), ulon = Num(r, "UserLongitude");
     o["Distance"] = ulat == 0 && ulon == 0 ? 0 : Math.Round(Km(ulat, ulon, Lat(p), Lon(p)), 2);
     var within = Within(p, r).ToList();
+    // The collect's text: its days within the dates asked, then its hours.
+    DateTime from = Day(r.Query["MinDate"]) ?? today, to = Day(r.Query["MaxDate"]) ?? today.AddDays(84);
+    static string Days(DateTime a, DateTime b) => a.Date == b.Date ? $"{a:dd/MM/yyyy}" : $"du {a:dd/MM/yyyy} au {b:dd/MM/yyyy}";
     o["Collections"] = Arr(within.Select(c => new JsonObject
     {
         ["Id"] = c.Id, ["HasAppointment"] = c.Online <= DateTime.Now && c.Close >= today, ["Date"] = Dt(c.Open), ["EndDate"] = Dt(c.Close),
-        ["Horaires"] = string.Join(" / ", c.Src["hours"]!.AsArray().Select(S)),
+        ["Horaires"] = Days(Max(c.Open, from), Min(c.Close, to)) + " " + string.Join(" / ", c.Src["hours"]!.AsArray().Select(S)),
     }));
     if (Flag(r, "ShowWeeklySchedule", false) && (bool)p["fixed"]! && within.FirstOrDefault() is { } week)
     {

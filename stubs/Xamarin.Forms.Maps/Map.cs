@@ -45,8 +45,13 @@ namespace Xamarin.Forms.Maps
             }
         }
 
-        public void MoveToRegion(MapSpan mapSpan) =>
+        /// <summary>The camera settles on the region even when it is already there (Android reports each move's end), so
+        /// VisibleRegion is announced on every call.</summary>
+        public void MoveToRegion(MapSpan mapSpan)
+        {
+            _visibleRegion = null;
             VisibleRegion = mapSpan ?? throw new ArgumentNullException(nameof(mapSpan));
+        }
     }
 
     public class Pin : Element

@@ -1,10 +1,12 @@
 using System;
+using Newtonsoft.Json;
 
 namespace Quasarel.AppDonneur.Core.Models
 {
     /// <summary>
-    /// One collect of a place: its id, its first and last dates, its opening hours as text, and
-    /// whether it can be booked.
+    /// One collect of a place: its id, its first and last dates, its days and opening hours as
+    /// text, whether it can be booked, and its place (the details list shows the place's
+    /// donation types on each collect).
     /// </summary>
     public class PlaceCollectDateTime
     {
@@ -17,5 +19,10 @@ namespace Quasarel.AppDonneur.Core.Models
         public string Horaires { get; set; }
 
         public bool HasAppointment { get; set; }
+
+        public bool IsPrivate { get; set; }
+
+        [JsonIgnore]
+        public Place Place { get; set; }
     }
 }

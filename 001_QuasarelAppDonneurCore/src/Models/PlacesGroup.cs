@@ -55,7 +55,7 @@ namespace Quasarel.AppDonneur.Core.Models
         public double Distance => First?.Distance ?? 0;
 
         /// <summary>
-        /// Date and hours of the group's next collect, e.g. "12/03/2026 08:30-12:30"; empty when
+        /// Days and hours of the group's next collect, e.g. "12/03/2026 08:30-12:30"; empty when
         /// none is known.
         /// </summary>
         public string DisplaybleDateTimeConcat
@@ -66,7 +66,7 @@ namespace Quasarel.AppDonneur.Core.Models
                     .Where(c => c.EndDate >= DateTime.Today)
                     .OrderBy(c => c.Date)
                     .FirstOrDefault();
-                return next == null ? string.Empty : $"{(next.Date < DateTime.Today ? DateTime.Today : next.Date):dd/MM/yyyy} {next.Horaires}".Trim();
+                return next?.Horaires ?? string.Empty;
             }
         }
 

@@ -160,7 +160,11 @@ namespace Quasarel.AppDonneur.Core.ViewModels
                 var collects = new List<PlaceCollectDateTime>();
                 foreach (var place in group.PlacesList)
                 {
-                    collects.AddRange(await _placeService.GetCollectsByPlaceId(MapFilter, place) ?? Enumerable.Empty<PlaceCollectDateTime>());
+                    foreach (var collect in await _placeService.GetCollectsByPlaceId(MapFilter, place) ?? Enumerable.Empty<PlaceCollectDateTime>())
+                    {
+                        collect.Place = place;
+                        collects.Add(collect);
+                    }
                 }
                 var weeklySchedule = DetailPlace.IsFixed ? await _placeService.GetWeeklyScheduleByPlaceId(MapFilter, DetailPlace) : null;
 

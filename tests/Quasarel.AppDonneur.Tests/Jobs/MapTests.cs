@@ -1,0 +1,157 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using Autofac;
+using Quasarel.AppDonneur.Core;
+using Quasarel.AppDonneur.Core.Services.Contracts;
+using Quasarel.AppDonneur.Core.ViewModels;
+using Quasarel.TextDevice;
+using Xamarin.Essentials;
+using Xunit;
+
+namespace Quasarel.AppDonneur.Tests.Jobs
+{
+    /// <summary>The map tab (where to give), on the stand-in server's places around Paris, the device being in Paris.</summary>
+    public class MapTests
+    {
+        static readonly string Today = DateTime.Today.ToString("dd/MM/yyyy");
+        static string Day(int days) => DateTime.Today.AddDays(days).ToString("dd/MM/yyyy");
+
+        [Fact]
+        public void PlacesAroundTheDeviceAreListedWithDistanceTypesAndDates()
+        {
+            var screen = AppHost.Start();
+            Assert.Contains("3 résultats", screen);
+            Assert.Contains($"* Paris (Maison du don Saint-Antoine) | 2,39 km | Site fixe | Sang | Plasma | Plaquettes | du {Today} au {DateTime.Today.AddMonths(1):dd/MM/yyyy} 08:30-12:30 / 13:30-17:00", screen);
+            Assert.Contains($"* Paris (Mairie du 11e arrondissement) | 2,00 km | Collecte mobile | Sang | {Day(3)} 10:00-13:00 / 14:30-18:30", screen);
+        }
+
+        [Fact]
+        public void RefusedLocationSearchesAroundTheDefaultPositionWhereNothingIsSaid()
+        {
+            EssentialsHost.LocationPermission = PermissionStatus.Denied;
+            try
+            {
+                var screen = AppHost.Start();
+                Assert.Contains("Aucun résultat", screen);
+                Assert.Contains("0 résultat", screen);
+                Assert.Equal(MapViewModel.DEFAULT_POSTION, Map().UserPosition);
+            }
+            finally { EssentialsHost.LocationPermission = PermissionStatus.Granted; }
+        }
+
+        [Fact]
+        public void SearchByCityOrPostcodeMovesTheMap()
+        {
+            AppHost.Start();
+            Assert.DoesNotContain("Paris (75012)", AppHost.Do("type Rechercher P"));
+            var screen = AppHost.Do("type Rechercher 92");
+            Assert.Contains("* Boulogne-Billancourt (92100)", screen);
+            screen = AppHost.Do("tap Boulogne-Billancourt (92100)");
+            Assert.Contains("1 résultat", screen);
+            Assert.Contains("Boulogne-Billancourt (Espace Landowski) | 8,47 km", screen);
+            AppHost.Do("type Rechercher Crét");
+            screen = AppHost.Do("enter Rechercher");
+            Assert.Contains("Créteil (Maison du don Créteil)", screen);
+            Assert.DoesNotContain("Espace Landowski", screen);
+            Assert.DoesNotContain("Aucun lieu trouvé", screen);
+            AppHost.Do("type Rechercher zzqx");
+            Assert.Contains("Aucun lieu trouvé", AppHost.Do("enter Rechercher"));
+            Assert.Contains("Créteil (Maison du don Créteil)", Screen());
+        }
+
+        [Fact]
+        public void FilterPopupKeepsThePlacesOfTheChosenTypesAndDates()
+        {
+            AppHost.Start();
+            AppHost.Do("tap ic_filter.png");
+            AppHost.Do($"pick DatePickerMin {Day(4)}");
+            AppHost.Do($"pick DatePickerMax {Day(10)}");
+            var screen = AppHost.Do("tap Appliquer");
+            Assert.DoesNotContain("Mairie du 11e", screen);
+            Assert.Contains("Maison du don Saint-Antoine", screen);
+            AppHost.Do("tap ic_filter.png");
+            AppHost.Do("tap Don de sang");
+            screen = AppHost.Do("tap Appliquer");
+            Assert.DoesNotContain("Mairie du 11e", screen);
+            Assert.Contains("Maison du don Créteil", screen);
+        }
+
+        [Fact]
+        public void PlaceDetailsShowAddressHoursDatesTypesAndOpenTheCalendar()
+        {
+            AppHost.Start();
+            var screen = AppHost.Do("tap Maison du don Saint-Antoine");
+            Assert.Contains("184 rue du Faubourg Saint-Antoine, 75012 Paris", screen);
+            Assert.Contains("samedi 08:30 - 12:30 / 13:30 - 17:00", screen);
+            Assert.Contains($"* du {Today} au {DateTime.Today.AddMonths(1):dd/MM/yyyy} 08:30-12:30 / 13:30-17:00 | Sang | Plasma | Plaquettes", screen);
+            AppHost.Do("back");
+            screen = AppHost.Do("tap Mairie du 11e");
+            Assert.Contains("12 place Léon Blum, 75011 Paris", screen);
+            Assert.Contains($"* {Day(3)} 10:00-13:00 / 14:30-18:30 | Sang\n", screen);
+            Assert.Contains($"* {Day(24)} 10:00-13:00 / 14:30-18:30 | Sang\n", screen);
+            Assert.DoesNotContain("[Prendre rendez-vous]", screen);
+            Assert.Contains("[Prendre rendez-vous]", AppHost.Do($"tap {Day(3)}"));
+            screen = AppHost.Do("tap Prendre rendez-vous");
+            Assert.Contains("Date et heure du rendez-vous", screen);
+            Assert.Matches($@"\n\[{DateTime.Today.AddDays(3).Day}\]\n", screen);
+        }
+
+        [Fact]
+        public void SharingAPlaceHandsItsShortenedAddressToTheShareSheet()
+        {
+            AppHost.Start();
+            AppHost.Do("tap Mairie du 11e");
+            AppHost.Do("tap Partager");
+            var shared = AppHost.Outside().Split('\n').Single(l => l.StartsWith("partage: "));
+            Assert.Contains("Mairie du 11e arrondissement", shared);
+            var link = Regex.Match(shared, @"http://127\.0\.0\.1:\d+/s/\w+$").Value;
+            using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
+                Assert.NotNull(http.GetAsync(link).Result.Headers.Location);
+        }
+
+        [Fact]
+        public void SignedInDonorAddsAPlaceToTheFavouritesOfTheProfile()
+        {
+            AppHost.Start();
+            Assert.DoesNotContain("Ajouter à mes lieux favoris", AppHost.Do("tap Montparnasse"));
+            AppHost.Do("back");
+            SignIn("1042QSRL", "Claire-2026");
+            try
+            {
+                Assert.DoesNotContain("Ajouter à mes lieux favoris", AppHost.Do("tap Mairie du 11e"));
+                AppHost.Do("back");
+                AppHost.Do("tap Montparnasse");
+                Assert.DoesNotContain("Ajouter à mes lieux favoris", AppHost.Do("tap Ajouter à mes lieux favoris"));
+                AppHost.Do("tap ic_mon_profil.png");
+                var screen = AppHost.Do("tap favoris");
+                Assert.Contains("Maison du don Montparnasse", screen);
+            }
+            finally { AppHost.StartServer(); }
+        }
+
+        static string Screen() => AppHost.Do("screen");
+
+        static MapViewModel Map() => (MapViewModel)UiThread.Run(() => TextScreen.CurrentPage().BindingContext);
+
+        /// <summary>Signs in as the sign-in page's return does: the donor fills the browser's sign-in form, the app takes the return address.</summary>
+        static void SignIn(string user, string password)
+        {
+#pragma warning disable CS0618
+            var auth = App.Container.Resolve<IAuthentificationService>();
+            UiThread.Run(() => auth.LoginAsUserAsync());
+            var page = new Uri(AppHost.Outside().Split('\n').Last(l => l.StartsWith("navigateur: ")).Substring(12));
+            var form = page.Query.TrimStart('?').Split('&').Select(p => p.Split('=')).ToDictionary(p => p[0], p => Uri.UnescapeDataString(p[1].Replace('+', ' ')));
+            form["username"] = user;
+            form["password"] = password;
+            using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
+            {
+                var back = http.PostAsync(page.GetLeftPart(UriPartial.Path), new FormUrlEncodedContent(form)).Result.Headers.Location.ToString();
+                UiThread.Run(() => auth.ProcessUserAuth(back));
+            }
+            App.Container.Resolve<IProfileService>().LoadDonneurAsync().Wait();
+#pragma warning restore CS0618
+        }
+    }
+}
