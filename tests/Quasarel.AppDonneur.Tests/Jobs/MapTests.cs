@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
@@ -8,6 +9,8 @@ using Quasarel.AppDonneur.Core.Services.Contracts;
 using Quasarel.AppDonneur.Core.ViewModels;
 using Quasarel.TextDevice;
 using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Maps;
 using Xunit;
 
 namespace Quasarel.AppDonneur.Tests.Jobs
@@ -39,6 +42,19 @@ namespace Quasarel.AppDonneur.Tests.Jobs
                 Assert.Equal(MapViewModel.DEFAULT_POSTION, Map().UserPosition);
             }
             finally { EssentialsHost.LocationPermission = PermissionStatus.Granted; }
+        }
+
+        [Fact]
+        public void MovingTheMapSearchesTheZoneShown()
+        {
+            AppHost.Start();
+            var map = UiThread.Run(() => Descendants(TextScreen.CurrentPage()).OfType<Xamarin.Forms.Maps.Map>().First());
+            UiThread.Run(() => map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(48.8566, 2.3522), Distance.FromKilometers(20))));
+            var screen = Screen();
+            Assert.Contains("6 résultats", screen);
+            Assert.Contains("Saint-Denis (Université Paris 8)", screen);
+            UiThread.Run(() => map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(48.7904, 2.4556), Distance.FromKilometers(1))));
+            Assert.Contains("1 résultat\n* Créteil (Maison du don Créteil)", Screen());
         }
 
         [Fact]
@@ -93,6 +109,13 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             Assert.Contains($"* {Day(24)} 10:00-13:00 / 14:30-18:30 | Sang\n", screen);
             Assert.DoesNotContain("[Prendre rendez-vous]", screen);
             Assert.Contains("[Prendre rendez-vous]", AppHost.Do($"tap {Day(3)}"));
+            // Back clears the chosen collect first, then closes the place.
+            screen = AppHost.Do("back");
+            Assert.DoesNotContain("[Prendre rendez-vous]", screen);
+            Assert.Contains("12 place Léon Blum", screen);
+            Assert.DoesNotContain("12 place Léon Blum", AppHost.Do("back"));
+            AppHost.Do("tap Mairie du 11e");
+            AppHost.Do($"tap {Day(3)}");
             screen = AppHost.Do("tap Prendre rendez-vous");
             Assert.Contains("Date et heure du rendez-vous", screen);
             Assert.Matches($@"\n\[{DateTime.Today.AddDays(3).Day}\]\n", screen);
@@ -108,7 +131,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             Assert.Contains("Mairie du 11e arrondissement", shared);
             var link = Regex.Match(shared, @"http://127\.0\.0\.1:\d+/s/\w+$").Value;
             using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
-                Assert.NotNull(http.GetAsync(link).Result.Headers.Location);
+                Assert.Contains("/collecte/20", http.GetAsync(link).Result.Headers.Location.ToString());
         }
 
         [Fact]
@@ -133,12 +156,14 @@ namespace Quasarel.AppDonneur.Tests.Jobs
 
         static string Screen() => AppHost.Do("screen");
 
+        static IEnumerable<Element> Descendants(Element e) => new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(Descendants));
+
         static MapViewModel Map() => (MapViewModel)UiThread.Run(() => TextScreen.CurrentPage().BindingContext);
 
         /// <summary>Signs in as the sign-in page's return does: the donor fills the browser's sign-in form, the app takes the return address.</summary>
         static void SignIn(string user, string password)
         {
-#pragma warning disable CS0618
+#pragma warning disable CS0612
             var auth = App.Container.Resolve<IAuthentificationService>();
             UiThread.Run(() => auth.LoginAsUserAsync());
             var page = new Uri(AppHost.Outside().Split('\n').Last(l => l.StartsWith("navigateur: ")).Substring(12));
@@ -151,7 +176,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
                 UiThread.Run(() => auth.ProcessUserAuth(back));
             }
             App.Container.Resolve<IProfileService>().LoadDonneurAsync().Wait();
-#pragma warning restore CS0618
+#pragma warning restore CS0612
         }
     }
 }
