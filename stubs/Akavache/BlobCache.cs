@@ -10,6 +10,7 @@ namespace Akavache
     {
         private static readonly object Sync = new object();
         private static IBlobCache _localMachine, _userAccount, _secure, _inMemory;
+        private static string _root;
 
         public static string ApplicationName { get; set; } = "Akavache";
 
@@ -28,14 +29,20 @@ namespace Akavache
         {
             lock (Sync)
             {
+                var root = Environment.GetEnvironmentVariable("QUASAREL_DATA");
+                if (string.IsNullOrEmpty(root))
+                    root = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
+                // Another data folder is another device: its stores start afresh.
+                if (root != _root)
+                {
+                    _root = root;
+                    _localMachine = _userAccount = _secure = _inMemory = null;
+                }
                 if (store == null)
                 {
                     string file = null;
                     if (name != null)
                     {
-                        var root = Environment.GetEnvironmentVariable("QUASAREL_DATA");
-                        if (string.IsNullOrEmpty(root))
-                            root = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
                         file = Path.Combine(root, ApplicationName, "BlobCache", name + ".json");
                     }
                     store = new JsonBlobCache(file);

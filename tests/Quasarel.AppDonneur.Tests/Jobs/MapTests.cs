@@ -31,7 +31,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         }
 
         [Fact]
-        public void RefusedLocationSearchesAroundTheDefaultPositionWhereNothingIsSaid()
+        public void RefusedLocationSearchesAroundTheDefaultPositionAndTheEmptyAreaSaysSo()
         {
             EssentialsHost.LocationPermission = PermissionStatus.Denied;
             try
@@ -151,7 +151,12 @@ namespace Quasarel.AppDonneur.Tests.Jobs
                 var screen = AppHost.Do("tap favoris");
                 Assert.Contains("Maison du don Montparnasse", screen);
             }
-            finally { AppHost.StartServer(); }
+            finally
+            {
+                // Signed out and the server's data back as it was, for the next tests.
+                App.Container.Resolve<IProfileService>().ClassicAuthUnloadProfile().Wait();
+                AppHost.StartServer();
+            }
         }
 
         static string Screen() => AppHost.Do("screen");
