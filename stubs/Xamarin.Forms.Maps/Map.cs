@@ -32,25 +32,17 @@ namespace Xamarin.Forms.Maps
 
         public IList<Pin> Pins { get; } = new ObservableCollection<Pin>();
 
-        public MapSpan VisibleRegion
-        {
-            get => _visibleRegion;
-            private set
-            {
-                if (_visibleRegion == value)
-                    return;
-                OnPropertyChanging();
-                _visibleRegion = value;
-                OnPropertyChanged();
-            }
-        }
+        public MapSpan VisibleRegion => _visibleRegion;
 
         /// <summary>The camera settles on the region even when it is already there (Android reports each move's end), so
         /// VisibleRegion is announced on every call.</summary>
         public void MoveToRegion(MapSpan mapSpan)
         {
-            _visibleRegion = null;
-            VisibleRegion = mapSpan ?? throw new ArgumentNullException(nameof(mapSpan));
+            if (mapSpan == null)
+                throw new ArgumentNullException(nameof(mapSpan));
+            OnPropertyChanging(nameof(VisibleRegion));
+            _visibleRegion = mapSpan;
+            OnPropertyChanged(nameof(VisibleRegion));
         }
     }
 
