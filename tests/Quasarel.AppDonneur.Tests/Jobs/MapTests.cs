@@ -73,15 +73,26 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             Assert.DoesNotContain("Espace Landowski", screen);
             Assert.DoesNotContain("Aucun lieu trouvé", screen);
             AppHost.Do("type Rechercher zzqx");
-            Assert.Contains("Aucun lieu trouvé", AppHost.Do("enter Rechercher"));
-            Assert.Contains("Créteil (Maison du don Créteil)", Screen());
+            screen = AppHost.Do("enter Rechercher");
+            Assert.Contains("Aucun lieu trouvé", screen);
+            Assert.Contains("Créteil (Maison du don Créteil)", screen);
+            // Back closes the suggestions first.
+            Assert.Contains("[Annuler]", screen);
+            screen = AppHost.Do("back");
+            Assert.DoesNotContain("[Annuler]", screen);
+            Assert.Contains("onglet: *Où donner ?*", screen);
         }
 
         [Fact]
         public void FilterPopupKeepsThePlacesOfTheChosenTypesAndDates()
         {
             AppHost.Start();
+            // Leaving the popup without Appliquer applies nothing.
             AppHost.Do("tap ic_filter.png");
+            AppHost.Do("tap Don de sang");
+            Assert.Contains("Mairie du 11e", AppHost.Do("back"));
+            AppHost.Do("tap ic_filter.png");
+            AppHost.Do("tap Don de sang");
             AppHost.Do($"pick DatePickerMin {Day(4)}");
             AppHost.Do($"pick DatePickerMax {Day(10)}");
             var screen = AppHost.Do("tap Appliquer");
