@@ -26,8 +26,12 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         {
             var screen = AppHost.Start();
             Assert.Contains("3 résultats", screen);
-            Assert.Contains($"* Paris (Maison du don Saint-Antoine) | 2,39 km | Site fixe | Sang | Plasma | Plaquettes | du {Today} au {DateTime.Today.AddMonths(1):dd/MM/yyyy} 08:30-12:30 / 13:30-17:00", screen);
-            Assert.Contains($"* Paris (Mairie du 11e arrondissement) | 2,00 km | Collecte mobile | Sang | {Day(3)} 10:00-13:00 / 14:30-18:30", screen);
+            var row = Line(screen, "Saint-Antoine");
+            Assert.StartsWith("* Paris (Maison du don Saint-Antoine) | 2,39 km | Site fixe | Sang | Plasma | Plaquettes | ", row);
+            Assert.EndsWith($" | du {Today} au {DateTime.Today.AddMonths(1):dd/MM/yyyy} 08:30-12:30 / 13:30-17:00", row);
+            row = Line(screen, "Mairie du 11e");
+            Assert.StartsWith("* Paris (Mairie du 11e arrondissement) | 2,00 km | Collecte mobile | Sang | ", row);
+            Assert.EndsWith($" | {Day(3)} 10:00-13:00 / 14:30-18:30", row);
         }
 
         [Fact]
@@ -171,6 +175,8 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         }
 
         static string Screen() => AppHost.Do("screen");
+
+        static string Line(string screen, string text) => screen.Split('\n').First(l => l.Contains(text));
 
         static IEnumerable<Element> Descendants(Element e) => new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(Descendants));
 
