@@ -38,6 +38,8 @@ namespace Quasarel.AppDonneur.Core.Services
                     AppCenter.Start(GetAppCenterSecret(), typeof(Analytics));
                 }
 
+                // ShutDown disabled AppCenter; starting again enables it back.
+                AppCenter.SetEnabledAsync(true);
                 IsInitialized = true;
                 IsAnanlyticsEnabled = enableAnalytics;
                 IsCrashTrackingEnabled = enableCrashTracking;
