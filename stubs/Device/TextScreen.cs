@@ -146,7 +146,8 @@ namespace Quasarel.TextDevice
                     Add(spots, layer, time, Field(time.StyleId, DateTime.Today.Add(time.Time).ToString(time.Format ?? "t")) + " v", time.StyleId, touch);
                     return;
                 case Switch toggle:
-                    Add(spots, layer, toggle, toggle.IsToggled ? "(oui)" : "(non)", toggle.StyleId, touch);
+                    // Named by the label shown before it (the text of its row), else by its x:Name.
+                    Add(spots, layer, toggle, toggle.IsToggled ? "(oui)" : "(non)", spots.LastOrDefault()?.Text ?? toggle.StyleId, touch);
                     return;
                 case CheckBox check:
                     Add(spots, layer, check, check.IsChecked ? "[x]" : "[ ]", check.StyleId, touch);
