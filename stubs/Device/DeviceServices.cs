@@ -144,6 +144,13 @@ namespace Quasarel.TextDevice
         public void OnRegistrationTokenRefresh() { }
         public Task<string> GetRegistrationToken() => Task.FromResult(token);
         public string GetLastNotificationContent() => LastNotificationContent;
+
+        /// <summary>A push message arrives (as FirebaseCloudMessagingService.OnMessageReceived): kept as the last one, shown at once.</summary>
+        public static void Receive(string title, string body, string deeplink)
+        {
+            LastNotificationContent = $"\nLast notification recieved : \nTitle : {title}\nBody : {body}\n'deeplink' : '{deeplink}'";
+            Quasarel.AppDonneur.Core.App.Container.Resolve<ILocalNotificationService>().Show(new LocalNotification { Title = title, Content = body, DeepLink = deeplink });
+        }
     }
 
     /// <summary>The mail app: receives the composed mail.</summary>

@@ -34,7 +34,8 @@ namespace Quasarel.AppDonneur.Core.Views.PopupsViews
             set
             {
                 _message2 = value;
-                this.OnPropertyChanged();
+                // Null: the computed *IsVisible values are re-read too, as in DialogPopupView.
+                this.OnPropertyChanged(null);
             }
         }
 
@@ -48,7 +49,7 @@ namespace Quasarel.AppDonneur.Core.Views.PopupsViews
             set
             {
                 _title2 = value;
-                this.OnPropertyChanged();
+                this.OnPropertyChanged(null);
             }
         }
 
@@ -73,7 +74,7 @@ namespace Quasarel.AppDonneur.Core.Views.PopupsViews
             set
             {
                 _titlePopUp = value;
-                this.OnPropertyChanged();
+                this.OnPropertyChanged(null);
             }
         }
 
@@ -95,7 +96,7 @@ namespace Quasarel.AppDonneur.Core.Views.PopupsViews
             set
             {
                 _moreInformation = value;
-                this.OnPropertyChanged();
+                this.OnPropertyChanged(null);
             }
         }
 
