@@ -143,7 +143,8 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             AppHost.Start();
             AppHost.Do("tap Menu");
             AppHost.Do("tap À propos");
-            for (int i = 0; i < 6; i++) Assert.DoesNotContain("Paramètres développeur", AppHost.Do("tap Version 5.0.0"));
+            for (int i = 0; i < 6; i++) Touch.Command("tap Version 5.0.0");
+            Assert.DoesNotContain("Paramètres développeur", Touch.Settle());
             AppHost.Do("tap Version 5.0.0");
             Assert.Contains("Test Popup Filter", AppHost.Do("tap Paramètres développeur"));
 
