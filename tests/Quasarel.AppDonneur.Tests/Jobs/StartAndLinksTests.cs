@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading.Tasks;
 using Autofac;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
