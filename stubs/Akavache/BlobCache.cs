@@ -10,6 +10,7 @@ namespace Akavache
     {
         private static readonly object Sync = new object();
         private static IBlobCache _localMachine, _userAccount, _secure, _inMemory;
+        private static string _root;
 
         public static string ApplicationName { get; set; } = "Akavache";
 
@@ -28,12 +29,18 @@ namespace Akavache
         {
             lock (Sync)
             {
+                // Another data folder is another device (as the tests boot it): the stores open anew.
+                var root = Environment.GetEnvironmentVariable("QUASAREL_DATA");
+                if (root != _root)
+                {
+                    _localMachine = _userAccount = _secure = _inMemory = null;
+                    _root = root;
+                }
                 if (store == null)
                 {
                     string file = null;
                     if (name != null)
                     {
-                        var root = Environment.GetEnvironmentVariable("QUASAREL_DATA");
                         if (string.IsNullOrEmpty(root))
                             root = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
                         file = Path.Combine(root, ApplicationName, "BlobCache", name + ".json");

@@ -29,19 +29,12 @@ namespace Quasarel.AppDonneur.Tests.Jobs
 
         static T Resolve<T>() => App.Container.Resolve<T>();
 
-        /// <summary>A first start: the consent an earlier boot of this run kept is removed (the device's cache lives in the process).</summary>
-        static string FirstStart()
-        {
-            if (App.Container != null) Resolve<ICacheService>().Remove("PersonalDataKey", CacheMode.Device).Wait();
-            return AppHost.Start(consent: false);
-        }
-
         [Theory]
         [InlineData("--status:InMaintenance=true", "L'application est en maintenance")]
         [InlineData("--status:MinVersion=9.0", "Une nouvelle version de l'application est disponible")]
         public void MaintenanceOrNewerMinimumVersionBlocksTheStart(string status, string text)
         {
-            var screen = StartWithStatus(FirstStart, status);
+            var screen = StartWithStatus(() => AppHost.Start(consent: false), status);
             Assert.Contains(text, screen);
             Assert.DoesNotContain("onglet:", screen);
             Assert.DoesNotContain("Tout accepter", screen);
@@ -55,7 +48,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         [Fact]
         public void ConsentCustomisedAtStartReopensFromTheMenuAndSavesBack()
         {
-            FirstStart();
+            AppHost.Start(consent: false);
             AppHost.Do("tap Personnaliser");
             Assert.Contains("Statistiques d'utilisation\n(non)", AppHost.Do("tap Statistiques d'utilisation"));
             Assert.Contains("onglet: *Où donner ?*", AppHost.Do("tap Enregistrer"));
@@ -89,7 +82,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         [InlineData("Tout refuser", false)]
         public void AnalyticsAndCrashReportingFollowTheConsent(string choice, bool recorded)
         {
-            FirstStart();
+            AppHost.Start(consent: false);
             AppHost.Do("tap " + choice);
             int events = Analytics.TrackedEvents.Count, errors = Crashes.TrackedErrors.Count;
             AppHost.Do("tap Menu");
