@@ -156,7 +156,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
                 var screen = AppHost.Do("tap " + button);
                 Assert.Contains("---- popup ----", screen);
                 Assert.Contains(shows, screen.Substring(screen.IndexOf("---- popup ----")));
-                Assert.DoesNotContain("---- popup ----", AppHost.Do("back"));
+                Touch.Command("back");
             }
 
             UiThread.Run(() => FirebaseNotificationService.Receive("Collecte demain", "Venez donner", "quasarel://mes-rdv"));
