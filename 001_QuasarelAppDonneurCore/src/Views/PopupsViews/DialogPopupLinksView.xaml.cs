@@ -34,8 +34,7 @@ namespace Quasarel.AppDonneur.Core.Views.PopupsViews
             set
             {
                 _message2 = value;
-                // Null: the computed *IsVisible values are re-read too, as in DialogPopupView.
-                this.OnPropertyChanged(null);
+                this.OnPropertyChanged();
             }
         }
 
@@ -49,7 +48,7 @@ namespace Quasarel.AppDonneur.Core.Views.PopupsViews
             set
             {
                 _title2 = value;
-                this.OnPropertyChanged(null);
+                this.OnPropertyChanged();
             }
         }
 
@@ -74,7 +73,8 @@ namespace Quasarel.AppDonneur.Core.Views.PopupsViews
             set
             {
                 _titlePopUp = value;
-                this.OnPropertyChanged(null);
+                this.OnPropertyChanged();
+                this.OnPropertyChanged(nameof(TitleIsVisible));
             }
         }
 
@@ -96,7 +96,7 @@ namespace Quasarel.AppDonneur.Core.Views.PopupsViews
             set
             {
                 _moreInformation = value;
-                this.OnPropertyChanged(null);
+                this.OnPropertyChanged();
             }
         }
 
