@@ -26,7 +26,7 @@ static class Program
         UiThread.Run(() =>
         {
             var app = new App(DeviceServices.RegisterSpecific, deeplink);
-            Lifecycle.Load(app);
+            Application.Current = app;
             app.SendStart();
         });
         Touch.Run(Console.In, Console.Out);
@@ -39,7 +39,7 @@ static class Program
         if (text.StartsWith(Config.AppConfig.ClassicUserAuthLoginReturnUrl) || text.StartsWith(Config.AppConfig.ClassicUserAuthLogoutReturnUrl))
         {
             App.AuthDeeplinkUrl = text;
-            // Back in front: the pages shown appear again, from the main page down.
+            // Back in front: the pages shown appear again, from the main page down (HomeView handles the sign-in return).
             var page = Application.Current.MainPage;
             page?.SendDisappearing();
             page?.SendAppearing();

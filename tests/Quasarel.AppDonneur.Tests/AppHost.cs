@@ -25,10 +25,6 @@ namespace Quasarel.AppDonneur.Tests
 
         public static string ServerUrl => $"http://127.0.0.1:{port}";
 
-        /// <summary>The app picks its configuration once a process, when first used (a view model test may be first).</summary>
-        [System.Runtime.CompilerServices.ModuleInitializer]
-        internal static void PointAtServer() => Environment.SetEnvironmentVariable("QUASAREL_SERVER", ServerUrl);
-
         /// <summary>(Re)starts the stand-in server with these extra arguments (e.g. --status:InMaintenance=true).</summary>
         public static void StartServer(params string[] args)
         {
@@ -66,9 +62,6 @@ namespace Quasarel.AppDonneur.Tests
             Environment.SetEnvironmentVariable("QUASAREL_SERVER", ServerUrl);
             var data = Path.Combine(Path.GetTempPath(), "quasarel-tests", Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("QUASAREL_DATA", data);
-            // Akavache's stores are process-wide: they are opened again in the new data folder.
-            foreach (var store in typeof(Akavache.BlobCache).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Where(f => f.FieldType == typeof(Akavache.IBlobCache)))
-                store.SetValue(null, null);
             if (!platform)
             {
                 CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.GetCultureInfo("fr-FR");
@@ -84,7 +77,7 @@ namespace Quasarel.AppDonneur.Tests
                 while (PopupNavigation.Instance.PopupStack.Count > 0) PopupNavigation.Instance.PopAsync().Wait();
                 Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = CultureInfo.GetCultureInfo("fr-FR");
                 var app = new App(DeviceServices.RegisterSpecific, deeplink == null ? null : new Uri(deeplink));
-                Lifecycle.Load(app);
+                Application.Current = app;
                 app.SendStart();
             });
             var screen = Touch.Settle();

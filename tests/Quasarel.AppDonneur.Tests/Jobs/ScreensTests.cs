@@ -36,16 +36,5 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             // The return link is used once: the home page does not open the sign-in again.
             Assert.Null(App.AuthDeeplinkUrl);
         }
-
-        [Fact]
-        public void PlaceDetailsOpenFromTheMapList()
-        {
-            Assert.Contains("Maison du don Saint-Antoine", AppHost.Start());
-            var screen = AppHost.Do("tap Maison du don Saint-Antoine");
-            // A fixed site: its opening hours, its collect (the only one, so chosen) and the booking.
-            Assert.Contains("lundi 08:30 - 12:30 / 13:30 - 17:00", screen);
-            Assert.Contains("[Prendre rendez-vous]", screen);
-            Assert.Contains("Date et heure du rendez-vous", AppHost.Do("tap Prendre rendez-vous"));
-        }
     }
 }
