@@ -64,8 +64,23 @@ namespace Quasarel.TextDevice
             return spots;
         }
 
+        static Page shownPage;
+
+        /// <summary>As Android's page renderers do when a page is attached to or detached from the window: the page that comes
+        /// on screen appears, the one it replaces disappears.</summary>
+        static void Attach()
+        {
+            Page page = CurrentPage();
+            if (page == shownPage) return;
+            Page old = shownPage;
+            shownPage = page;
+            old?.SendDisappearing();
+            page?.SendAppearing();
+        }
+
         public static string Render()
         {
+            Attach();
             var text = new StringBuilder();
             foreach (Spot spot in Spots())
             {
@@ -165,7 +180,9 @@ namespace Quasarel.TextDevice
                     AddItems(spots, items, layer);
                     return;
             }
-            if (touch != outer && element is View && !(element is Layout) && !(element is ContentView))
+            // An icon in a tappable frame (no text of its own) shows by its image.
+            bool icon = element is Image && element.Parent is ContentView frame && OwnTouch(frame) != null;
+            if ((touch != outer || icon) && element is View && !(element is Layout) && !(element is ContentView))
             {
                 string name = element.StyleId ?? element.AutomationId ?? (((element as Image)?.Source ?? (element as ImageButton)?.Source) as FileImageSource)?.File ?? element.GetType().Name;
                 Add(spots, layer, element, "[" + name + "]", name, touch);
