@@ -161,7 +161,8 @@ namespace Quasarel.TextDevice
                     Add(spots, layer, time, Field(time.StyleId, DateTime.Today.Add(time.Time).ToString(time.Format ?? "t")) + " v", time.StyleId, touch);
                     return;
                 case Switch toggle:
-                    Add(spots, layer, toggle, toggle.IsToggled ? "(oui)" : "(non)", toggle.StyleId, touch);
+                    // Unnamed, a switch is known by the label shown before it.
+                    Add(spots, layer, toggle, toggle.IsToggled ? "(oui)" : "(non)", toggle.StyleId ?? spots.LastOrDefault(s => s.Layer == layer && s.Element is Label)?.Text, touch);
                     return;
                 case CheckBox check:
                     Add(spots, layer, check, check.IsChecked ? "[x]" : "[ ]", check.StyleId, touch);

@@ -194,6 +194,16 @@ v4.MapDelete("lieuxprelevement", async (HttpRequest r) =>
     var b = await Body(r);
     return AsDonor(r, d => Favorite(d, b, false));
 });
+// Donation pledges (no sign-in needed), kept with their id.
+var pledges = new List<JsonObject>();
+v4.MapPost("Promesse", async (HttpRequest r) =>
+{
+    var b = await Body(r);
+    if (S(b["Nom"]) == "" || S(b["Prenom"]) == "" || S(b["Email"]) == "") return Results.BadRequest();
+    pledges.Add(b);
+    b["Id"] = pledges.Count;
+    return J(new JsonObject { ["Id"] = pledges.Count });
+});
 v4.MapGet("Reference/Pays", () => J(new JsonObject(countries.Select(c => KeyValuePair.Create(c.Key, (JsonNode?)S(c.Value!["name"]))))));
 
 // CMS content, built from the data's texts; rich text is sent as docbook XML as the CMS does.

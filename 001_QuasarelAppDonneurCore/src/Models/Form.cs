@@ -92,6 +92,8 @@ namespace Quasarel.AppDonneur.Core.Models
                     var dateView = new FieldDatePickerView { BindingContext = datePicker };
                     dateView.SetBinding(VisualElement.IsEnabledProperty, nameof(Field.IsEditable));
                     return dateView;
+                case FieldSwitch fieldSwitch:
+                    return new FieldSwitchView { BindingContext = fieldSwitch };
                 default:
                     return null;
             }
