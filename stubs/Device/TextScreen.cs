@@ -181,9 +181,7 @@ namespace Quasarel.TextDevice
                     AddItems(spots, items, layer);
                     return;
             }
-            // An icon in a tappable frame (no text of its own) shows by its image.
-            bool icon = element is Image && element.Parent is ContentView frame && OwnTouch(frame) != null;
-            if ((touch != outer || icon) && element is View && !(element is Layout) && !(element is ContentView))
+            if (touch != outer && element is View && !(element is Layout) && !(element is ContentView))
             {
                 string name = element.StyleId ?? element.AutomationId ?? (((element as Image)?.Source ?? (element as ImageButton)?.Source) as FileImageSource)?.File ?? element.GetType().Name;
                 Add(spots, layer, element, "[" + name + "]", name, touch);
