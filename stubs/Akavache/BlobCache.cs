@@ -10,6 +10,7 @@ namespace Akavache
     {
         private static readonly object Sync = new object();
         private static IBlobCache _localMachine, _userAccount, _secure, _inMemory;
+        private static string _data = Environment.GetEnvironmentVariable("QUASAREL_DATA");
 
         public static string ApplicationName { get; set; } = "Akavache";
 
@@ -28,6 +29,13 @@ namespace Akavache
         {
             lock (Sync)
             {
+                // Another data folder is another install of the app: its stores start empty.
+                var data = Environment.GetEnvironmentVariable("QUASAREL_DATA");
+                if (data != _data)
+                {
+                    _data = data;
+                    _localMachine = _userAccount = _secure = _inMemory = null;
+                }
                 if (store == null)
                 {
                     string file = null;

@@ -234,7 +234,8 @@ namespace Quasarel.TextDevice
     {
         static readonly DataContractSerializer serializer = new DataContractSerializer(typeof(Dictionary<string, object>));
 
-        public static string FilePath = Path.Combine(Path.GetTempPath(), "quasarel-device", "PropertyStore.forms");
+        /// <summary>In the app's data folder, so each install (each QUASAREL_DATA) has its own.</summary>
+        public static string FilePath => Path.Combine(DeviceServices.FilesDir, "PropertyStore.forms");
 
         public Task<IDictionary<string, object>> DeserializePropertiesAsync()
         {
