@@ -476,6 +476,15 @@ namespace Quasarel.AppDonneur.Core.ViewModels
                 {
                     localNotificationRDVs = new Dictionary<int, LocalNotification>();
                 }
+                // Rappel la veille du rdv, à la même heure, s'il est encore à venir
+                if (rdv.AddDays(-1) > d_ref)
+                {
+                    LocalNotification rappel = LocalNotification.RappelJ1LocalNotification;
+                    rappel.ShowDate = rdv.AddDays(-1);
+                    rappel.Content = string.Format(Labels.NotifRappelDemainDescription, rdv.ToString("H:mm"));
+                    _localNotificationService.Show(rappel);
+                    localNotificationRDVs[appointment.Id] = rappel;
+                }
                 _appPropertiesService.SetValue(AppPropertiesConfig.LOCAL_NOTIFICATIONS_RDV_KEY, localNotificationRDVs, true);
             }
         }

@@ -78,12 +78,13 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             return AppHost.Do("pick datePicker 02/03/1990");
         }
 
-        /// <summary>Without signing in, books the first free slot of collect 102 from its link; returns its time and its start on the server.</summary>
+        /// <summary>Without signing in, books the first free slot of the third open day of collect 102 from its link (its reminder,
+        /// the day before, still to come); returns its time and its start on the server.</summary>
         static (string Time, DateTime Start) Book()
         {
             var before = Taken(102);
             AppHost.Start("quasarel://rdv?IdCollecte=102");
-            var time = PickSlot();
+            var time = PickSlot(2);
             Assert.Contains("Demande de rendez-vous", AppHost.Do("tap Valider"));
             Fill("Durand", "marie@example.org", "06 11 22 33 44");
             Assert.Contains("Votre demande de rendez-vous a bien été envoyée.", AppHost.Do("tap Valider"));
@@ -102,13 +103,13 @@ namespace Quasarel.AppDonneur.Tests.Jobs
 
         static IReadOnlyList<int> Pending() => ((LocalNotificationService)Service<ILocalNotificationService>()).Pending;
 
-        /// <summary>On the appointments tab, changes the appointment to the first free slot of the open day of this rank (its
-        /// reminder, the day before, still to come); returns its new start on the server.</summary>
-        static DateTime Change(int day)
+        /// <summary>On the appointments tab, changes the appointment to the first free slot of the fourth open day; returns its new
+        /// start on the server.</summary>
+        static DateTime Change()
         {
             var before = Taken(102);
             AppHost.Do("tap ic_edit.png");
-            var time = PickSlot(day);
+            var time = PickSlot(3);
             Assert.Contains("Votre rendez-vous a bien été modifié.", AppHost.Do("tap Valider"));
             Assert.Contains("à " + time, AppHost.Do("tap OK"));
             var start = DateTime.Parse(Assert.Single(Taken(102).Except(before)), CultureInfo.InvariantCulture);
@@ -120,6 +121,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         public void BookFromALinkThenItIsInMyAppointments()
         {
             var (time, start) = Book();
+            Assert.Contains(Reminders()[start.AddDays(-1)], Pending());
             var screen = AppHost.Do("tap Rendez-vous");
             Assert.Contains("Maison du don Montparnasse (Paris)", screen);
             Assert.Contains(start.ToString("dd/MM/yyyy") + " | à " + time, screen);
@@ -172,24 +174,21 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         [Fact]
         public void ChangeAnAppointmentReplacesItsDayBeforeReminder()
         {
-            Book();
+            var (_, booked) = Book();
+            var reminder = Reminders()[booked.AddDays(-1)];
             AppHost.Do("tap Rendez-vous");
-            var first = Change(2);
-            var reminder = Reminders()[first.AddDays(-1)];
-            Assert.Contains(reminder, Pending());
-            var second = Change(3);
-            Assert.False(Reminders().ContainsKey(first.AddDays(-1)));
+            var start = Change();
+            Assert.False(Reminders().ContainsKey(booked.AddDays(-1)));
             Assert.DoesNotContain(reminder, Pending());
-            Assert.Contains(Reminders()[second.AddDays(-1)], Pending());
+            Assert.Contains(Reminders()[start.AddDays(-1)], Pending());
         }
 
         [Fact]
         public void CancelAnAppointmentOnlyOnYes()
         {
-            Book();
-            AppHost.Do("tap Rendez-vous");
-            var start = Change(2);
+            var (_, start) = Book();
             var reminder = Reminders()[start.AddDays(-1)];
+            AppHost.Do("tap Rendez-vous");
             var taken = Taken(102);
             Assert.Contains("Voulez-vous vraiment annuler ce rendez-vous ?", AppHost.Do("tap close.png"));
             Assert.Contains("Maison du don Montparnasse", AppHost.Do("tap Non"));
