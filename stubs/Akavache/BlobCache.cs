@@ -10,7 +10,7 @@ namespace Akavache
     {
         private static readonly object Sync = new object();
         private static IBlobCache _localMachine, _userAccount, _secure, _inMemory;
-        private static string _data = Environment.GetEnvironmentVariable("QUASAREL_DATA");
+        private static string _root;
 
         public static string ApplicationName { get; set; } = "Akavache";
 
@@ -29,11 +29,13 @@ namespace Akavache
         {
             lock (Sync)
             {
-                // Another data folder is another install of the app: its stores start empty.
-                var data = Environment.GetEnvironmentVariable("QUASAREL_DATA");
-                if (data != _data)
+                var root = Environment.GetEnvironmentVariable("QUASAREL_DATA");
+                if (string.IsNullOrEmpty(root))
+                    root = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
+                // Another data folder is another device: its stores start afresh.
+                if (root != _root)
                 {
-                    _data = data;
+                    _root = root;
                     _localMachine = _userAccount = _secure = _inMemory = null;
                 }
                 if (store == null)
@@ -41,9 +43,6 @@ namespace Akavache
                     string file = null;
                     if (name != null)
                     {
-                        var root = Environment.GetEnvironmentVariable("QUASAREL_DATA");
-                        if (string.IsNullOrEmpty(root))
-                            root = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
                         file = Path.Combine(root, ApplicationName, "BlobCache", name + ".json");
                     }
                     store = new JsonBlobCache(file);

@@ -91,23 +91,8 @@ namespace Quasarel.TextDevice
             return spots;
         }
 
-        static Page shownPage;
-
-        /// <summary>As Android's page renderers do when a page is attached to or detached from the window: the page that comes
-        /// on screen appears, the one it replaces disappears.</summary>
-        static void Attach()
-        {
-            Page page = CurrentPage();
-            if (page == shownPage) return;
-            Page old = shownPage;
-            shownPage = page;
-            old?.SendDisappearing();
-            page?.SendAppearing();
-        }
-
         public static string Render()
         {
-            Attach();
             var text = new StringBuilder();
             foreach (Spot spot in Spots())
             {
@@ -188,8 +173,8 @@ namespace Quasarel.TextDevice
                     Add(spots, layer, time, Field(time.StyleId, DateTime.Today.Add(time.Time).ToString(time.Format ?? "t")) + " v", time.StyleId, touch);
                     return;
                 case Switch toggle:
-                    // Unnamed, a switch is known by the label shown before it.
-                    Add(spots, layer, toggle, toggle.IsToggled ? "(oui)" : "(non)", toggle.StyleId ?? spots.LastOrDefault(s => s.Layer == layer && s.Element is Label)?.Text, touch);
+                    // Named by its x:Name, else by the label before it (as the phone's screen reader does).
+                    Add(spots, layer, toggle, toggle.IsToggled ? "(oui)" : "(non)", toggle.StyleId ?? (toggle.Parent as Layout<View>)?.Children.TakeWhile(v => v != toggle).OfType<Label>().LastOrDefault()?.Text, touch);
                     return;
                 case CheckBox check:
                     Add(spots, layer, check, check.IsChecked ? "[x]" : "[ ]", check.StyleId, touch);
