@@ -78,12 +78,19 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             return AppHost.Do("pick datePicker 02/03/1990");
         }
 
-        /// <summary>Without signing in, books the first free slot of the third open day of collect 102 from its link (its reminder,
-        /// the day before, still to come); returns its time and its start on the server.</summary>
-        static (string Time, DateTime Start) Book()
+        /// <summary>Without signing in, books from its link the first free slot of the third open day of collect 102 (its reminder,
+        /// the day before, still to come), of the donation type and in the next month when a type is given; returns its time and
+        /// its start on the server.</summary>
+        static (string Time, DateTime Start) Book(string type = null)
         {
-            var before = Taken(102);
             AppHost.Start("quasarel://rdv?IdCollecte=102");
+            var before = Taken(102);
+            if (type != null)
+            {
+                Until("dim.");
+                Assert.Contains("pickerDummy: [" + type + "]", AppHost.Do("pick pickerDummy " + type));
+                Assert.Contains(DateTime.Today.AddMonths(1).ToString("MMMM yyyy"), AppHost.Do("tap ic_next_grey.png"), StringComparison.OrdinalIgnoreCase);
+            }
             var time = PickSlot(2);
             Assert.Contains("Demande de rendez-vous", AppHost.Do("tap Valider"));
             Fill("Durand", "marie@example.org", "06 11 22 33 44");
@@ -118,13 +125,14 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         }
 
         [Fact]
-        public void BookFromALinkThenItIsInMyAppointments()
+        public void BookAPlasmaSlotNextMonthFromALinkThenItIsInMyAppointments()
         {
-            var (time, start) = Book();
+            var (time, start) = Book("Don de plasma");
+            Assert.Equal(DateTime.Today.AddMonths(1).Month, start.Month);
             Assert.Contains(Reminders()[start.AddDays(-1)], Pending());
             var screen = AppHost.Do("tap Rendez-vous");
-            Assert.Contains("Maison du don Montparnasse (Paris)", screen);
-            Assert.Contains(start.ToString("dd/MM/yyyy") + " | à " + time, screen);
+            Assert.Contains("Maison du don Montparnasse (Paris) | [close.png] | Site fixe | Plasma", screen);
+            Assert.Contains(start.ToString("dddd d/M/yyyy") + " | à " + time, screen);
         }
 
         [Fact]
@@ -150,8 +158,8 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         [InlineData("Durand", "", "0611223344", "[Valider] (inactif)")]
         public void FormChecksShowTheirMessageAndBookNothing(string name, string email, string mobile, string message)
         {
-            var before = Taken(102);
             AppHost.Start("quasarel://rdv?IdCollecte=102");
+            var before = Taken(102);
             PickSlot();
             AppHost.Do("tap Valider");
             var screen = Fill(name, email, mobile);
