@@ -173,8 +173,8 @@ namespace Quasarel.TextDevice
                     Add(spots, layer, time, Field(time.StyleId, DateTime.Today.Add(time.Time).ToString(time.Format ?? "t")) + " v", time.StyleId, touch);
                     return;
                 case Switch toggle:
-                    // Named by its x:Name, else by the label before it (as the phone's screen reader does).
-                    Add(spots, layer, toggle, toggle.IsToggled ? "(oui)" : "(non)", toggle.StyleId ?? (toggle.Parent as Layout<View>)?.Children.TakeWhile(v => v != toggle).OfType<Label>().LastOrDefault()?.Text, touch);
+                    // Named by the label before it in its row (as the phone's screen reader does), else by its x:Name.
+                    Add(spots, layer, toggle, toggle.IsToggled ? "(oui)" : "(non)", (toggle.Parent as Layout<View>)?.Children.TakeWhile(v => v != toggle).OfType<Label>().LastOrDefault()?.Text ?? spots.LastOrDefault()?.Text ?? toggle.StyleId, touch);
                     return;
                 case CheckBox check:
                     Add(spots, layer, check, check.IsChecked ? "[x]" : "[ ]", check.StyleId, touch);
