@@ -78,13 +78,15 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             return AppHost.Do("pick datePicker 02/03/1990");
         }
 
-        /// <summary>Without signing in, books from its link the first free slot of the third open day of collect 102 (its reminder,
+        /// <summary>Without signing in, books from its place on the map the first free slot of the third open day of collect 102 (its reminder,
         /// the day before, still to come), of the donation type and in the next month when a type is given; returns its time and
         /// its start on the server.</summary>
         static (string Time, DateTime Start) Book(string type = null)
         {
-            AppHost.Start("quasarel://rdv?IdCollecte=102");
+            AppHost.Start();
             var before = Taken(102);
+            AppHost.Do("tap Maison du don Montparnasse");
+            AppHost.Do("tap Prendre rendez-vous");
             if (type != null)
             {
                 Until("dim.");
@@ -125,7 +127,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         }
 
         [Fact]
-        public void BookAPlasmaSlotNextMonthFromALinkThenItIsInMyAppointments()
+        public void BookAPlasmaSlotNextMonthFromAPlaceThenItIsInMyAppointments()
         {
             var (time, start) = Book("Don de plasma");
             Assert.Equal(DateTime.Today.AddMonths(1).Month, start.Month);
