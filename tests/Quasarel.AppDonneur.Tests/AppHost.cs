@@ -25,6 +25,10 @@ namespace Quasarel.AppDonneur.Tests
 
         public static string ServerUrl => $"http://127.0.0.1:{port}";
 
+        /// <summary>The app picks its addresses once a process: point them at the stand-in server before any test runs.</summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void PointAtServer() => Environment.SetEnvironmentVariable("QUASAREL_SERVER", ServerUrl);
+
         /// <summary>(Re)starts the stand-in server with these extra arguments (e.g. --status:InMaintenance=true).</summary>
         public static void StartServer(params string[] args)
         {
