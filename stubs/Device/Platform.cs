@@ -160,7 +160,7 @@ namespace Quasarel.TextDevice
             return response.IsSuccessStatusCode ? await response.Content.ReadAsStreamAsync().ConfigureAwait(false) : null;
         }
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("no image cache on the text device");
+        public IIsolatedStorageFile GetUserStoreForApplication() => new FileStore(Path.Combine(DeviceServices.FilesDir, "images"));
 
         public void OpenUriAction(Uri uri) => OpenUri(uri);
 
@@ -186,6 +186,20 @@ namespace Quasarel.TextDevice
             public override Size ScaledScreenSize => new Size(411, 731);
             public override double ScalingFactor => 2.625;
         }
+    }
+
+    /// <summary>The app's own storage (Forms keeps downloaded images there): files under one folder.</summary>
+    sealed class FileStore : IIsolatedStorageFile
+    {
+        readonly string root;
+        public FileStore(string root) { this.root = root; }
+        string At(string path) => Path.Combine(root, path);
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(At(path)));
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(At(path)));
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(At(path)));
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(At(path))));
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(At(path), mode, access, share));
     }
 
     /// <summary>Ticks animations at 60 frames a second on the main thread, so they run and end.</summary>

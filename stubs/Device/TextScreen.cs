@@ -167,11 +167,21 @@ namespace Quasarel.TextDevice
             }
             if (touch != outer && element is View && !(element is Layout) && !(element is ContentView))
             {
-                string name = element.StyleId ?? element.AutomationId ?? (((element as Image)?.Source ?? (element as ImageButton)?.Source) as FileImageSource)?.File ?? element.GetType().Name;
+                string name = element.StyleId ?? element.AutomationId ?? ImageFile(element) ?? element.GetType().Name;
                 Add(spots, layer, element, "[" + name + "]", name, touch);
             }
+            int before = spots.Count;
             foreach (Element child in ((IElementController)element).LogicalChildren) Walk(spots, child, layer, touch);
+            // A tappable frame or layout showing no text (an icon button): shown by its name or its icon.
+            if (touch != outer && element is Layout && spots.Count == before)
+            {
+                string name = element.StyleId ?? element.AutomationId ?? ImageFile(element) ?? element.GetType().Name;
+                Add(spots, layer, element, "[" + name + "]", name, touch);
+            }
         }
+
+        static string ImageFile(Element element) => (((element as Image)?.Source ?? (element as ImageButton)?.Source) as FileImageSource)?.File
+            ?? ((IElementController)element).LogicalChildren.Select(ImageFile).FirstOrDefault(f => f != null);
 
         static string Field(string name, string value) => (name ?? "champ") + ": [" + value + "]";
 
