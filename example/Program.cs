@@ -39,9 +39,8 @@ static class Program
         if (text.StartsWith(Config.AppConfig.ClassicUserAuthLoginReturnUrl) || text.StartsWith(Config.AppConfig.ClassicUserAuthLogoutReturnUrl))
         {
             App.AuthDeeplinkUrl = text;
-            // Back in front: the page shown appears again.
-            var page = TextScreen.CurrentPage();
-            while (page?.Parent is Page parent && !(parent is NavigationPage)) page = parent;
+            // Back in front: the pages shown appear again (the main page, then the pages it shows).
+            var page = Application.Current.MainPage;
             page?.SendDisappearing();
             page?.SendAppearing();
         }

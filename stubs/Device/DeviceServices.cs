@@ -24,6 +24,10 @@ namespace Quasarel.TextDevice
         /// <summary>Where a quasarel:// address the browser lands on goes back to the app, as the SplashScreen does.</summary>
         public static Action<Uri> ReturnToApp = uri => Platform.Hand("retour: " + uri);
 
+        /// <summary>What the user types in the fields of a form page the browser shows, as name=value&amp;... (the sign-in page:
+        /// username=...&amp;password=...); QUASAREL_BROWSER_FORM when set. Null: the user leaves the page as it is.</summary>
+        public static string BrowserForm = Environment.GetEnvironmentVariable("QUASAREL_BROWSER_FORM");
+
         /// <summary>The image file the gallery hands when the user picks a photo (null: the user cancels).</summary>
         public static string PickedPhoto;
 
@@ -70,12 +74,22 @@ namespace Quasarel.TextDevice
             Task.Run(async () =>
             {
                 var uri = new Uri(url);
+                HttpContent form = null;
                 for (int i = 0; i < 10 && uri.Scheme.StartsWith("http"); i++)
                 {
-                    using (var response = await http.GetAsync(uri))
+                    using (var response = form == null ? await http.GetAsync(uri) : await http.PostAsync(uri, form))
                     {
-                        if (response.Headers.Location == null) return;
-                        uri = new Uri(uri, response.Headers.Location);
+                        if (response.Headers.Location != null) { uri = new Uri(uri, response.Headers.Location); form = null; continue; }
+                        // A page with a form: the user fills its fields once and sends it (its hidden fields go along).
+                        string page = await response.Content.ReadAsStringAsync();
+                        Match tag = Regex.Match(page, "<form[^>]*>");
+                        if (!tag.Success || form != null || DeviceServices.BrowserForm == null) { Platform.Hand("navigateur: " + Regex.Replace(page, "<[^>]+>|\\s+", " ").Trim()); return; }
+                        var fields = Regex.Matches(page, "<input[^>]*type=\"hidden\"[^>]*>").Cast<Match>()
+                            .Select(m => new KeyValuePair<string, string>(Attribute(m.Value, "name"), Attribute(m.Value, "value")))
+                            .Concat(DeviceServices.BrowserForm.Split('&').Select(f => f.Split(new[] { '=' }, 2))
+                                .Select(f => new KeyValuePair<string, string>(Uri.UnescapeDataString(f[0]), Uri.UnescapeDataString(f[1]))));
+                        form = new FormUrlEncodedContent(fields);
+                        if (Attribute(tag.Value, "action") is string action) uri = new Uri(uri, action);
                     }
                 }
                 if (uri.Scheme == "quasarel") UiThread.Context.Post(_ => DeviceServices.ReturnToApp(uri), null);
@@ -83,6 +97,12 @@ namespace Quasarel.TextDevice
         }
 
         public void Close() { }
+
+        static string Attribute(string tag, string name)
+        {
+            Match m = Regex.Match(tag, " " + name + "=\"([^\"]*)\"");
+            return m.Success ? System.Net.WebUtility.HtmlDecode(m.Groups[1].Value) : null;
+        }
     }
 
     public class AppInfoService : IAppInfoService
