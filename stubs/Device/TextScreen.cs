@@ -48,6 +48,33 @@ namespace Quasarel.TextDevice
             }
         }
 
+        static Page Inner(Page page)
+        {
+            switch (page)
+            {
+                case NavigationPage n: return n.CurrentPage;
+                case TabbedPage t: return t.CurrentPage;
+                case CarouselPage c: return c.CurrentPage;
+                case MasterDetailPage m: return m.IsPresented ? m.Master : m.Detail;
+                case FlyoutPage f: return f.IsPresented ? f.Flyout : f.Detail;
+                default: return null;
+            }
+        }
+
+        static List<Page> attached = new List<Page>();
+
+        /// <summary>As Android's page renderers do when pages go on or off the window: the pages shown, from the root to the
+        /// current one, appear; those no longer shown disappear (innermost first).</summary>
+        public static void Attach()
+        {
+            var shown = new List<Page>();
+            Page page = Application.Current?.MainPage;
+            for (page = page?.Navigation.ModalStack.LastOrDefault() ?? page; page != null; page = Inner(page)) shown.Add(page);
+            foreach (Page gone in attached.Except(shown).Reverse()) gone.SendDisappearing();
+            foreach (Page p in shown) p.SendAppearing();
+            attached = shown;
+        }
+
         /// <summary>Everything on the screen; the popups' spots have higher layers.</summary>
         public static List<Spot> Spots()
         {

@@ -87,7 +87,7 @@ namespace Quasarel.TextDevice
 
         static string Screen()
         {
-            try { return TextScreen.Render(); }
+            try { TextScreen.Attach(); return TextScreen.Render(); }
             catch (Exception e) { return "(écran illisible: " + e.Message + ")"; }
         }
 
