@@ -1,0 +1,103 @@
+using System;
+using System.Linq;
+using System.Threading;
+using Quasarel.AppDonneur.Core;
+using Quasarel.AppDonneur.Core.Configuration;
+using Quasarel.TextDevice;
+using Xamarin.Forms;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Quasarel.AppDonneur.Tests.Jobs
+{
+    public class AccountTests
+    {
+        readonly ITestOutputHelper output;
+
+        public AccountTests(ITestOutputHelper output)
+        {
+            this.output = output;
+            // Back from the browser as the SplashScreen hands it: a sign-in return goes to App.AuthDeeplinkUrl and the app comes
+            // back in front (its main page and the pages it shows appear again); another address is a deep link.
+            DeviceServices.ReturnToApp = uri =>
+            {
+                var text = uri.ToString();
+                if (!text.StartsWith(Config.AppConfig.ClassicUserAuthLoginReturnUrl) && !text.StartsWith(Config.AppConfig.ClassicUserAuthLogoutReturnUrl))
+                {
+                    _ = App.RequestDeeplink(uri);
+                    return;
+                }
+                App.AuthDeeplinkUrl = text;
+                Application.Current.MainPage.SendDisappearing();
+                Application.Current.MainPage.SendAppearing();
+            };
+        }
+
+        /// <summary>Waits (at most 15 s) until the screen shows the text; returns the screen.</summary>
+        static string Until(string text)
+        {
+            string screen = null;
+            for (var end = DateTime.Now.AddSeconds(15); DateTime.Now < end; Thread.Sleep(200))
+                if ((screen = Touch.Settle()).Contains(text)) break;
+            return screen;
+        }
+
+        /// <summary>Starts the app, opens the sign-in screen from the header's profile icon, signs in on the browser's page.</summary>
+        static string SignIn(string form = "username=1042QSRL&password=Claire-2026")
+        {
+            AppHost.Start();
+            AppHost.Do("tap Menu");
+            Assert.Contains("[Se connecter]", AppHost.Do("tap ic_mon_profil"));
+            DeviceServices.BrowserForm = form;
+            AppHost.Do("tap Se connecter");
+            return Until("Mes dons");
+        }
+
+        /// <summary>Types in the n-th field of the screen that bears this placeholder (the password fields share theirs).</summary>
+        static void Type(string placeholder, int n, string text) => UiThread.Run(() =>
+            ((InputView)TextScreen.Spots().Where(s => s.Element is InputView && s.Text == placeholder).ElementAt(n).Element).Text = text);
+
+        [Fact]
+        public void SignInFromTheHeaderShowsTheProfileThenTheHeaderOpensIt()
+        {
+            var screen = SignIn();
+            Assert.Contains("Mme Claire Martin", screen);
+            Assert.Contains("navigateur: " + AppHost.ServerUrl + "/connect/authorize", AppHost.Outside());
+            AppHost.Do("tap Où donner");
+            Assert.Contains("Mes dons", AppHost.Do("tap ic_mon_profil"));
+        }
+
+        [Fact]
+        public void WrongPasswordLeavesTheSignInScreen()
+        {
+            var screen = SignIn("username=1042QSRL&password=wrong");
+            Assert.Contains("[Se connecter]", screen);
+            Assert.Contains("Identifiant ou mot de passe incorrect.", AppHost.Outside());
+        }
+
+        [Theory]
+        [InlineData("ID oublié", "Adresse e-mail", "claire.martin@example.org", "Votre demande a bien été envoyée.")]
+        [InlineData("ID oublié", "Adresse e-mail", "claire.martin@", "adresse e-mail n'est pas valide")]
+        [InlineData("ID oublié", "Adresse e-mail", "nobody@example.org", "pas dans notre base")]
+        [InlineData("Mot de passe oublié", "Votre identifiant", "1042QSRL", "Votre demande a bien été envoyée.")]
+        [InlineData("Mot de passe oublié", "Votre identifiant", "9999XXXX", "L'identifiant entré n'existe pas")]
+        public void ForgottenIdentifierOrPassword(string link, string field, string value, string message)
+        {
+            AppHost.Start();
+            AppHost.Do("tap Menu");
+            AppHost.Do("tap ic_mon_profil");
+            AppHost.Do("tap " + link);
+            AppHost.Do($"type \"{field}\" {value}");
+            Assert.Contains(message, AppHost.Do(link == "ID oublié" ? "tap Récupérer identifiant" : "tap Réinitialiser"));
+        }
+
+        [Fact]
+        public void Scratch()
+        {
+            var s = SignIn();
+            output.WriteLine(AppHost.Do("tap Ma carte donneur"));
+            output.WriteLine(AppHost.Do("tap ic_add"));
+            output.WriteLine(AppHost.Outside());
+        }
+    }
+}
