@@ -1,9 +1,13 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Quasarel.AppDonneur.Core;
 using Quasarel.AppDonneur.Core.Configuration;
+using Quasarel.AppDonneur.Core.ViewModels;
 using Quasarel.TextDevice;
+using SkiaSharp;
 using Xamarin.Forms;
 using Xunit;
 using Xunit.Abstractions;
@@ -91,13 +95,55 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             Assert.Contains(message, AppHost.Do(link == "ID oublié" ? "tap Récupérer identifiant" : "tap Réinitialiser"));
         }
 
+        [Theory]
+        [InlineData("username=1042QSRL&password=Claire-2026", 16, "3\nDon de plasma\n1\n", true)]
+        [InlineData("username=2077BRNT&password=Thomas-2026", 0, "1\nDon de plasma\n0\n", false)]
+        public void ProfileShowsNextDonationDatesDonationsByTypeAndTheCardFromTwoDonations(string form, int bloodInDays, string donations, bool card)
+        {
+            var screen = SignIn(form);
+            Assert.Contains("Don de sang " + (bloodInDays == 0 ? "Vous pouvez donner dès aujourd'hui" : "Vous pourrez donner à partir du " + DateTime.Today.AddDays(bloodInDays).ToString("dd/MM/yyyy")), screen);
+            Assert.Contains("Don de plasma Vous pouvez donner dès aujourd'hui", screen);
+            Assert.Equal(card, screen.Contains("Ma carte donneur"));
+            Assert.Contains("Don de sang\n" + donations + "Don de plaquettes\n0", AppHost.Do("tap Mes dons"));
+        }
+
+        [Theory]
+        [InlineData("Choisir dans la galerie")]
+        [InlineData("Prendre une photo")]
+        public void DonorCardPhotoIsCroppedSavedAndShownThenTheCardIsExportedToPdf(string source)
+        {
+            using (var bitmap = new SKBitmap(400, 300))
+            using (var data = bitmap.Encode(SKEncodedImageFormat.Jpeg, 90))
+            {
+                DeviceServices.PickedPhoto = Path.Combine(Path.GetTempPath(), "quasarel-tests", "photo.jpg");
+                Directory.CreateDirectory(Path.GetDirectoryName(DeviceServices.PickedPhoto));
+                File.WriteAllBytes(DeviceServices.PickedPhoto, data.ToArray());
+                var shot = data.ToArray();
+                Xamarin.CommunityToolkit.UI.Views.CameraView.Sensor = (options, flash) => (shot, 90);
+            }
+            SignIn();
+            AppHost.Do("tap Ma carte donneur");
+            AppHost.Do("tap ic_add");
+            AppHost.Do("tap " + source);
+            if (source == "Prendre une photo") AppHost.Do("tap Prendre photo");
+            AppHost.Do("tap Valider");
+            var screen = AppHost.Do("tap Confirmer");
+            Assert.Contains("[ic_edit.png]", screen);
+            var profile = (ProfileViewModel)UiThread.Run(() => TextScreen.CurrentPage().BindingContext);
+            using (var photo = SKBitmap.Decode(UiThread.Run(() => ((StreamImageSource)profile.CardDonnorImageSource).Stream(CancellationToken.None)).Result))
+                Assert.Equal(photo.Width, photo.Height);
+            AppHost.Do("tap Exporter ma carte en PDF");
+            var pdf = Regex.Match(AppHost.Outside(), "ouvre: file://(.*carteDonneur.pdf)").Groups[1].Value;
+            Assert.Contains("Mme Claire Martin", File.ReadAllText(pdf));
+        }
+
         [Fact]
         public void Scratch()
         {
-            var s = SignIn();
-            output.WriteLine(AppHost.Do("tap Ma carte donneur"));
-            output.WriteLine(AppHost.Do("tap ic_add"));
-            output.WriteLine(AppHost.Outside());
+            SignIn();
+            output.WriteLine(AppHost.Do("tap Mes informations personnelles"));
+            output.WriteLine(AppHost.Do("type \"Téléphone mobile\" 12"));
+            output.WriteLine(AppHost.Do("tap Je valide"));
         }
     }
 }
