@@ -137,13 +137,99 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             Assert.Contains("Mme Claire Martin", File.ReadAllText(pdf));
         }
 
+        /// <summary>Turns the switch that follows the label.</summary>
+        static void Toggle(string label) => UiThread.Run(() =>
+        {
+            var spots = TextScreen.Spots();
+            spots.Skip(spots.FindIndex(s => s.Text == label)).First(s => s.Element is Switch).Touch();
+        });
+
+        [Fact]
+        public void PersonalInformationIsChangedAndSaved()
+        {
+            SignIn();
+            AppHost.Do("tap Mes informations personnelles");
+            AppHost.Do("type \"Téléphone mobile\" 0611223344");
+            Assert.Contains("Votre profil a bien été mis à jour.", AppHost.Do("tap Je valide"));
+            AppHost.Do("tap OK");
+            Assert.Contains("Téléphone mobile: [0611223344]", AppHost.Do("tap Mes informations personnelles"));
+        }
+
+        [Theory]
+        [InlineData("Téléphone mobile", "12", "Le numéro de téléphone n'est pas au bon format.: []")]
+        [InlineData("Téléphone mobile", "", "Le numéro de téléphone n'est pas valide.: []")]
+        [InlineData("Adresse e-mail", "claire.martin@", "L'adresse e-mail n'est pas valide.")]
+        public void PersonalInformationChecksPhoneAndEmail(string field, string value, string message)
+        {
+            SignIn();
+            AppHost.Do("tap Mes informations personnelles");
+            AppHost.Do($"type \"{field}\" {value}");
+            var screen = AppHost.Do("tap Je valide");
+            Assert.Contains(message, screen);
+            Assert.DoesNotContain("mis à jour", screen);
+        }
+
+        [Fact]
+        public void ContactPreferencesAreSavedOnLeaving()
+        {
+            SignIn();
+            Assert.Contains("SMS\n(oui)", AppHost.Do("tap Paramètres de contact"));
+            Toggle("SMS");
+            AppHost.Do("back");
+            Assert.Contains("SMS\n(non)", AppHost.Do("tap Paramètres de contact"));
+        }
+
+        [Theory]
+        [InlineData("Thomas-2026", "court", "court", "Certains champs sont incrorrects")]
+        [InlineData("Thomas-2026", "Thomas-2027", "Thomas-2028", "Les mots de passe ne correspondent pas.")]
+        [InlineData("Mauvais-2026", "Thomas-2027", "Thomas-2027", "Une erreur est survenue.")]
+        public void ChangePasswordChecks(string old, string password, string confirm, string message)
+        {
+            SignIn("username=2077BRNT&password=Thomas-2026");
+            AppHost.Do("tap Modifier mon mot de passe");
+            Type("Mot de passe", 0, old);
+            Type("Mot de passe", 1, password);
+            Type("Confirmez le mot de passe", 0, confirm);
+            Assert.Contains(message, AppHost.Do("tap Je valide"));
+        }
+
+        [Fact]
+        public void ChangePasswordOnTheServer()
+        {
+            SignIn("username=2077BRNT&password=Thomas-2026");
+            foreach (var (old, password) in new[] { ("Thomas-2026", "Thomas-2027"), ("Thomas-2027", "Thomas-2026") })
+            {
+                AppHost.Do("tap Modifier mon mot de passe");
+                Type("Mot de passe", 0, old);
+                Type("Mot de passe", 1, password);
+                Type("Confirmez le mot de passe", 0, password);
+                Assert.Contains("Votre demande a bien été envoyée.", AppHost.Do("tap Je valide"));
+                Assert.Contains("Mes dons", AppHost.Do("tap OK"));
+            }
+        }
+
+        [Fact]
+        public void FavouritePlacesListDeleteButNotTheLastAndBook()
+        {
+            SignIn();
+            var screen = AppHost.Do("tap Mes lieux favoris");
+            Assert.Contains("* Maison du don Saint-Antoine (Paris)", screen);
+            Assert.Contains("* Mairie du 11e arrondissement (Paris)", screen);
+            AppHost.Do("tap close.png");
+            Assert.DoesNotContain("Saint-Antoine", AppHost.Do("tap Oui"));
+            Assert.Contains("Vous devez garder au moins un lieu favori.", AppHost.Do("tap close.png"));
+            AppHost.Do("tap OK");
+            AppHost.Do("back");
+            Assert.DoesNotContain("Saint-Antoine", AppHost.Do("tap Mes lieux favoris"));
+            Assert.Contains("Date et heure du rendez-vous", AppHost.Do("tap Je prends rendez-vous"));
+        }
+
         [Fact]
         public void Scratch()
         {
             SignIn();
-            output.WriteLine(AppHost.Do("tap Mes informations personnelles"));
-            output.WriteLine(AppHost.Do("type \"Téléphone mobile\" 12"));
-            output.WriteLine(AppHost.Do("tap Je valide"));
+            output.WriteLine(AppHost.Do("tap Se déconnecter"));
+            output.WriteLine(AppHost.Outside());
         }
     }
 }
