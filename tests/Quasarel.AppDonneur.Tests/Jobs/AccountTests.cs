@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Quasarel.AppDonneur.Core;
@@ -224,12 +225,94 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             Assert.Contains("Date et heure du rendez-vous", AppHost.Do("tap Je prends rendez-vous"));
         }
 
+        /// <summary>Fills the first-connection form from the sign-in screen and sends it; returns the screen after.</summary>
+        static string RequestAccess(string email, string confirmEmail = null, string zip = "75011", string password = "Jeanne-2026")
+        {
+            AppHost.Do("tap Ma première connexion");
+            AppHost.Do("type Nom Petit");
+            AppHost.Do("type Prénom Jeanne");
+            AppHost.Do("pick datePicker 03/05/1990");
+            AppHost.Do("type \"Adresse e-mail\" " + email);
+            AppHost.Do("type \"Confirmez votre e-mail\" " + (confirmEmail ?? email));
+            AppHost.Do("type \"Code postal\" " + zip);
+            AppHost.Do("type \"Mot de passe\" " + password);
+            AppHost.Do("type \"Confirmez le mot de passe\" " + password);
+            return AppHost.Do("tap Valider");
+        }
+
+        [Fact]
+        public void RequestAccessCreatesTheAccountThenReportsAnExistingOne()
+        {
+            AppHost.Start();
+            AppHost.Do("tap Menu");
+            AppHost.Do("tap ic_mon_profil");
+            var email = Guid.NewGuid().ToString("N") + "@example.org";
+            Assert.Contains("Votre demande a bien été envoyée.", RequestAccess(email));
+            Assert.Contains("[Se connecter]", AppHost.Do("tap OK"));
+            Assert.Contains("Un compte existe déjà pour ces informations.", RequestAccess(email));
+        }
+
+        [Theory]
+        [InlineData("jeanne@example.org", "autre@example.org", "75011", "Jeanne-2026", "les adresses mails doivent être identiques: []")]
+        [InlineData("jeanne@example", "jeanne@example", "75011", "Jeanne-2026", "Entrer votre adresse Email: []")]
+        [InlineData("jeanne@example.org", "jeanne@example.org", "750", "Jeanne-2026", "Entrer un code postal valide: []")]
+        [InlineData("jeanne@example.org", "jeanne@example.org", "75011", "jeanne", "Le mot de passe ne respecte pas les règles.: []")]
+        public void RequestAccessChecks(string email, string confirmEmail, string zip, string password, string message)
+        {
+            AppHost.Start();
+            AppHost.Do("tap Menu");
+            AppHost.Do("tap ic_mon_profil");
+            var screen = RequestAccess(email, confirmEmail, zip, password);
+            Assert.Contains(message, screen);
+            Assert.DoesNotContain("Votre demande a bien été envoyée.", screen);
+        }
+
+        [Fact]
+        public void LogOutThenTheHeaderOpensTheSignIn()
+        {
+            SignIn();
+            Assert.Contains("résultats", AppHost.Do("tap Se déconnecter"));
+            Assert.Contains("navigateur: " + AppHost.ServerUrl + "/connect/endsession", AppHost.Outside());
+            Assert.Contains("[Se connecter]", AppHost.Do("tap ic_mon_profil"));
+        }
+
+        [Fact]
+        public void CloseAccountCancelKeepsItConfirmClosesItAndLogsOut()
+        {
+            AppHost.Start();
+            AppHost.Do("tap Menu");
+            AppHost.Do("tap ic_mon_profil");
+            var email = Guid.NewGuid().ToString("N") + "@example.org";
+            RequestAccess(email);
+            AppHost.Do("tap OK");
+            var form = "username=" + email + "&password=Jeanne-2026";
+            Assert.Contains("Jeanne", SignIn(form));
+            Assert.Contains("Voulez-vous vraiment désactiver votre compte ?", AppHost.Do("tap Désactiver mon compte"));
+            Assert.Contains("[Se déconnecter]", AppHost.Do("tap Annuler"));
+            AppHost.Do("tap Désactiver mon compte");
+            Assert.Contains("résultats", AppHost.Do("tap Oui"));
+            Assert.Contains("[Se connecter]", AppHost.Do("tap ic_mon_profil"));
+            Assert.Contains("[Se connecter]", SignIn(form));
+        }
+
+        [Theory]
+        [InlineData(9, true)]
+        [InlineData(11, false)]
+        public void SignedOutAfterMoreThanTenMinutesInTheBackground(int minutes, bool connected)
+        {
+            SignIn();
+            AppHost.Do("sleep");
+            // Later: the app was put in the background that many minutes ago.
+            typeof(App).GetField("_inactiveDatetime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, DateTime.Now.AddMinutes(-minutes));
+            AppHost.Do("resume");
+            Thread.Sleep(1000);
+            AppHost.Do("tap Où donner");
+            Assert.Contains(connected ? "Mes dons" : "[Se connecter]", AppHost.Do("tap ic_mon_profil"));
+        }
+
         [Fact]
         public void Scratch()
         {
-            SignIn();
-            output.WriteLine(AppHost.Do("tap Se déconnecter"));
-            output.WriteLine(AppHost.Outside());
         }
     }
 }
