@@ -91,7 +91,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             AppHost.Start();
             AppHost.Do("tap Menu");
             AppHost.Do("tap ic_mon_profil");
-            AppHost.Do("tap " + link);
+            Assert.Contains("] (inactif)", AppHost.Do("tap " + link));
             AppHost.Do($"type \"{field}\" {value}");
             Assert.Contains(message, AppHost.Do(link == "ID oublié" ? "tap Récupérer identifiant" : "tap Réinitialiser"));
         }
@@ -123,12 +123,14 @@ namespace Quasarel.AppDonneur.Tests.Jobs
                 Xamarin.CommunityToolkit.UI.Views.CameraView.Sensor = (options, flash) => (shot, 90);
             }
             SignIn();
-            AppHost.Do("tap Ma carte donneur");
-            AppHost.Do("tap ic_add");
-            AppHost.Do("tap " + source);
-            if (source == "Prendre une photo") AppHost.Do("tap Prendre photo");
-            AppHost.Do("tap Valider");
-            var screen = AppHost.Do("tap Confirmer");
+            var screen = AppHost.Do("tap Ma carte donneur");
+            // The card's photo button: add, or change the photo a former test saved.
+            AppHost.Do(screen.Contains("[ic_add.png]") ? "tap ic_add" : "tap ic_edit");
+            screen = AppHost.Do("tap " + source);
+            if (source == "Prendre une photo") screen = AppHost.Do("tap Prendre photo");
+            Assert.Contains("Valider la photo", screen);
+            Assert.Contains("[Confirmer]", AppHost.Do("tap Valider"));
+            screen = AppHost.Do("tap Confirmer");
             Assert.Contains("[ic_edit.png]", screen);
             var profile = (ProfileViewModel)UiThread.Run(() => TextScreen.CurrentPage().BindingContext);
             using (var photo = SKBitmap.Decode(UiThread.Run(() => ((StreamImageSource)profile.CardDonnorImageSource).Stream(CancellationToken.None)).Result))
@@ -308,11 +310,6 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             Thread.Sleep(1000);
             AppHost.Do("tap Où donner");
             Assert.Contains(connected ? "Mes dons" : "[Se connecter]", AppHost.Do("tap ic_mon_profil"));
-        }
-
-        [Fact]
-        public void Scratch()
-        {
         }
     }
 }
