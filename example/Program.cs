@@ -5,7 +5,6 @@ using System;
 using System.Globalization;
 using System.Threading;
 using Quasarel.AppDonneur.Core;
-using Quasarel.AppDonneur.Core.Configuration;
 using Quasarel.TextDevice;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -20,8 +19,6 @@ static class Program
         MediaManager.CrossMediaManager.Current.Init();
         TextScreen.Popups = () => PopupNavigation.Instance.PopupStack;
         Touch.PopPopup = () => PopupNavigation.Instance.PopAsync();
-        DeviceServices.ReturnToApp = Link;
-        Touch.Link = Link;
         var deeplink = args.Length > 0 && Uri.IsWellFormedUriString(args[0], UriKind.Absolute) ? new Uri(args[0]) : null;
         UiThread.Run(() =>
         {
@@ -30,23 +27,5 @@ static class Program
             app.SendStart();
         });
         Touch.Run(Console.In, Console.Out);
-    }
-
-    /// <summary>A quasarel:// address opened on the device, handed on as the SplashScreen does.</summary>
-    static void Link(Uri uri)
-    {
-        var text = uri.ToString();
-        if (text.StartsWith(Config.AppConfig.ClassicUserAuthLoginReturnUrl) || text.StartsWith(Config.AppConfig.ClassicUserAuthLogoutReturnUrl))
-        {
-            App.AuthDeeplinkUrl = text;
-            // Back in front: the pages shown appear again, from the main page down (HomeView handles the sign-in return).
-            var page = Application.Current.MainPage;
-            page?.SendDisappearing();
-            page?.SendAppearing();
-        }
-        else
-        {
-            _ = App.RequestDeeplink(uri);
-        }
     }
 }

@@ -10,6 +10,8 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Autofac;
+using Quasarel.AppDonneur.Core;
+using Quasarel.AppDonneur.Core.Configuration;
 using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.Services.Contracts;
 using SkiaSharp;
@@ -21,8 +23,28 @@ namespace Quasarel.TextDevice
         /// <summary>The folder of the app's files (PDF exports); QUASAREL_DATA when set.</summary>
         public static string FilesDir => Environment.GetEnvironmentVariable("QUASAREL_DATA") ?? Path.Combine(Path.GetTempPath(), "quasarel");
 
-        /// <summary>Where a quasarel:// address the browser lands on goes back to the app, as the SplashScreen does.</summary>
-        public static Action<Uri> ReturnToApp = uri => Platform.Hand("retour: " + uri);
+        /// <summary>Where a quasarel:// address the browser lands on goes back to the app.</summary>
+        public static Action<Uri> ReturnToApp = OpenInApp;
+
+        /// <summary>
+        /// A quasarel:// address opened on the device, handed on as the SplashScreen does: a sign-in or sign-out return goes to
+        /// App.AuthDeeplinkUrl and the app comes back in front (its main page and the pages it shows appear again); any other
+        /// address is a deep link.
+        /// </summary>
+        public static void OpenInApp(Uri uri)
+        {
+            var text = uri.ToString();
+            if (text.StartsWith(Config.AppConfig.ClassicUserAuthLoginReturnUrl) || text.StartsWith(Config.AppConfig.ClassicUserAuthLogoutReturnUrl))
+            {
+                App.AuthDeeplinkUrl = text;
+                Xamarin.Forms.Application.Current.MainPage?.SendDisappearing();
+                Xamarin.Forms.Application.Current.MainPage?.SendAppearing();
+            }
+            else
+            {
+                _ = App.RequestDeeplink(uri);
+            }
+        }
 
         /// <summary>What the user types in the fields of a form page the browser shows, as name=value&amp;... (the sign-in page:
         /// username=...&amp;password=...); QUASAREL_BROWSER_FORM when set. Null: the user leaves the page as it is.</summary>

@@ -12,8 +12,8 @@ namespace Quasarel.TextDevice
 {
     public static class Touch
     {
-        /// <summary>Hands an address to the app as a deep link (the host sets it to the app's deep link entry).</summary>
-        public static Action<Uri> Link;
+        /// <summary>Hands an address opened on the device to the app.</summary>
+        public static Action<Uri> Link = DeviceServices.OpenInApp;
         public static Action Sleep = () => Application.Current.SendSleep();
         public static Action Resume = () => Application.Current.SendResume();
         /// <summary>Closes the popup on top (the host hands the popup navigation here).</summary>

@@ -23,17 +23,6 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         const string Claire = "username=1042QSRL&password=Claire-2026", Thomas = "username=2077BRNT&password=Thomas-2026";
         static readonly HttpClient http = new HttpClient();
 
-        public AppointmentTests()
-        {
-            // Back from the browser's sign-in page as the SplashScreen hands it: the app comes back in front.
-            DeviceServices.ReturnToApp = uri =>
-            {
-                App.AuthDeeplinkUrl = uri.ToString();
-                Application.Current.MainPage.SendDisappearing();
-                Application.Current.MainPage.SendAppearing();
-            };
-        }
-
         static string Until(string text)
         {
             string screen = null;

@@ -17,8 +17,6 @@ namespace Quasarel.AppDonneur.Tests.Jobs
     /// <summary>Start, consent, start-up popup, deep links, developer settings, analytics as consented.</summary>
     public class StartAndLinksTests
     {
-        static StartAndLinksTests() => Touch.Link = uri => _ = App.RequestDeeplink(uri);
-
         /// <summary>Starts with the stand-in server given these status arguments, then puts the plain server back.</summary>
         static string StartWithStatus(Func<string> start, params string[] status)
         {
