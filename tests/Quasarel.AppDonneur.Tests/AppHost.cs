@@ -96,6 +96,27 @@ namespace Quasarel.AppDonneur.Tests
             return (answer == null ? "" : answer + "\n") + Touch.Settle();
         }
 
+        /// <summary>The settled screen once it shows this text (at most 15 s).</summary>
+        public static string Until(string text)
+        {
+            string screen = null;
+            for (var end = DateTime.Now.AddSeconds(15); DateTime.Now < end; Thread.Sleep(200))
+                if ((screen = Touch.Settle()).Contains(text)) break;
+            return screen;
+        }
+
+        /// <summary>Starts the app, opens the sign-in screen from the header's profile icon in the menu tab and signs in on the
+        /// browser's page with what the donor types there; returns the profile's screen.</summary>
+        public static string SignIn(string form = "username=1042QSRL&password=Claire-2026")
+        {
+            Start();
+            Do("tap Menu");
+            Do("tap ic_mon_profil");
+            DeviceServices.BrowserForm = form;
+            Do("tap Se connecter");
+            return Until("Mes dons");
+        }
+
         /// <summary>What the app handed to the rest of the device (browser, share sheet, mail, notifications...).</summary>
         public static string Outside() { lock (Platform.Outside) return string.Join("\n", Platform.Outside); }
 

@@ -25,24 +25,8 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         }
 
         /// <summary>Waits (at most 15 s) until the screen shows the text; returns the screen.</summary>
-        static string Until(string text)
-        {
-            string screen = null;
-            for (var end = DateTime.Now.AddSeconds(15); DateTime.Now < end; Thread.Sleep(200))
-                if ((screen = Touch.Settle()).Contains(text)) break;
-            return screen;
-        }
-
         /// <summary>Starts the app, opens the sign-in screen from the header's profile icon, signs in on the browser's page.</summary>
-        static string SignIn(string form = "username=1042QSRL&password=Claire-2026")
-        {
-            AppHost.Start();
-            AppHost.Do("tap Menu");
-            Assert.Contains("[Se connecter]", AppHost.Do("tap ic_mon_profil"));
-            DeviceServices.BrowserForm = form;
-            AppHost.Do("tap Se connecter");
-            return Until("Mes dons");
-        }
+        static string SignIn(string form = "username=1042QSRL&password=Claire-2026") => AppHost.SignIn(form);
 
         /// <summary>Types in the n-th field of the screen that bears this placeholder (the password fields share theirs).</summary>
         static void Type(string placeholder, int n, string text) => UiThread.Run(() =>

@@ -23,23 +23,11 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         const string Claire = "username=1042QSRL&password=Claire-2026", Thomas = "username=2077BRNT&password=Thomas-2026";
         static readonly HttpClient http = new HttpClient();
 
-        static string Until(string text)
-        {
-            string screen = null;
-            for (var end = DateTime.Now.AddSeconds(15); DateTime.Now < end; Thread.Sleep(200))
-                if ((screen = Touch.Settle()).Contains(text)) break;
-            return screen;
-        }
-
         static string SignIn(string form)
         {
             // A new run of the app: the profile schedules its reminders once a run.
             typeof(Quasarel.AppDonneur.Core.ViewModels.ProfileViewModel).GetField("_hasSentNotif", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
-            AppHost.Start();
-            AppHost.Do("tap ic_mon_profil");
-            DeviceServices.BrowserForm = form;
-            AppHost.Do("tap Se connecter");
-            return Until("Mes dons");
+            return AppHost.SignIn(form);
         }
 
         /// <summary>Starts of the collect's booked slots, on the server.</summary>
@@ -53,7 +41,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         /// <summary>On the calendar: taps its open day of this rank, then that day's first free slot; returns the slot's time.</summary>
         static string PickSlot(int day = 0)
         {
-            var screen = Until("dim.");
+            var screen = AppHost.Until("dim.");
             screen = AppHost.Do("tap " + Regex.Matches(screen, @"^\[(\d+)\]$", RegexOptions.Multiline)[day].Groups[1].Value);
             var time = Regex.Match(screen, @"^\d{1,2}:\d{2}$", RegexOptions.Multiline).Value;
             Assert.DoesNotContain("[Valider] (inactif)", AppHost.Do("tap " + time));
@@ -78,7 +66,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             AppHost.Do("tap Prendre rendez-vous");
             if (type != null)
             {
-                Until("dim.");
+                AppHost.Until("dim.");
                 Assert.Contains("pickerDummy: [" + type + "]", AppHost.Do("pick pickerDummy " + type));
                 Assert.Contains(DateTime.Today.AddMonths(1).ToString("MMMM yyyy"), AppHost.Do("tap ic_next_grey.png"), StringComparison.OrdinalIgnoreCase);
             }
@@ -131,7 +119,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         {
             SignIn(Thomas);
             AppHost.Do("tap Mes lieux favoris");
-            Until("Je prends rendez-vous");
+            AppHost.Until("Je prends rendez-vous");
             AppHost.Do("tap Je prends rendez-vous");
             PickSlot();
             var screen = AppHost.Do("tap Valider");
@@ -166,7 +154,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         public void ALinkToACollectWithoutFreeSlotSaysSo(string link, string message, string touch, string then)
         {
             AppHost.Start(link);
-            Assert.Contains(message, Until(message));
+            Assert.Contains(message, AppHost.Until(message));
             Assert.Contains(then, AppHost.Do(touch) + AppHost.Outside());
         }
 
@@ -259,7 +247,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         {
             SignIn(Claire);
             AppHost.Do("tap Mes lieux favoris");
-            Until("Je fais une promesse de don");
+            AppHost.Until("Je fais une promesse de don");
             var screen = AppHost.Do("tap Je fais une promesse de don");
             Assert.Contains("Nom: [Martin]", screen);
             Assert.Contains("Code postal: [75011]", screen);

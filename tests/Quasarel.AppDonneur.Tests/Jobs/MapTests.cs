@@ -155,9 +155,10 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             AppHost.Start();
             Assert.DoesNotContain("Ajouter à mes lieux favoris", AppHost.Do("tap Montparnasse"));
             AppHost.Do("back");
-            SignIn("1042QSRL", "Claire-2026");
+            AppHost.SignIn();
             try
             {
+                AppHost.Do("tap Où donner ?");
                 Assert.DoesNotContain("Ajouter à mes lieux favoris", AppHost.Do("tap Mairie du 11e"));
                 AppHost.Do("back");
                 AppHost.Do("tap Montparnasse");
@@ -182,23 +183,5 @@ namespace Quasarel.AppDonneur.Tests.Jobs
 
         static MapViewModel Map() => (MapViewModel)UiThread.Run(() => TextScreen.CurrentPage().BindingContext);
 
-        /// <summary>Signs in as the sign-in page's return does: the donor fills the browser's sign-in form, the app takes the return address.</summary>
-        static void SignIn(string user, string password)
-        {
-#pragma warning disable CS0612
-            var auth = App.Container.Resolve<IAuthentificationService>();
-            UiThread.Run(() => auth.LoginAsUserAsync());
-            var page = new Uri(AppHost.Outside().Split('\n').Last(l => l.StartsWith("navigateur: ")).Substring(12));
-            var form = page.Query.TrimStart('?').Split('&').Select(p => p.Split('=')).ToDictionary(p => p[0], p => Uri.UnescapeDataString(p[1].Replace('+', ' ')));
-            form["username"] = user;
-            form["password"] = password;
-            using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
-            {
-                var back = http.PostAsync(page.GetLeftPart(UriPartial.Path), new FormUrlEncodedContent(form)).Result.Headers.Location.ToString();
-                UiThread.Run(() => auth.ProcessUserAuth(back));
-            }
-            App.Container.Resolve<IProfileService>().LoadDonneurAsync().Wait();
-#pragma warning restore CS0612
-        }
     }
 }
