@@ -24,14 +24,6 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             return AppHost.Do("tap " + entry);
         }
 
-        /// <summary>The screen once it shows the text (work that only animates leaves the screen still for a while).</summary>
-        static string Until(string text)
-        {
-            string screen = AppHost.Do("screen");
-            for (int i = 0; i < 20 && !screen.Contains(text); i++, Thread.Sleep(200)) screen = AppHost.Do("screen");
-            return screen;
-        }
-
         /// <summary>The stand-in server stops (the device is offline for the app) until AppHost.StartServer.</summary>
         static void ServerDown() => AppHost.StopServer();
 
@@ -164,7 +156,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
 
             AppHost.Do("back");
             AppHost.Do("type \"Rechercher une question\" REDON");
-            Assert.Contains("* Quand puis-je redonner mon sang ?", Until("redonner"));
+            Assert.Contains("* Quand puis-je redonner mon sang ?", AppHost.Until("redonner"));
             screen = AppHost.Do("tap Quand puis-je redonner mon sang ?");
             Assert.Contains("Attendez au moins huit semaines entre deux dons de sang.", screen);
         }
