@@ -10,9 +10,6 @@ namespace Microsoft.AppCenter
     {
         private static volatile bool _enabled = true;
 
-        /// <summary>The secret of the last Start call.</summary>
-        public static string AppSecret { get; private set; }
-
         /// <summary>The modules started so far, each once.</summary>
         public static List<Type> StartedServices { get; } = new List<Type>();
 
@@ -20,7 +17,6 @@ namespace Microsoft.AppCenter
         {
             lock (StartedServices)
             {
-                AppSecret = appSecret;
                 foreach (var service in services)
                     if (!StartedServices.Contains(service))
                         StartedServices.Add(service);

@@ -21,7 +21,6 @@ namespace MediaManager
         string MediaUri { get; set; }
         string Title { get; set; }
         string Album { get; set; }
-        string Artist { get; set; }
         string ImageUri { get; set; }
         TimeSpan Duration { get; set; }
     }
@@ -34,7 +33,6 @@ namespace MediaManager
         public string MediaUri { get; set; }
         public string Title { get; set; }
         public string Album { get; set; }
-        public string Artist { get; set; }
         public string ImageUri { get; set; }
         /// <summary>Zero when unknown: the item then plays until paused, stopped or skipped.</summary>
         public TimeSpan Duration { get; set; }
@@ -44,8 +42,6 @@ namespace MediaManager
     {
         public int CurrentIndex { get; set; } = -1;
         public IMediaItem Current => CurrentIndex >= 0 && CurrentIndex < Count ? this[CurrentIndex] : null;
-        public bool HasNext => CurrentIndex + 1 < Count;
-        public bool HasPrevious => CurrentIndex > 0;
     }
 
     public class StateChangedEventArgs : EventArgs
@@ -89,10 +85,5 @@ namespace MediaManager
         event EventHandler<PositionChangedEventArgs> PositionChanged;
         event EventHandler<MediaItemEventArgs> MediaItemChanged;
         event EventHandler<MediaItemEventArgs> MediaItemFinished;
-    }
-
-    public static class MediaManagerExtensions
-    {
-        public static bool IsPlaying(this IMediaManager mediaManager) => mediaManager.State == MediaPlayerState.Playing;
     }
 }

@@ -37,8 +37,6 @@ namespace Xamarin.Forms.Maps
 
         public double Kilometers => Meters / 1000;
 
-        public double Miles => Meters / MetersPerMile;
-
         public static Distance FromKilometers(double kilometers) => new Distance(kilometers * 1000);
 
         public static Distance FromMiles(double miles) => new Distance(miles * MetersPerMile);
