@@ -2,6 +2,7 @@ using System;
 using System.Windows.Input;
 using MediaManager;
 using Quasarel.AppDonneur.Core.Converters;
+using Quasarel.AppDonneur.Core.Extensions;
 using Quasarel.AppDonneur.Core.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Shapes;
@@ -192,7 +193,7 @@ namespace Quasarel.AppDonneur.Core.Controls
         private void OnPositionChanged(TimeSpan position)
         {
             var duration = _player.Duration;
-            _timeCode.Text = $"{position:m\\:ss} / {duration:m\\:ss}";
+            _timeCode.Text = $"{position.ToMinutesSecondsString()} / {duration.ToMinutesSecondsString()}";
             if (_isDragging)
                 return;
             _slider.Maximum = Math.Max(1, duration.TotalSeconds);

@@ -102,9 +102,8 @@ namespace Quasarel.AppDonneur.Core.Services
             // Both sides are lowercased so the match ignores case. A null search value throws.
             searchValue = searchValue.ToLower();
             // Each space-separated word is matched on its own, so a question matches if any one
-            // word is a substring of any of its keywords. Consecutive spaces produce empty words,
-            // and those match every question that has a keyword.
-            var splittedQuestionQuery = searchValue.Split(' ');
+            // word is a substring of any of its keywords. Spaces make no empty words.
+            var splittedQuestionQuery = searchValue.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
             return _flatQuestions.Where(q => q.Entity.Mots_cles != null && splittedQuestionQuery.Any(s => q.Entity.Mots_cles.Values.Select(m => m.Value.ToLower()).Any(m => m.Contains(s)))).ToList();
         }

@@ -82,7 +82,7 @@ namespace Quasarel.AppDonneur.Core.ViewModels
             if (_profileService.IsConnected)
             {
                 await NavigationService.NavigateToInsideParentAsync<ProfileViewModel>();
-                await NavigationService.RemoveBackStackAsync();
+                await NavigationService.RemoveBackStackExceptRootAsync();
             }
         }
 #pragma warning restore CS0618

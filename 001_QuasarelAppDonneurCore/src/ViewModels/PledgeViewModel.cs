@@ -226,7 +226,8 @@ namespace Quasarel.AppDonneur.Core.ViewModels
                 TypeDonSang = typeDon && ((FieldSwitch)_form[_formFieldTypeDonSangKey]).IsToggled,
                 TypeDonPlasma = typeDon && ((FieldSwitch)_form[_formFieldTypeDonPlasmaKey]).IsToggled,
                 TypeDonPlaquettes = typeDon && ((FieldSwitch)_form[_formFieldTypeDonPlaquettesKey]).IsToggled,
-                GuidDonneur = _profileService.IsConnected ? _profileService.Profile.GuidDonneur : (Guid?)null,
+                // The donor API v4 fills Duid, the older ones GuidDonneur.
+                GuidDonneur = !_profileService.IsConnected ? (Guid?)null : Guid.TryParse(_profileService.Profile.Duid, out var duid) ? duid : _profileService.Profile.GuidDonneur,
                 LpCode = Parameter?.Place?.LpCode,
                 GroupCode = Parameter?.Place?.GroupCode,
                 IdCollecte = (int?)Parameter?.Collect?.Id

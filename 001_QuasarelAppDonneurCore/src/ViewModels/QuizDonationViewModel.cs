@@ -207,6 +207,23 @@ namespace Quasarel.AppDonneur.Core.ViewModels
 
             // Hack pour forcer à rafraîchir le bouton SUIVANT une fois les réponses chargées (bug de la lib carousel view)
             NotifyPropertyChanged(nameof(NextButtonOpacity));
+
+            // The step is shared with the other step pages: only the page on screen answers its clicks.
+            if(_currentStep != null)
+            {
+                _currentStep.OnAnswerSelected -= OnAnswerSelected;
+                _currentStep.OnAnswerSelected += OnAnswerSelected;
+            }
+        }
+
+        public override void ViewDisappearing()
+        {
+            base.ViewDisappearing();
+
+            if(_currentStep != null)
+            {
+                _currentStep.OnAnswerSelected -= OnAnswerSelected;
+            }
         }
 
         public async Task OnAnswerClickAsync(QuizQuestion quizQuestion, QuizAnswer quizAnswer)
