@@ -50,8 +50,9 @@ namespace Quasarel.TextDevice
         /// username=...&amp;password=...); QUASAREL_BROWSER_FORM when set. Null: the user leaves the page as it is.</summary>
         public static string BrowserForm = Environment.GetEnvironmentVariable("QUASAREL_BROWSER_FORM");
 
-        /// <summary>The image file the gallery hands when the user picks a photo (null: the user cancels).</summary>
-        public static string PickedPhoto;
+        /// <summary>The image file of QUASAREL_PHOTO: the picture the user chooses in the gallery and the scene the camera
+        /// shows (unset: the user cancels the gallery, the camera shows nothing).</summary>
+        public static string Photo => Environment.GetEnvironmentVariable("QUASAREL_PHOTO");
 
         /// <summary>Same registrations and lifetimes as MainActivity.RegisterSpecific.</summary>
         public static void RegisterSpecific(ContainerBuilder builder)
@@ -237,13 +238,13 @@ namespace Quasarel.TextDevice
         }
     }
 
-    /// <summary>The gallery: hands the image file DeviceServices.PickedPhoto as JPEG bytes.</summary>
+    /// <summary>The gallery: hands the image file DeviceServices.Photo as JPEG bytes.</summary>
     public class MediaPickerService : IMediaPickerService
     {
         public Task<byte[]> PickPhotoAsync()
         {
-            if (DeviceServices.PickedPhoto == null) return Task.FromResult<byte[]>(null);
-            using (var codec = SKCodec.Create(DeviceServices.PickedPhoto))
+            if (DeviceServices.Photo == null) return Task.FromResult<byte[]>(null);
+            using (var codec = SKCodec.Create(DeviceServices.Photo))
             using (var bitmap = SKBitmap.Decode(codec))
             using (var image = SKImage.FromBitmap(bitmap))
             using (var data = image.Encode(SKEncodedImageFormat.Jpeg, 100))

@@ -14,6 +14,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Essentials;
 using XDevice = Xamarin.Forms.Device;
 
@@ -113,6 +114,7 @@ namespace Quasarel.TextDevice
             DependencyService.Register<IDeserializer, PropertiesStore>();
             EssentialsHost.Open = uri => OpenUri(uri);
             EssentialsHost.Shared = r => Hand("partage: " + string.Join(" | ", new[] { r.Title, r.Text, r.Uri }.Where(t => t != null)));
+            CameraView.Sensor = (lens, flash) => (DeviceServices.Photo == null ? null : File.ReadAllBytes(DeviceServices.Photo), 0);
         }
 
         public bool IsInvokeRequired => !UiThread.IsCurrent;

@@ -155,7 +155,7 @@ namespace Quasarel.TextDevice
                                 Add(spots, layer, span, "  lien: " + span.Text, span.Text, () => tap.SendTapped(label));
                     return;
                 case Button button:
-                    Add(spots, layer, button, "[" + button.Text + "]" + (button.IsEnabled ? "" : " (inactif)"), button.Text, touch);
+                    Add(spots, layer, button, "[" + (Chosen(button) ? "*" + button.Text + "*" : button.Text) + "]" + (button.IsEnabled ? "" : " (inactif)"), button.Text, touch);
                     return;
                 case Entry entry:
                     Add(spots, layer, entry, Field(entry.Placeholder ?? entry.StyleId, entry.IsPassword ? new string('•', (entry.Text ?? "").Length) : entry.Text), entry.Placeholder, touch);
@@ -207,6 +207,11 @@ namespace Quasarel.TextDevice
                 Add(spots, layer, element, "[" + name + "]", name, touch);
             }
         }
+
+        /// <summary>An item of a bindable list drawn filled while another item of it is drawn outlined (transparent): the
+        /// chosen one, shown as a selected tab is.</summary>
+        static bool Chosen(Button button) => button.Parent is Layout<View> list && BindableLayout.GetItemsSource(list) != null
+            && button.BackgroundColor.A > 0 && list.Children.OfType<Button>().Any(b => b.BackgroundColor.A == 0);
 
         static string ImageFile(Element element) => (((element as Image)?.Source ?? (element as ImageButton)?.Source) as FileImageSource)?.File
             ?? ((IElementController)element).LogicalChildren.Select(ImageFile).FirstOrDefault(f => f != null);

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Xamarin.Forms;
 
@@ -20,7 +21,7 @@ namespace Quasarel.TextDevice
         public static Action PopPopup;
 
         const string Missing = "introuvable: ";
-        const string Help = "commandes: screen | tap TEXTE | type CHAMP TEXTE | enter CHAMP | pick CHAMP CHOIX | back | link URI | sleep | resume | quit (CHAMP entre guillemets s'il a des espaces)";
+        const string Help = "commandes: screen | tap TEXTE | type CHAMP TEXTE | enter CHAMP | pick CHAMP CHOIX | back | link URI | push TITRE TEXTE [LIEN] | sleep | resume | quit (CHAMP entre guillemets s'il a des espaces; TEXTE#2 pour le 2e de plusieurs textes égaux)";
 
         /// <summary>Shows the screen and runs the touches read from input until quit or the end of input.</summary>
         public static void Run(TextReader input, TextWriter output)
@@ -36,7 +37,8 @@ namespace Quasarel.TextDevice
                 if (always || screen != shown) output.WriteLine(screen + Environment.NewLine);
                 shown = screen;
             }
-            UiThread.Crashed = e => { lock (gate) output.WriteLine("!! " + e); };
+            // Not under the gate: a touch holds it while it waits on the main thread.
+            UiThread.Crashed = e => output.WriteLine("!! " + e);
             lock (gate) Show(false);
             using (new Timer(_ => { if (Monitor.TryEnter(gate)) try { Show(false); } finally { Monitor.Exit(gate); } }, null, 500, 500))
             {
@@ -123,6 +125,10 @@ namespace Quasarel.TextDevice
                     if (Link == null) return "aucune application ne prend ce lien";
                     Link(uri);
                     return null;
+                case "push":
+                    if (words.Count < 3) return Help;
+                    FirebaseNotificationService.Receive(words[1], words[2], words.Count > 3 ? words[3] : null);
+                    return null;
                 case "sleep": Sleep(); return "(application en arrière-plan)";
                 case "resume": Resume(); return null;
                 default: return Help;
@@ -145,14 +151,18 @@ namespace Quasarel.TextDevice
             return words;
         }
 
-        /// <summary>The spot of the top layer whose text is the given one (or else contains it).</summary>
+        /// <summary>The spot of the top layer whose text is the given one (or else contains it); "TEXT#2" is the second of them.</summary>
         static Spot Find(string text, Func<Spot, bool> usable)
         {
+            Match numbered = Regex.Match(text, "^(.+)#([0-9]+)$");
+            int n = numbered.Success ? int.Parse(numbered.Groups[2].Value) : 1;
+            if (numbered.Success) text = numbered.Groups[1].Value;
             List<Spot> spots = TextScreen.Spots();
             int top = spots.Count == 0 ? 0 : spots.Max(s => s.Layer);
             var candidates = spots.Where(s => s.Layer == top && s.Text != null && usable(s)).ToList();
-            return candidates.FirstOrDefault(s => string.Equals(s.Text.Trim(), text, StringComparison.CurrentCultureIgnoreCase))
-                ?? candidates.FirstOrDefault(s => s.Text.IndexOf(text, StringComparison.CurrentCultureIgnoreCase) >= 0);
+            var equal = candidates.Where(s => string.Equals(s.Text.Trim(), text, StringComparison.CurrentCultureIgnoreCase)).ToList();
+            return (equal.Count > 0 ? equal : candidates.Where(s => s.Text.IndexOf(text, StringComparison.CurrentCultureIgnoreCase) >= 0))
+                .ElementAtOrDefault(n - 1);
         }
 
         /// <summary>A field of the top layer by its placeholder or title, or by its x:Name.</summary>

@@ -194,7 +194,7 @@ v4.MapDelete("lieuxprelevement", async (HttpRequest r) =>
     var b = await Body(r);
     return AsDonor(r, d => Favorite(d, b, false));
 });
-// Donation pledges (no sign-in needed), kept with their id.
+// Donation pledges (no sign-in needed), kept with their id and printed.
 var pledges = new List<JsonObject>();
 v4.MapPost("Promesse", async (HttpRequest r) =>
 {
@@ -202,6 +202,7 @@ v4.MapPost("Promesse", async (HttpRequest r) =>
     if (S(b["Nom"]) == "" || S(b["Prenom"]) == "" || S(b["Email"]) == "") return Results.BadRequest();
     pledges.Add(b);
     b["Id"] = pledges.Count;
+    app.Logger.LogInformation("Promesse {Pledge}", b.ToJsonString());
     return J(new JsonObject { ["Id"] = pledges.Count });
 });
 v4.MapGet("Reference/Pays", () => J(new JsonObject(countries.Select(c => KeyValuePair.Create(c.Key, (JsonNode?)S(c.Value!["name"]))))));

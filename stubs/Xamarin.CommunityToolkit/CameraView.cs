@@ -69,13 +69,16 @@ namespace Xamarin.CommunityToolkit.UI.Views
             set => SetValue(IsAvailableProperty, value);
         }
 
-        /// <summary>Takes a photo (video is not recorded headless) and raises MediaCaptured with it; without an available camera nothing is captured.</summary>
+        /// <summary>Takes a photo (video is not recorded headless) and raises MediaCaptured with it; without an available camera
+        /// or an image from the sensor nothing is captured.</summary>
         public void Shutter()
         {
             var sensor = Sensor;
             if (!IsAvailable || sensor == null || CaptureMode == CameraCaptureMode.Video)
                 return;
             var (image, rotation) = sensor(CameraOptions, FlashMode);
+            if (image == null)
+                return;
             MediaCaptured?.Invoke(this, new MediaCapturedEventArgs(image, rotation));
         }
     }

@@ -1,6 +1,7 @@
 // Stands in for Xamarin.Essentials 1.8.1 on this machine: only the members the Core calls, with the served signatures
 // and declaring types; device features go to the device stand-in through EssentialsHost.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Threading.Tasks;
 
@@ -14,10 +15,21 @@ namespace Xamarin.Essentials
         /// <summary>Shows the share sheet (Share).</summary>
         public static Action<ShareTextRequest> Shared = r => Console.WriteLine("[partage] " + r.Title + " " + r.Text + " " + r.Uri);
         public static NetworkAccess NetworkAccess = NetworkAccess.Internet;
-        /// <summary>The device position: Paris by default, null when the device has none.</summary>
-        public static Location Position = new Location(48.8566, 2.3522);
+        /// <summary>The phone's position and location setting for the run: QUASAREL_POSITION holds "latitude,longitude"
+        /// (Paris when unset), or "refused" when the user refuses location.</summary>
+        static string PositionSetting => Environment.GetEnvironmentVariable("QUASAREL_POSITION");
+
+        public static Location Position
+        {
+            get
+            {
+                string[] parts = (PositionSetting ?? "48.8566,2.3522").Split(',');
+                return new Location(double.Parse(parts[0], CultureInfo.InvariantCulture), double.Parse(parts[1], CultureInfo.InvariantCulture));
+            }
+        }
+
         /// <summary>The location permission; a request answers it too (Denied: the user refuses).</summary>
-        public static PermissionStatus LocationPermission = PermissionStatus.Granted;
+        public static PermissionStatus LocationPermission => PositionSetting == "refused" ? PermissionStatus.Denied : PermissionStatus.Granted;
     }
 
     public enum NetworkAccess { Unknown, None, Local, ConstrainedInternet, Internet }
@@ -59,8 +71,7 @@ namespace Xamarin.Essentials
         {
             if (EssentialsHost.LocationPermission != PermissionStatus.Granted)
                 throw new PermissionException("LocationWhenInUse permission was not granted: " + EssentialsHost.LocationPermission);
-            Location p = EssentialsHost.Position;
-            return Task.FromResult(p == null ? null : new Location(p.Latitude, p.Longitude) { Timestamp = DateTimeOffset.UtcNow });
+            return Task.FromResult(EssentialsHost.Position);
         }
     }
 

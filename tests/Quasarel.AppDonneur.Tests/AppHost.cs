@@ -1,6 +1,7 @@
 // Boots the app as example/ does (the host's start), against the stand-in server started for the test run,
 // and does the user's touches on the device stand-in.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
@@ -25,6 +26,9 @@ namespace Quasarel.AppDonneur.Tests
 
         public static string ServerUrl => $"http://127.0.0.1:{port}";
 
+        /// <summary>What the stand-in server printed (what it keeps of what the app writes).</summary>
+        public static readonly List<string> ServerLog = new List<string>();
+
         /// <summary>The app picks its addresses once a process: point them at the stand-in server before any test runs.</summary>
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void PointAtServer() => Environment.SetEnvironmentVariable("QUASAREL_SERVER", ServerUrl);
@@ -40,7 +44,7 @@ namespace Quasarel.AppDonneur.Tests
             var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
             foreach (var a in new[] { dll, "--urls", ServerUrl }.Concat(args)) info.ArgumentList.Add(a);
             server = Process.Start(info);
-            server.OutputDataReceived += (s, e) => { };
+            server.OutputDataReceived += (s, e) => { lock (ServerLog) ServerLog.Add(e.Data); };
             server.BeginOutputReadLine();
             using (var http = new HttpClient())
                 for (int i = 0; ; i++)
@@ -70,6 +74,7 @@ namespace Quasarel.AppDonneur.Tests
             {
                 CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.GetCultureInfo("fr-FR");
                 Platform.Init();
+                MediaManager.CrossMediaManager.Current.Init();
                 TextScreen.Popups = () => PopupNavigation.Instance.PopupStack;
                 Touch.PopPopup = () => PopupNavigation.Instance.PopAsync();
                 AppDomain.CurrentDomain.ProcessExit += (s, e) => StopServer();

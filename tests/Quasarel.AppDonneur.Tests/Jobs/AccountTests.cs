@@ -28,16 +28,16 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         /// <summary>Starts the app, opens the sign-in screen from the header's profile icon, signs in on the browser's page.</summary>
         static string SignIn(string form = "username=1042QSRL&password=Claire-2026") => AppHost.SignIn(form);
 
-        /// <summary>Types in the n-th field of the screen that bears this placeholder (the password fields share theirs).</summary>
-        static void Type(string placeholder, int n, string text) => UiThread.Run(() =>
-            ((InputView)TextScreen.Spots().Where(s => s.Element is InputView && s.Text == placeholder).ElementAt(n).Element).Text = text);
-
         [Fact]
         public void SignInFromTheHeaderShowsTheProfileThenTheHeaderOpensIt()
         {
             var screen = SignIn();
             Assert.Contains("Mme Claire Martin", screen);
             Assert.Contains("navigateur: " + AppHost.ServerUrl + "/connect/authorize", AppHost.Outside());
+            // The sign-in pages are gone, the tab's own page stays under the profile.
+            screen = AppHost.Do("back");
+            Assert.Contains("À propos", screen);
+            Assert.DoesNotContain("[Se connecter]", screen);
             AppHost.Do("tap Où donner");
             Assert.Contains("Mes dons", AppHost.Do("tap ic_mon_profil"));
         }
@@ -83,15 +83,13 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         [InlineData("Prendre une photo")]
         public void DonorCardPhotoIsCroppedSavedAndShownThenTheCardIsExportedToPdf(string source)
         {
+            // The picture the user has: chosen in the gallery, or in front of the camera.
+            var file = Path.Combine(Path.GetTempPath(), "quasarel-tests", "photo.jpg");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
             using (var bitmap = new SKBitmap(400, 300))
             using (var data = bitmap.Encode(SKEncodedImageFormat.Jpeg, 90))
-            {
-                DeviceServices.PickedPhoto = Path.Combine(Path.GetTempPath(), "quasarel-tests", "photo.jpg");
-                Directory.CreateDirectory(Path.GetDirectoryName(DeviceServices.PickedPhoto));
-                File.WriteAllBytes(DeviceServices.PickedPhoto, data.ToArray());
-                var shot = data.ToArray();
-                Xamarin.CommunityToolkit.UI.Views.CameraView.Sensor = (options, flash) => (shot, 90);
-            }
+                File.WriteAllBytes(file, data.ToArray());
+            Environment.SetEnvironmentVariable("QUASAREL_PHOTO", file);
             SignIn();
             var screen = AppHost.Do("tap Ma carte donneur");
             // The card's photo button: add, or change the photo a former test saved.
@@ -160,9 +158,9 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         {
             SignIn("username=2077BRNT&password=Thomas-2026");
             AppHost.Do("tap Modifier mon mot de passe");
-            Type("Mot de passe", 0, old);
-            Type("Mot de passe", 1, password);
-            Type("Confirmez le mot de passe", 0, confirm);
+            AppHost.Do("type \"Mot de passe\" " + old);
+            AppHost.Do("type \"Mot de passe#2\" " + password);
+            AppHost.Do("type \"Confirmez le mot de passe\" " + confirm);
             Assert.Contains(message, AppHost.Do("tap Je valide"));
         }
 
@@ -173,9 +171,9 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             foreach (var (old, password) in new[] { ("Thomas-2026", "Thomas-2027"), ("Thomas-2027", "Thomas-2026") })
             {
                 AppHost.Do("tap Modifier mon mot de passe");
-                Type("Mot de passe", 0, old);
-                Type("Mot de passe", 1, password);
-                Type("Confirmez le mot de passe", 0, password);
+                AppHost.Do("type \"Mot de passe\" " + old);
+                AppHost.Do("type \"Mot de passe#2\" " + password);
+                AppHost.Do("type \"Confirmez le mot de passe\" " + password);
                 Assert.Contains("Votre demande a bien été envoyée.", AppHost.Do("tap Je valide"));
                 Assert.Contains("Mes dons", AppHost.Do("tap OK"));
             }

@@ -252,6 +252,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             Assert.Contains("Nom: [Martin]", screen);
             Assert.Contains("Code postal: [75011]", screen);
             Assert.Contains("Votre demande a bien été envoyée.", FillPledge("75011", "0612345678"));
+            lock (AppHost.ServerLog) Assert.Contains(AppHost.ServerLog, l => l != null && l.Contains("\"GuidDonneur\":\"6f1c2b7e-3d41-4c0e-9a55-1b2f7c9d0a11\""));
         }
     }
 }

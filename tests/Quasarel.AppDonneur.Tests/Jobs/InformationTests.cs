@@ -7,7 +7,6 @@ using Autofac;
 using MediaManager;
 using Quasarel.AppDonneur.Core;
 using Quasarel.AppDonneur.Core.Services.Contracts;
-using Quasarel.TextDevice;
 using Xunit;
 
 namespace Quasarel.AppDonneur.Tests.Jobs
@@ -98,7 +97,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             var player = CrossMediaManager.Current;
             var screen = Menu("Podcasts");
             Assert.Contains("Mon premier don | 7:00", screen);
-            Assert.Contains("Le plasma, ce médicament | 10:00", screen);
+            Assert.Contains("Le plasma, ce médicament | 60:05", screen);
 
             screen = AppHost.Do("tap Dans les coulisses d'une collecte");
             Assert.Contains("Une journée avec l'équipe mobile.", screen);
@@ -114,6 +113,8 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             Assert.Equal(MediaPlayerState.Playing, player.State);
 
             AppHost.Do("tap Suivant");
+            // The time code follows the player's position, once a second.
+            Assert.Contains(" / 60:05", AppHost.Until(" / 60:05"));
             Assert.Equal("Le plasma, ce médicament", player.Queue.Current.Title);
             AppHost.Do("tap Suivant");
             Assert.Equal("Le plasma, ce médicament", player.Queue.Current.Title);
@@ -129,14 +130,6 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             Assert.Contains("* Deezer", screen);
             AppHost.Do("tap Spotify");
             Assert.Contains("ouvre: https://open.spotify.com/show/les-voix-du-don", AppHost.Outside());
-        }
-
-        [Fact]
-        public void PodcastsDeepLinkOpensTheShowInTheMenuTab()
-        {
-            var screen = AppHost.Start("quasarel://podcasts?Id=1701");
-            Assert.Contains("Dans les coulisses d'une collecte | 13:00", screen);
-            Assert.Contains("onglet: *Menu*", screen);
         }
 
         [Fact]
@@ -161,18 +154,10 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             Assert.Contains("Attendez au moins huit semaines entre deux dons de sang.", screen);
         }
 
-        [Fact]
-        public void FaqDeepLinkShowsTheQuestionAlone()
-        {
-            var screen = AppHost.Start("quasarel://faq?Id_Question=sang-age");
-            Assert.Contains("Quel âge faut-il avoir pour donner son sang ?", screen);
-            Assert.Contains("Il faut avoir entre 18 et 70 ans.", screen);
-            Assert.DoesNotContain("onglet:", screen);
-        }
-
         [Theory]
         [InlineData("jeun", "sang-manger")]
         [InlineData("SPORT", "sang-sport")]
+        [InlineData("sport ", "sang-sport")]
         [InlineData("sport plasma", "sang-sport,plasma-duree")]
         [InlineData("pla", "plasma-duree,plaquettes-frequence")]
         [InlineData("greffe", "")]
@@ -209,24 +194,15 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         }
 
         [Fact]
-        public void AboutVersionSevenTapsDeveloperSettingsLegalNoticeMailAndTerms()
+        public void AboutVersionLegalNoticeMailAndTerms()
         {
-            var screen = Menu("À propos");
-            Assert.Contains("Version 5.0.0", screen);
-            var version = TextScreen.Spots().First(s => s.Text == "Version 5.0.0");
-            for (int i = 0; i < 6; i++) UiThread.Run(version.Touch);
-            Assert.DoesNotContain("Paramètres développeur", AppHost.Do("screen"));
-            AppHost.Do("tap Version 5.0.0");
-            screen = AppHost.Do("tap Paramètres développeur");
-            Assert.Contains("[Test notif. locale instantanée]", screen);
-
-            AppHost.Do("back");
+            Assert.Contains("Version 5.0.0", Menu("À propos"));
             AppHost.Do("tap Mentions légales");
             AppHost.Do("tap Nous écrire");
             Assert.Contains("ouvre: mailto:", AppHost.Outside());
 
             AppHost.Do("back");
-            screen = AppHost.Do("tap Conditions générales d'utilisation");
+            var screen = AppHost.Do("tap Conditions générales d'utilisation");
             Assert.Contains("[web]", screen);
             Assert.Contains("1. Objet", screen);
         }

@@ -8,7 +8,6 @@ using Quasarel.AppDonneur.Core;
 using Quasarel.AppDonneur.Core.Services.Contracts;
 using Quasarel.AppDonneur.Core.ViewModels;
 using Quasarel.TextDevice;
-using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 using Xunit;
@@ -37,7 +36,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         [Fact]
         public void RefusedLocationSearchesAroundTheDefaultPositionAndTheEmptyAreaSaysSo()
         {
-            EssentialsHost.LocationPermission = PermissionStatus.Denied;
+            Environment.SetEnvironmentVariable("QUASAREL_POSITION", "refused");
             try
             {
                 var screen = AppHost.Start();
@@ -45,7 +44,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
                 Assert.Contains("0 résultat", screen);
                 Assert.Equal(MapViewModel.DEFAULT_POSTION, Map().UserPosition);
             }
-            finally { EssentialsHost.LocationPermission = PermissionStatus.Granted; }
+            finally { Environment.SetEnvironmentVariable("QUASAREL_POSITION", null); }
         }
 
         [Fact]

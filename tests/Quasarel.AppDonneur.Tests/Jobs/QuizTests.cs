@@ -1,21 +1,13 @@
 using System;
 using System.IO;
-using System.Linq;
+using System.Text.RegularExpressions;
 using System.Text.Json.Nodes;
-using Quasarel.TextDevice;
 using Xunit;
 
 namespace Quasarel.AppDonneur.Tests.Jobs
 {
     public class QuizTests
     {
-        /// <summary>Taps the n-th (from 1) button reading this text, as when the same answer stands under several questions.</summary>
-        static string Tap(string text, int n)
-        {
-            UiThread.Run(() => TextScreen.Spots().Where(s => s.Touch != null && s.Text?.Trim() == text).ElementAt(n - 1).Touch());
-            return AppHost.Do("screen");
-        }
-
         /// <summary>Home, tab "Puis-je donner ?", the donation type, and the first step answered (a man of age and weight).</summary>
         static string FirstStepAnswered(string type)
         {
@@ -23,8 +15,8 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             AppHost.Do("tap Puis-je donner ?");
             AppHost.Do("tap " + type);
             AppHost.Do("tap Un homme");
-            Tap("Oui", 1);
-            Tap("Oui", 2);
+            AppHost.Do("tap Oui");
+            AppHost.Do("tap Oui#2");
             return AppHost.Do("tap Suivant");
         }
 
@@ -32,8 +24,8 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         static string TravelStep()
         {
             FirstStepAnswered("Don de plaquettes");
-            Tap("Non", 1);
-            return Tap("Oui", 2);
+            AppHost.Do("tap Non");
+            return AppHost.Do("tap Oui#2");
         }
 
         /// <summary>The taps choosing the place, the return date so many days ago, and the result.</summary>
@@ -53,21 +45,21 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             Assert.Contains("POIDS", screen);
             Assert.Contains("Information Poids", AppHost.Do("tap Plus d'informations"));
             AppHost.Do("tap OK");
-            AppHost.Do("tap Une femme");
-            Tap("Oui", 1);
-            Tap("Oui", 2);
+            Assert.Contains("[*Une femme*]", AppHost.Do("tap Une femme"));
+            AppHost.Do("tap Oui");
+            AppHost.Do("tap Oui#2");
             screen = AppHost.Do("tap Suivant");
             Assert.Contains("GROSSESSE", screen);
             Assert.Contains("POIDS", AppHost.Do("tap Précédent"));
             AppHost.Do("tap Suivant");
-            Tap("Non", 1);
-            Tap("Non", 2);
-            Tap("Non", 3);
+            AppHost.Do("tap Non");
+            AppHost.Do("tap Non#2");
+            AppHost.Do("tap Non#3");
             Assert.Contains("VOYAGES", AppHost.Do("tap Suivant"));
             AppHost.Do("tap Non");
             screen = AppHost.Do("tap Suivant");
             Assert.Contains("vous pouvez donner", screen);
-            screen = Tap("Où donner ?", 1);
+            screen = AppHost.Do("tap Où donner ?");
             Assert.Contains("onglet: *Où donner ?*", screen);
             Assert.Contains("résultats", screen);
         }
@@ -85,6 +77,15 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         }
 
         [Fact]
+        public void AStepSeenAgainAnswersOnce()
+        {
+            FirstStepAnswered("Don de plaquettes");
+            AppHost.Do("tap Précédent");
+            AppHost.Do("tap Suivant");
+            Assert.Single(Regex.Matches(AppHost.Do("tap Oui"), "---- popup ----"));
+        }
+
+        [Fact]
         public void ExcludingAnswerShowsItsDialogWithLinksAndLeavesTheStepIncomplete()
         {
             AppHost.Start();
@@ -93,7 +94,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             Assert.Contains("ATTENTION", AppHost.Do("tap Suivant"));
             AppHost.Do("tap OK");
             AppHost.Do("tap Une femme");
-            Tap("Oui", 2);
+            AppHost.Do("tap Oui#2");
             var screen = AppHost.Do("tap Non");
             Assert.Contains("Don impossible", screen);
             Assert.Contains("Le don est ouvert aux personnes de 18 à 70 ans.", screen);
@@ -124,7 +125,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             Assert.Contains("ATTENTION", AppHost.Do("tap Suivant"));
             AppHost.Do("tap OK");
 
-            Tap("Oui", 2);
+            AppHost.Do("tap Oui#2");
             Assert.Contains("Vous pouvez donner.", Trip(0, "Sélectionner un Pays", "Belgique"));
             AppHost.Do("tap Suivant");
             Assert.Contains("vous pouvez donner", AppHost.Do("tap Suivant"));
@@ -162,15 +163,6 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             screen = AppHost.Do("tap Belgique");
             Assert.DoesNotContain("Paludisme", screen);
             Assert.Contains("Aucune contre-indication", screen);
-        }
-
-        [Fact]
-        public void ContraindicationsDeepLinkOpensTheCountry()
-        {
-            var screen = AppHost.Start("quasarel://contre-indications-voyage?CountryCode=TH");
-            Assert.Contains("onglet: *Menu*", screen);
-            Assert.Contains("Thaïlande", screen);
-            Assert.Contains("Paludisme (zones frontalières)", screen);
         }
 
         [Fact]

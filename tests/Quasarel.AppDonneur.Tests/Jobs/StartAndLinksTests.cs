@@ -28,15 +28,16 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         static T Resolve<T>() => App.Container.Resolve<T>();
 
         [Theory]
-        [InlineData("--status:InMaintenance=true", "L'application est en maintenance")]
-        [InlineData("--status:MinVersion=9.0", "Une nouvelle version de l'application est disponible")]
-        public void MaintenanceOrNewerMinimumVersionBlocksTheStart(string status, string text)
+        [InlineData("--status:InMaintenance=true", "L'application est en maintenance", false)]
+        [InlineData("--status:MinVersion=9.0", "Une nouvelle version de l'application est disponible", true)]
+        public void MaintenanceOrNewerMinimumVersionBlocksTheStart(string status, string text, bool upgrade)
         {
             var screen = StartWithStatus(() => AppHost.Start(consent: false), status);
             Assert.Contains(text, screen);
             Assert.DoesNotContain("onglet:", screen);
             Assert.DoesNotContain("Tout accepter", screen);
-            if (screen.Contains("[Mettre à jour]"))
+            Assert.Equal(upgrade, screen.Contains("[Mettre à jour]"));
+            if (upgrade)
             {
                 AppHost.Do("tap Mettre à jour");
                 Assert.Contains("ouvre: market://details/?id=com.quasarel.appdonneur", AppHost.Outside());
@@ -109,20 +110,19 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         [InlineData("quasarel://mes-rdv", "onglet: *Rendez-vous*", "Vous n'avez aucun rendez-vous.")]
         [InlineData("quasarel://profil", "onglet: *Où donner ?*", "[Se connecter]")]
         [InlineData("quasarel://login", "onglet: *Où donner ?*", "[Se connecter]")]
-        [InlineData("quasarel://faq?Id_Question=sang-age", "Quel âge faut-il avoir", "Il faut avoir entre 18 et 70 ans.")]
+        [InlineData("quasarel://faq?Id_Question=sang-age", "Quel âge faut-il avoir pour donner son sang ?", "Il faut avoir entre 18 et 70 ans.")]
         [InlineData("quasarel://trouver-une-collecte?IdPlace=4", "1 résultat", "Espace Landowski")]
         [InlineData("quasarel://rdv?IdCollecte=203&TypeDon=Sang", "[20]\n[21]\n", "[Valider] (inactif)")]
-        [InlineData("quasarel://contre-indications-voyage?CountryCode=TH", "onglet: *Menu*", "Thaïlande")]
-        [InlineData("quasarel://podcasts?Id=1701", "onglet: *Menu*", "Mon premier don")]
-        [InlineData("quasarel://news-details?NewsIndex=1", "Nouvelle maison du don à Créteil", "01/12/2026")]
-        public void DeepLinkLandsOnItsScreenAtStartAndWhileRunning(string link, string screenShows, string alsoShows)
+        [InlineData("quasarel://contre-indications-voyage?CountryCode=TH", "onglet: *Menu*", "Thaïlande", "Paludisme (zones frontalières)")]
+        [InlineData("quasarel://podcasts?Id=1701", "onglet: *Menu*", "Mon premier don", "Dans les coulisses d'une collecte | 13:00")]
+        [InlineData("quasarel://news-details?NewsIndex=1", "Nouvelle maison du don à Créteil", "La maison du don de Créteil vous accueille")]
+        public void DeepLinkLandsOnItsScreenAtStartAndWhileRunning(string link, params string[] shows)
         {
             var atStart = AppHost.Start(link);
             AppHost.Start();
             foreach (var screen in new[] { atStart, AppHost.Do("link " + link) })
             {
-                Assert.Contains(screenShows, screen);
-                Assert.Contains(alsoShows, screen);
+                foreach (var text in shows) Assert.Contains(text, screen);
                 Assert.Equal(!link.Contains("faq"), screen.Contains("onglet:"));
             }
         }
@@ -157,7 +157,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
                 Touch.Command("back");
             }
 
-            UiThread.Run(() => FirebaseNotificationService.Receive("Collecte demain", "Venez donner", "quasarel://mes-rdv"));
+            AppHost.Do("push \"Collecte demain\" \"Venez donner\" quasarel://mes-rdv");
             Assert.Contains("notification: Collecte demain — Venez donner → quasarel://mes-rdv", AppHost.Outside());
             AppHost.Do("tap Partager Contenu dernière notif. et token FCM");
             var token = Resolve<IFirebaseNotificationService>().GetRegistrationToken().Result;
