@@ -14,6 +14,7 @@ namespace Quasarel.AppDonneur.Core.Controls
     public partial class AsyncImageControl : Grid
     {
         bool _isSizeAllocated;
+        int _loadVersion;
 
         public event EventHandler ImageLoaded;
 
@@ -154,15 +155,19 @@ namespace Quasarel.AppDonneur.Core.Controls
                 }
                 
                 var imageDownloadService = App.Container.Resolve<IImageDownloadService>();
+                int version = ++_loadVersion;
                 // Height, width and keepAspectRatio are all null when IsCacheResized is false.
-                CacheImage = await imageDownloadService.GetOrFetchResizedImageBytesFromURL(newSource.Uri.ToString(), newSource.CacheValidity, height, width, keepAspectRatio);
+                var cacheImage = await imageDownloadService.GetOrFetchResizedImageBytesFromURL(newSource.Uri.ToString(), newSource.CacheValidity, height, width, keepAspectRatio);
+                if (version != _loadVersion)
+                    return;
+                CacheImage = cacheImage;
                 // If the fetch gives null, the previous image stays in place and the spinner is
                 // still hidden.
-                if(CacheImage != null)
+                if(cacheImage != null)
                 {
                     // The factory calls GetStream on each use, so the image can be decoded again
                     // from the cached bytes.
-                    imageView.Source = ImageSource.FromStream(() => CacheImage.GetStream());
+                    imageView.Source = ImageSource.FromStream(() => cacheImage.GetStream());
                 }
 
                 spinner.IsVisible = false;
