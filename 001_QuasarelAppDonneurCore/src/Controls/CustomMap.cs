@@ -190,10 +190,9 @@ namespace Quasarel.AppDonneur.Core.Controls
 
         private static void OnActualWidthPropertyChanged(BindableObject bindable, object oldvalue, object newvalue)
         {
-            // A width change resets the center to (0, 0), and OnCenterPositionChanged then moves
-            // the map there.
-            if (bindable is CustomMap map && map.CenterPosition is Position)
-                map.CenterPosition = new(0, 0);
+            // A width change moves the map back to the current center.
+            if (bindable is CustomMap map)
+                map.Region = MapSpan.FromCenterAndRadius(map.CenterPosition, Distance.FromMiles(0.1));
         }
 
         private static void OnCenterPositionChanged(BindableObject bindable, object oldvalue, object newvalue)
@@ -216,14 +215,19 @@ namespace Quasarel.AppDonneur.Core.Controls
             // Unsubscribes from the previous list so its later changes no longer touch this map's
             // Pins.
             if (oldObservableCollection != null)
+            {
                 oldObservableCollection.CollectionChanged -= map.ObservableCollectionChanged;
+                map.Pins.Clear();
+            }
 
             if (newObservableCollection != null)
             {
                 newObservableCollection.CollectionChanged += map.ObservableCollectionChanged;
 
-                // Pins already in the new list are not copied into Pins here; only later Add,
-                // Remove and Replace notifications change Pins.
+                // Items already in the new list are copied into Pins here; later Add, Remove and
+                // Replace notifications keep Pins in step.
+                map.ObservableCollectionChanged(newObservableCollection,
+                    new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, (IList)newValue));
                 if (newValue is IEnumerable<Pin> places)
                 {
                     if (places?.Any() is true)
