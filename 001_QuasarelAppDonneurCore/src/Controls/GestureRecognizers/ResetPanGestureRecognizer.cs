@@ -16,7 +16,7 @@ namespace Quasarel.AppDonneur.Core.Controls.GestureRecognizers {
 				// check.
 				_currentGestures = new List<ResetPanGestureElement>();
 
-				Device.StartTimer(new TimeSpan(0, 0, 0, 0, 100), () =>
+				_cancelStalePans = () =>
 				{
 					// Walk backwards because cancelling a pan ends in the Canceled branch below,
 					// which removes that entry from this list.
@@ -36,9 +36,10 @@ namespace Quasarel.AppDonneur.Core.Controls.GestureRecognizers {
 						}
 					}
 
-					// Returning true keeps the timer repeating for as long as the app runs.
-					return true;
-				});
+					// The timer keeps repeating only while pans are still being tracked.
+					_timerRunning = _currentGestures.Count > 0;
+					return _timerRunning;
+				};
 			}
 		}
 
@@ -76,6 +77,12 @@ namespace Quasarel.AppDonneur.Core.Controls.GestureRecognizers {
 							isMainGesture = _currentGestures.Count == 0;
 
 							_currentGestures.Add(new ResetPanGestureElement(e.GestureId, e.StatusType, DateTime.UtcNow, sender as Element, isMainGesture));
+
+							if (!_timerRunning)
+							{
+								_timerRunning = true;
+								Device.StartTimer(new TimeSpan(0, 0, 0, 0, 100), _cancelStalePans);
+							}
 						}
 						break;
 					case GestureStatus.Completed:
@@ -103,6 +110,8 @@ namespace Quasarel.AppDonneur.Core.Controls.GestureRecognizers {
 
 
 		private readonly List<ResetPanGestureElement> _currentGestures;
+		private Func<bool> _cancelStalePans;
+		private bool _timerRunning;
 	}
 
 	public class ResetPanUpdatedEventArgs : PanUpdatedEventArgs
