@@ -39,13 +39,13 @@ namespace Quasarel.AppDonneur.Core.Controls
             // Compared as objects, so an equal string held in another instance still redraws.
             if (oldValue != newValue)
             {
-                (bindable as SvgControl).DrawSurface();
+                (bindable as SvgControl).InvalidateSurface();
             }
         }
 
         private void SvgControl_PaintSurface(object sender, SKPaintSurfaceEventArgs e)
         {
-            // Kept so a resource path change can draw again outside a paint event; before the
+            // Kept for DrawSurface during this paint event; before the
             // first paint it stays null and nothing is drawn.
             _canvas = e?.Surface?.Canvas;
             DrawSurface();
