@@ -34,7 +34,7 @@ namespace Quasarel.AppDonneur.Core.Controls
 			typeof(object),
 			typeof(TemplatedPickerView),
 			defaultValue: null,
-			BindingMode.OneWay,
+			BindingMode.TwoWay,
 			null,
 			SelectedItemProperty_Changed);
 
