@@ -28,8 +28,8 @@ namespace Quasarel.AppDonneur.Core.Converters
 
             var formattedString = new FormattedString();
 
-            // A null value is cast to a null string and fails in ProcessString.
-            var sections = ProcessString((string) value);
+            // A null value is treated as an empty string before ProcessString.
+            var sections = ProcessString((string) value ?? string.Empty);
 
             foreach (var section in sections)
             {
