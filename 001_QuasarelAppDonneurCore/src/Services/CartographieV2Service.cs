@@ -154,10 +154,10 @@ namespace Quasarel.AppDonneur.Core.Services
         /// </summary>
         public async Task<IEnumerable<PlaceCollectDateTime>> GetCollectsByPlaceId(Filter filter, Place place)
         {
-            // The key uses the same format as the weekly schedule lookup. For one site and date
-            // range, whichever call runs first fills the shared entry.
+            // The key uses the same format as the weekly schedule lookup plus a suffix, so this
+            // lookup, which loads no weekly schedule, keeps its own entry.
             string cacheKey = string.Format(_placeByIdCacheName,
-                                            place.Id.GetValueOrDefault(), filter?.StartDate.Date, filter.EndDate.Date);
+                                            place.Id.GetValueOrDefault(), filter?.StartDate.Date, filter.EndDate.Date) + "_collects";
             // Kept in memory only, so the entry is lost when the process restarts.
             var cachedPlace = await _cacheService.GetOrFetchAsync(cacheKey, async ( ) =>
                                                                       await GetPlaceByIdOnline(filter, false, place.Id.GetValueOrDefault()),
@@ -363,7 +363,7 @@ namespace Quasarel.AppDonneur.Core.Services
             return result;
         }
 
-        private Task<IEnumerable<T>> GetPointsCoreAsync<T>(string actionName,
+        private async Task<IEnumerable<T>> GetPointsCoreAsync<T>(string actionName,
                                                            IDictionary<string,
                                                                string> parameters)
             where T : class
@@ -375,16 +375,16 @@ namespace Quasarel.AppDonneur.Core.Services
 
             try
             {
-                return Get<IEnumerable<T>>(builder.Uri.ToString());
+                return await Get<IEnumerable<T>>(builder.Uri.ToString());
             }
             catch (Exception e)
             {
                 _log.Log(LogLevel.Error, null, e);
-                return Task.FromResult(Enumerable.Empty<T>());
+                return Enumerable.Empty<T>();
             }
         }
 
-        private Task<T> GetPointCoreAsync<T>(string actionName,
+        private async Task<T> GetPointCoreAsync<T>(string actionName,
                                              IDictionary<string,
                                                  string> parameters)
             where T : class
@@ -394,12 +394,12 @@ namespace Quasarel.AppDonneur.Core.Services
 
             try
             {
-                return Get<T>(builder.Uri.ToString());
+                return await Get<T>(builder.Uri.ToString());
             }
             catch (Exception e)
             {
                 _log.Log(LogLevel.Error, null, e);
-                return Task.FromResult<T>(null);
+                return null;
             }
         }
 
@@ -708,6 +708,11 @@ namespace Quasarel.AppDonneur.Core.Services
                     // The time is read again for each pair, so the date checks below use the
                     // moment of that comparison.
                     var now = DateTime.Now;
+                    if (string.IsNullOrEmpty(rdv.GroupCode) || rdv.GroupCode != place.GroupCode
+                        || rdv.LpCode != place.LpCode || rdv.RegionCode != place.RegionCode)
+                    {
+                        continue;
+                    }
                     // A session is linked only when group, site and region codes all match, it is
                     // not hidden, it is published or unset, its online date has passed, and its
                     // offline date is not before today. An offline date earlier today still counts
@@ -721,8 +726,7 @@ namespace Quasarel.AppDonneur.Core.Services
                         place.RdvCollectQUASAREL = rdv;
                     }
 
-                    // This flag is written for every site on every session, matched or not, so the
-                    // session handled last decides its value.
+                    // This flag is written only from sessions whose codes match the site.
                     if (rdv.IsHidden)
                     {
                         place.IsPrivatePlaceVisible = true;
