@@ -78,8 +78,8 @@ namespace Quasarel.AppDonneur.Core.Services
             }
             if( place.Id != null)
             {
-               // This key is shared with GetWeeklyScheduleByPlaceId. Whichever call fills it first
-               // decides whether the cached Place was loaded with or without the weekly schedule.
+               // GetWeeklyScheduleByPlaceId uses its own key, so this entry always holds a Place
+               // loaded without the weekly schedule.
                cacheKey = string.Format(_placeByIdCacheName, place.Id, filter?.StartDate.Date, filter.EndDate.Date);
                Place result = await _cacheService.GetOrFetchAsync(cacheKey, loader, CacheMode.InMemory);
                 if (result?.Collections != null)
@@ -165,9 +165,9 @@ namespace Quasarel.AppDonneur.Core.Services
 		/// <returns>L'horaire d'une collecte.</returns>
 		public async Task<IEnumerable<DaySchedule>> GetWeeklyScheduleByPlaceId(Filter filter, Place place)
         {
-            // Same key format as GetCollectsByPlaceId, so both methods read the same cache entry
-            // for a given place and date range.
-            string cacheKey = string.Format(_placeByIdCacheName, place.Id, filter.StartDate.Date, filter.EndDate.Date);
+            // Same key format as GetCollectsByPlaceId with a suffix, so the Place loaded with the
+            // weekly schedule is cached apart from the one loaded with sessions.
+            string cacheKey = string.Format(_placeByIdCacheName, place.Id, filter.StartDate.Date, filter.EndDate.Date) + "_schedule";
 
             Task<Place> loader()
             {
@@ -430,9 +430,9 @@ namespace Quasarel.AppDonneur.Core.Services
                     return collectList;
                 }
             }
-            // Every rdv rewrites the three flag groups on every place in the list, so for each
-            // place the last entry in rdvList sets IsPrivatePlaceVisible, IsPlanningUnAccessible
-            // and DatesMauvaises. Only RdvCollectQUASAREL is written for matching places alone.
+            // An rdv rewrites the three flag groups only on places with the same region, group and
+            // location codes, so for each place the last matching entry in rdvList sets
+            // IsPrivatePlaceVisible, IsPlanningUnAccessible and DatesMauvaises.
             foreach (Collect rdv in rdvList)
             {
                 foreach (Place place in collectList)
@@ -448,6 +448,10 @@ namespace Quasarel.AppDonneur.Core.Services
                         && rdv.OnlineDate.ToLocalTime() <= now && rdv.OfflineDate.ToLocalTime() >= now.Date)
                     {
                         place.RdvCollectQUASAREL = rdv;
+                    }
+                    if (rdv.GroupCode != place.GroupCode || rdv.LpCode != place.LpCode || rdv.RegionCode != place.RegionCode)
+                    {
+                        continue;
                     }
                     if (rdv.IsHidden)
                     {
