@@ -56,8 +56,8 @@ namespace Quasarel.AppDonneur.Core.Services
                 // "cartoV3PlaceById_42_20240303_20240309".
                 var placeCacheName = string.Format(_placeByIdCacheName, place.Id, filter?.StartDate.Date, filter.EndDate.Date);
                 // This entry is fetched without the weekly schedule, while
-                // GetWeeklyScheduleByPlaceId stores under the same key with it. Whichever call
-                // fills the key first decides what both later read from the in-memory cache.
+                // GetWeeklyScheduleByPlaceId stores its own entry, with the schedule, under a
+                // separate key in the in-memory cache.
                 var placeFromCache = await _cacheService
                         .GetOrFetchAsync<Place>(placeCacheName,
                             async () => await GetPlaceByCodesOnline(filter, false, place),
@@ -131,10 +131,9 @@ namespace Quasarel.AppDonneur.Core.Services
 
         public async Task<IEnumerable<DaySchedule>> GetWeeklyScheduleByPlaceId(Filter filter, Place place)
         {
-            string cacheKey = string.Format(_placeByIdCacheName, place.Id, filter.StartDate.Date, filter.EndDate.Date);
-            // The same key as GetCollectsByPlaceId is used. If that method cached the place first,
-            // without the schedule, WeeklySchedule comes back null here and an empty list is
-            // returned until the entry expires.
+            string cacheKey = string.Format(_placeByIdCacheName, place.Id, filter.StartDate.Date, filter.EndDate.Date) + "_schedule";
+            // A key distinct from the one GetCollectsByPlaceId uses is taken, so the place cached
+            // here always carries the weekly schedule.
             Place result = await _cacheService.GetOrFetchAsync<Place>(cacheKey, async () => await GetPlaceByCodesOnline(filter, true, place), CacheMode.InMemory);
             if (result?.WeeklySchedule == null)
             {
