@@ -154,18 +154,20 @@ namespace Quasarel.AppDonneur.Core.Services.Core
     }
 
     /// <summary>
-    /// The bearer token is put on the message, not on the client created next, so no token is left
-    /// behind on a client between calls.
+    /// The bearer token is put on the message, not on the shared client, so no token is left
+    /// behind on the client between calls.
     /// </summary>
     protected virtual async Task<TResponse> CallCore<TResponse>(HttpRequestMessage message, bool isSecure)
     {
       await SetHttpSecurity(message, isSecure);
-      var client = CreateHttpClient();
-      var response = await SendRequestAsync(client, message);
-      await CheckIfResponsIsValid(response);
-      // Only reached for 2xx replies; any other status has already thrown.
-      var responseContent = await response.Content.ReadAsAsync<TResponse>(response.RequestMessage.RequestUri.ToString());
-      return responseContent;
+      var client = HttpClient;
+      using (var response = await SendRequestAsync(client, message))
+      {
+        await CheckIfResponsIsValid(response);
+        // Only reached for 2xx replies; any other status has already thrown.
+        var responseContent = await response.Content.ReadAsAsync<TResponse>(response.RequestMessage.RequestUri.ToString());
+        return responseContent;
+      }
     }
 
     /// <summary>
