@@ -122,7 +122,7 @@ namespace Quasarel.AppDonneur.Core.Services
 		{
 			if (_faq == null)
 			{
-				_faq = new FAQ();
+				var faq = new FAQ();
                 Uri actionUri = new Uri(_baseUri, _getNewsActionName);
 				var result = await Get<List<EzFAQObject>>(actionUri.ToString(), false);
                 System.Xml.XmlDocument document = new System.Xml.XmlDocument();
@@ -133,8 +133,9 @@ namespace Quasarel.AppDonneur.Core.Services
                     document.RemoveAll();
                     document.LoadXml(result.ElementAt(i).Texte_faq_page.Xml);
                     var items = await ReadXml(document);
-                    _faq.AddListToFAQ(items, i);
+                    faq.AddListToFAQ(items, i);
                 }
+                _faq = faq;
 			}
 
 			return _faq;
