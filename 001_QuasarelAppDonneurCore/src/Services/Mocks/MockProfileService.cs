@@ -86,30 +86,30 @@ namespace Quasarel.AppDonneur.Core.Services.Mocks
             // month's length would make the DateTime constructor throw.
             for(int i = 0; i < _profile.ListDonationInformation.ElementAt(0).NumberOfDonation; i++)
             {
-                _profile.ListDonationInformation.ElementAt(0).Donations.ToList().Add(new Donation
+                _profile.ListDonationInformation.ElementAt(0).Donations = _profile.ListDonationInformation.ElementAt(0).Donations.Concat(new[] { new Donation
                 {
                     Type = Donation.EDonationType.Sang,
                     Date = new DateTime(2017, 4, 2 + i),
                     Place = "Site de prélèvement de la Trinité"
-                });
+                } }).ToList();
             }
             for (int i = 0; i < _profile.ListDonationInformation.ElementAt(1).NumberOfDonation; i++)
             {
-                _profile.ListDonationInformation.ElementAt(1).Donations.ToList().Add(new Donation
+                _profile.ListDonationInformation.ElementAt(1).Donations = _profile.ListDonationInformation.ElementAt(1).Donations.Concat(new[] { new Donation
                 {
                     Type = Donation.EDonationType.Plasma,
                     Date = new DateTime(2016, 5, 2 + i),
                     Place = "Site de prélèvement de la Craponne"
-                });
+                } }).ToList();
             }
             for (int i = 0; i < _profile.ListDonationInformation.ElementAt(2).NumberOfDonation; i++)
             {
-                _profile.ListDonationInformation.ElementAt(2).Donations.ToList().Add(new Donation
+                _profile.ListDonationInformation.ElementAt(2).Donations = _profile.ListDonationInformation.ElementAt(2).Donations.Concat(new[] { new Donation
                 {
                     Type = Donation.EDonationType.Plaquettes,
                     Date = new DateTime(2014, 9, 4 + i),
                     Place = "Site de prélèvement de Brindas"
-                });
+                } }).ToList();
             }
         }
     }
