@@ -46,7 +46,7 @@ namespace Quasarel.AppDonneur.Core.Services
                 // If this request throws, _news is still null, so the next call tries again.
                 var result = await Get<Dictionary<string, EzNews>>(actionUri.ToString(), false);
 
-                 _news = new List<News>();
+                 var news = new List<News>();
 
                 foreach(var n in result.Values)
                 {
@@ -67,9 +67,11 @@ namespace Quasarel.AppDonneur.Core.Services
                         Html = n.Texte_actu.XmlToHtml 
                     };
                     
-                    _news.Add(actu);
+                    news.Add(actu);
 
                 }
+
+                _news = news;
 
 
 
