@@ -39,7 +39,7 @@ namespace Quasarel.AppDonneur.Core.Services
         public async Task<AuthenticationResult> GetAuthenticationResult(AuthenticationCredentials credentials)
         {
 
-            var actionUri = new Uri($"{_baseUri}{_authenticateActionName}");
+            var actionUri = new Uri($"{_baseUri.ToString().TrimEnd('/')}{_authenticateActionName}");
             var url = actionUri.ToString();
             // Resource-owner password grant. The donor's credentials and the client credentials
             // are sent together in one form-encoded body.
