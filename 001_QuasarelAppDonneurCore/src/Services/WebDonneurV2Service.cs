@@ -73,6 +73,7 @@ namespace Quasarel.AppDonneur.Core.Services
         private IEnumerable<Ref_Pays> _ref_Pays = null;
         private IEnumerable<Ref_Theme> _ref_Themes = null;
         private IEnumerable<Ref_Ville> _ref_Villes = null;
+        private string _ref_VillesCp = null;
 
         private IEnumerable<FavoritePlace> _wsFavoritePlace = null;
         private readonly ILog _log;
@@ -558,7 +559,7 @@ namespace Quasarel.AppDonneur.Core.Services
             {
                 Profile = donneur;
             }
-            else
+            else if (donneur != null)
             {
                 Profile.BloodDonation.CopyForm(donneur.BloodDonation);
                 Profile.PlasmaDonation.CopyForm(donneur.PlasmaDonation);
@@ -701,12 +702,12 @@ namespace Quasarel.AppDonneur.Core.Services
 
         public async Task<IEnumerable<Ref_Ville>> GetRefVilleByZip(string cp)
         {
-            // The town list is cached after the first call whatever the postal code was, so a
-            // later call with another code returns the towns of the first code until the service
-            // is recreated.
-            if (_ref_Villes == null)
+            // The town list is cached for the last postal code requested, so a later call with
+            // another code fetches the towns of that code.
+            if (_ref_Villes == null || _ref_VillesCp != cp)
             {
                 _ref_Villes = await GetRefRequest<IEnumerable<Ref_Ville>>(_getVilleByZipActionName, cp);
+                _ref_VillesCp = cp;
             }
 
             return _ref_Villes;
