@@ -169,7 +169,7 @@ namespace Quasarel.AppDonneur.Core.Services
 
         public async Task<IDictionary<string, IEnumerable<Donation>>> GetDonorDonation()
         {
-            var actionUri = new Uri($"{_baseUri}/{_getDonorDonation}");
+            var actionUri = new Uri($"{_baseUri}{_getDonorDonation}");
 
             var result = await this.Get<IDictionary<string, IEnumerable<Donation>>>(actionUri.ToString(),
                 IsSecure: true);
