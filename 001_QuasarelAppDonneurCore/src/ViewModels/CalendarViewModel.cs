@@ -110,6 +110,8 @@ namespace Quasarel.AppDonneur.Core.ViewModels
                             CanExecute();
                         }
                     }
+
+                    _validateCommand?.ChangeCanExecute();
                 }
             }
         }
