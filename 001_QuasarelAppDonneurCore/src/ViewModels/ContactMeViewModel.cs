@@ -192,6 +192,12 @@ namespace Quasarel.AppDonneur.Core.ViewModels
                         _profileService.Profile.IsCanalTel = IsCanalTel;
                         _profileService.Profile.IsCanalCourrier = IsCanalCourrier;
                         _profileService.Profile.IsCanalNotification = IsCanalNotification;
+
+                        _isPreviousCanalEmail = IsCanalEmail;
+                        _isPreviousCanalSMS = IsCanalSMS;
+                        _isPreviousCanalTel = IsCanalTel;
+                        _isPreviousCanalCourrier = IsCanalCourrier;
+                        _isPreviousCanalNotification = IsCanalNotification;
                     }
                     catch (Exception ex)
                     {
