@@ -205,25 +205,33 @@ namespace Quasarel.AppDonneur.Core.ViewModels
 
         private async void GoToCalendar(FavoritePlace ensemble)
         {
-            // Throws KeyNotFoundException for a favourite with no collect; the booking command is
-            // meant only for places whose MakeAppointments is true.
-            var collect = _collectsForFavoritePlace[ensemble];
-
-            //appelle api
-            collect = await _monRDVService.GetCollect(collect.Id, _openDate, _closeDate, false);
-            var place = new Place(collect);
-
-            var parameter = new CalendarViewModelParameter
+            try
             {
-                Action = CalendarViewModelParameter.RdvAction.NewRdv,
-                Place = place,
-                IdCollecte = place.RdvCollectQUASAREL.Id,
-                StartDate = DateTime.Now,
-                EndDate = DateTime.Now.AddDays(42)
+                // Throws KeyNotFoundException for a favourite with no collect; the booking command is
+                // meant only for places whose MakeAppointments is true.
+                var collect = _collectsForFavoritePlace[ensemble];
 
-            };
+                //appelle api
+                collect = await _monRDVService.GetCollect(collect.Id, _openDate, _closeDate, false);
+                var place = new Place(collect);
 
-            await NavigationService.NavigateToInsideParentAsync<CalendarViewModel, CalendarViewModelParameter>(parameter);
+                var parameter = new CalendarViewModelParameter
+                {
+                    Action = CalendarViewModelParameter.RdvAction.NewRdv,
+                    Place = place,
+                    IdCollecte = place.RdvCollectQUASAREL.Id,
+                    StartDate = DateTime.Now,
+                    EndDate = DateTime.Now.AddDays(42)
+
+                };
+
+                await NavigationService.NavigateToInsideParentAsync<CalendarViewModel, CalendarViewModelParameter>(parameter);
+            }
+            catch (Exception ex)
+            {
+                Logger.Log(LogLevel.Error, null, ex);
+                await _popupService.ShowPopup(Labels.Error, Labels.ErrorMessage, null, "OK");
+            }
         }
 
         private void GoToPledge(FavoritePlace ensemble)
