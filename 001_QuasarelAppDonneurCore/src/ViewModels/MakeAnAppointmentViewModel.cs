@@ -407,6 +407,10 @@ namespace Quasarel.AppDonneur.Core.ViewModels
                 Form.Fields[3].NotValidMessageError = Labels.FormPhoneFormatError;
                 Form.Fields[3].IsNotValid = true;
             }
+            else
+            {
+                Form.Fields[3].IsNotValid = false;
+            }
 
 			// Check if birthdate is empty or invalid (29/02 with real year input, cannot use crossplatform DatePicker so this is the only way...)
 			if (Form.Fields[4].Value != null)
