@@ -90,7 +90,7 @@ namespace Quasarel.AppDonneur.Core.ViewModels
 
             // Runs only after the settings are stored, so the follow-up step sees the saved
             // choice; with no parameter or no action nothing more happens.
-            await Parameter?.PostValidationAction?.Invoke(); 
+            await (Parameter?.PostValidationAction?.Invoke() ?? Task.CompletedTask);
         }
 
         private async Task NavigateToCustomizationView()
