@@ -404,7 +404,8 @@ namespace Quasarel.AppDonneur.Core.ViewModels
             ((FieldEntry)_form[_formFieldWorkPhoneNumberKey]).LinkedField.Add((FieldEntry)_form[_formFieldHomePhoneNumberKey]);
             ((FieldEntry)_form[_formFieldWorkPhoneNumberKey]).LinkedField.Add((FieldEntry)_form[_formFieldMobilePhoneNumberKey]);
 
-            ((FieldPicker)_form[_formFieldCiviliteKey]).SelectedIndex = (profile.GetCivilite().Equals(Labels.Mr)) ? 0 : (profile.GetCivilite().Equals(Labels.Mrs)) ? 1 : 2;
+            if (profile != null)
+                ((FieldPicker)_form[_formFieldCiviliteKey]).SelectedIndex = (profile.GetCivilite().Equals(Labels.Mr)) ? 0 : (profile.GetCivilite().Equals(Labels.Mrs)) ? 1 : 2;
         }
 
         // Récupère la liste des pays et ajoute les champs au formulaire
@@ -451,16 +452,19 @@ namespace Quasarel.AppDonneur.Core.ViewModels
             profile.BP = _form[_formFieldBPKey].Value;
             profile.CP = _form[_formFieldZipCodeKey].Value;
             profile.Ville = _form[_formFieldVilleKey].Value;
-            // If no country is selected, the lookup returns null and this dereference throws.
-            profile.Pays = selectedCountry.GuidPays;
-            profile.PaysIso = selectedCountry.PaysIso;
+            // If no country is selected, the lookup returns null and the stored country is kept.
+            if (selectedCountry != null)
+            {
+                profile.Pays = selectedCountry.GuidPays;
+                profile.PaysIso = selectedCountry.PaysIso;
+            }
             profile.PersonalPhoneNumber = _form[_formFieldHomePhoneNumberKey].Value;
             profile.MobilePhoneNumber = _form[_formFieldMobilePhoneNumberKey].Value;
             profile.ProfessionalPhoneNumber = _form[_formFieldWorkPhoneNumberKey].Value;
             profile.Email = _form[_formFieldEmailKey].Value;
-            profile.Poids = Convert.ToDouble(_form[_formFieldWeightKey].Value, CultureInfo.CurrentUICulture.NumberFormat);
+            profile.Poids = string.IsNullOrEmpty(_form[_formFieldWeightKey].Value) ? 0 : Convert.ToDouble(_form[_formFieldWeightKey].Value, CultureInfo.CurrentUICulture.NumberFormat);
             // The height is parsed as a whole number, so a decimal value throws a format error.
-            profile.Taille = Convert.ToInt32(_form[_formFieldSizeKey].Value, CultureInfo.CurrentUICulture.NumberFormat);
+            profile.Taille = string.IsNullOrEmpty(_form[_formFieldSizeKey].Value) ? 0 : Convert.ToInt32(_form[_formFieldSizeKey].Value, CultureInfo.CurrentUICulture.NumberFormat);
 
             return profile;
         }
