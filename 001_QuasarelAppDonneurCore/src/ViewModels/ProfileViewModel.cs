@@ -253,14 +253,26 @@ namespace Quasarel.AppDonneur.Core.ViewModels
         public ICommand ExportDonnorCardPdfCommand => new Command(async () =>
         {
             this.IsBusy = true;
-            // The HTML is fully built, with the photo, before conversion. "carteDonneur" is passed
-            // as the output name.
-            var filePath = await this._pdfConverterService.ConvertAsync(await this.GetDonnorCardHtml(), "carteDonneur");
-            await Launcher.OpenAsync(new OpenFileRequest
+            try
             {
-                File = new ReadOnlyFile(filePath)
-            });
-            this.IsBusy = false;
+                // The HTML is fully built, with the photo, before conversion. "carteDonneur" is passed
+                // as the output name.
+                var filePath = await this._pdfConverterService.ConvertAsync(await this.GetDonnorCardHtml(), "carteDonneur");
+                await Launcher.OpenAsync(new OpenFileRequest
+                {
+                    File = new ReadOnlyFile(filePath)
+                });
+            }
+            catch (Exception ex)
+            {
+                this.Logger.Log(LogLevel.Error, null, ex);
+
+                await this._popupService.ShowPopup(Labels.Error, Labels.ErrorMessage, null, "OK", TextAlignment.Center);
+            }
+            finally
+            {
+                this.IsBusy = false;
+            }
         });
 
         public ICommand AddPhotoCommand => new Command(async () =>
