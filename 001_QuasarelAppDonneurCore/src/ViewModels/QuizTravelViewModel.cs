@@ -383,6 +383,7 @@ namespace Quasarel.AppDonneur.Core.ViewModels
         /// </summary>
         private async Task GoNextAsync()
         {
+            IsAnswerOK = IsAnswerOK && QuizTravelAnswerList.All(qta => qta.ContreIndications == null || !qta.ContreIndications.Any());
             // Deselects every other answer of the travel question, then marks the chosen one
             // selected only when all trips are OK.
             foreach (var q in Parameter?.TravelQuestion.Answers.Where(q => q != Parameter?.TravelSelectedAnswer))
