@@ -7,8 +7,6 @@ using Dorbetor.Prileno.Framework.Xamarin;
 using System;
 using Dorbetor.Prileno.Framework.Xamarin.Views;
 using Dorbetor.Prileno.Framework.Xamarin.Services;
-using Xamarin.Forms.PlatformConfiguration;
-using Page = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;
 
 namespace Quasarel.AppDonneur.Core.Views
 {
@@ -17,7 +15,7 @@ namespace Quasarel.AppDonneur.Core.Views
         public ContactUsView()
         {
             // Safe-area insets keep the page clear of the notch and screen edges on iOS.
-            Page.SetUseSafeArea(On<iOS>(), true);
+            Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SetUseSafeArea(On<Xamarin.Forms.PlatformConfiguration.iOS>(), true);
             InitializeComponent();
 
             // Subscribed after InitializeComponent, since the combo box field is only assigned
