@@ -243,6 +243,7 @@ namespace Quasarel.AppDonneur.Core.Views
             // recreates them.
             EventSubscriptions.Clear();
             ViewModel.UpdateList -= new EventHandler<Boolean>(ViewModel_UpdateList);
+            map.PropertyChanged -= Map_PropertyChanged;
 
             if (map.VisibleRegion != null)
             {
