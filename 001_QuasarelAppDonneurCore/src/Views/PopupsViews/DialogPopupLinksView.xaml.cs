@@ -35,6 +35,7 @@ namespace Quasarel.AppDonneur.Core.Views.PopupsViews
             {
                 _message2 = value;
                 this.OnPropertyChanged();
+                this.OnPropertyChanged(nameof(Message2IsVisible));
             }
         }
 
@@ -49,6 +50,7 @@ namespace Quasarel.AppDonneur.Core.Views.PopupsViews
             {
                 _title2 = value;
                 this.OnPropertyChanged();
+                this.OnPropertyChanged(nameof(Title2IsVisible));
             }
         }
 
@@ -97,6 +99,7 @@ namespace Quasarel.AppDonneur.Core.Views.PopupsViews
             {
                 _moreInformation = value;
                 this.OnPropertyChanged();
+                this.OnPropertyChanged(nameof(MoreInformationIsVisible));
             }
         }
 
