@@ -31,6 +31,7 @@ namespace Quasarel.AppDonneur.Droid
                     // which SelectedObject relies on.
                     adapter.Clear();
 
+                    if (items != null)
                     foreach (var item in items)
                     {
                         adapter.Add(item.Title);
