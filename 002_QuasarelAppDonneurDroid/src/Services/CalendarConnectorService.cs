@@ -47,9 +47,9 @@ namespace Quasarel.AppDonneur.Droid.Services
             calendarIntent.PutExtra("eventTimezone", Java.Util.TimeZone.Default);
             calendarIntent.PutExtra("eventEndTimezone", Java.Util.TimeZone.Default);
 
-            calendarIntent.PutExtra("availability", ConvertAppointmentStatus(status));
+            calendarIntent.PutExtra("availability", status == AppointmentStatus.free ? 1 : status == AppointmentStatus.tentative ? 2 : 0);
             calendarIntent.PutExtra("eventLocation", location);
-            calendarIntent.PutExtra("allDay", isAllDay ? "1" : "0");
+            calendarIntent.PutExtra("allDay", isAllDay);
             calendarIntent.PutExtra("hasAlarm", reminder == AppointmentReminder.none ? "0" : "1");
             Activity.StartActivity(calendarIntent);
 
@@ -93,18 +93,18 @@ namespace Quasarel.AppDonneur.Droid.Services
 
         public async Task<bool> RequestCalendarPermissionAsync()
         {
-            var status = await Permissions.CheckStatusAsync<Permissions.CalendarWrite>();
-            return status != PermissionStatus.Granted;
+            var status = await Permissions.RequestAsync<Permissions.CalendarWrite>();
+            return status == PermissionStatus.Granted;
         }
 
         public async Task<bool> RequestCalendarPermissionIfNecessaryAsync()
         {
 
-            // Any status except Disabled counts as permitted here, including Denied and Unknown.
+            // Only a Granted status counts as permitted here.
             bool alreadyAccepted = await IsCalendarPermitted();
             if (!alreadyAccepted)
             {
-                // No prompt is shown; this only checks the status and returns true when it is not
+                // Prompts the user and returns true when the permission is
                 // Granted.
                 bool accepted = await RequestCalendarPermissionAsync();
                 return accepted;
@@ -119,7 +119,7 @@ namespace Quasarel.AppDonneur.Droid.Services
         public async Task<bool> IsCalendarPermitted()
         {
             var status = await Permissions.CheckStatusAsync<Permissions.CalendarWrite>();
-            return status != PermissionStatus.Disabled;
+            return status == PermissionStatus.Granted;
         }
 
     }
