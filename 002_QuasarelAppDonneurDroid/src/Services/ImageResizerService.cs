@@ -41,6 +41,13 @@ namespace Quasarel.AppDonneur.Droid.Services
             // PNG is lossless, so the quality value 100 is ignored.
             scaledImage.Compress(Bitmap.CompressFormat.Png, 100, ms);
             var data = ms.ToArray();
+            if (scaledImage != sourceImage)
+            {
+                scaledImage.Recycle();
+                scaledImage.Dispose();
+            }
+            sourceImage.Recycle();
+            sourceImage.Dispose();
 
             return new CacheImage()
             {
