@@ -318,7 +318,7 @@ namespace Quasarel.AppDonneur.Droid.Services
             //Summary 
             bigTextStyle.SetSummaryText(localNotification.Title);
 
-            var builder = (int)Build.VERSION.SdkInt >= 26 ? new Notification.Builder(Application.Context, ChannelId) : new Notification.Builder(Application.Context, (string)null);
+            var builder = (int)Build.VERSION.SdkInt >= 26 ? new Notification.Builder(Application.Context, ChannelId) : new Notification.Builder(Application.Context);
 
             builder.SetContentTitle(localNotification.Title);
             builder.SetContentText(localNotification.Content);
@@ -354,7 +354,7 @@ namespace Quasarel.AppDonneur.Droid.Services
             stackBuilder.AddNextIntent(intent);
 
             // create your pending intent from the task stack builder
-            var pendingIntent = (PendingIntent)stackBuilder.GetPendingIntent(0, (int)GetPendingIntentFLags(PendingIntentFlags.UpdateCurrent));
+            var pendingIntent = (PendingIntent)stackBuilder.GetPendingIntent(localNotification.Id, (int)GetPendingIntentFLags(PendingIntentFlags.UpdateCurrent));
 
             builder.SetContentIntent(pendingIntent);
 
