@@ -92,7 +92,7 @@ namespace Quasarel.AppDonneur.Droid.Services
             catch (IOException e)
             {
                 Console.WriteLine("An exception was thrown when reading exif from media file...:" + e.Message);
-                return null;
+                return bitmap;
 
             }
         }
