@@ -105,14 +105,16 @@ namespace Quasarel.AppDonneur.Droid.Services
 
                 fos.Close();
 
-                // Any failure is swallowed, so FileLoaded is never raised and the awaiting caller
-                // never completes.
+                // A failure is handled below, where FileLoaded is still raised so the awaiting
+                // caller completes.
                 IsFileLoaded = true;
                 FileLoaded?.Invoke(this, System.EventArgs.Empty);
             }
             catch
             {
-                // ignored
+                // IsFileLoaded stays false; any partial file is removed so no incomplete content remains.
+                new File(_fileNameWithPath).Delete();
+                FileLoaded?.Invoke(this, System.EventArgs.Empty);
             }
         }
     }
