@@ -399,7 +399,7 @@ namespace Dorbetor.Prileno.Framework.Xamarin.Services
             Page page = await CreatePageFromDeepLinkStackItem(viewModelType);
 
             var mainPage = NestedOrMainPage;
-            // The insert goes under the top page of the nested stack, but through the main page's
+            // The insert goes under the top page of the nested stack, through that same stack's
             // navigation.
             var targetPage = mainPage.Navigation.NavigationStack[mainPage.Navigation.NavigationStack.Count - 1];
 
@@ -407,12 +407,12 @@ namespace Dorbetor.Prileno.Framework.Xamarin.Services
             // regular section pushes.
             if (page is MultiPage<Page>)
             {
-                Application.Current.MainPage?.Navigation?.InsertPageBefore(page, targetPage);
+                mainPage.Navigation?.InsertPageBefore(page, targetPage);
             }
             else
             {
                 var navPage = CreateNavigationPage(page);
-                Application.Current.MainPage?.Navigation?.InsertPageBefore(navPage, targetPage);
+                mainPage.Navigation?.InsertPageBefore(navPage, targetPage);
             }
 
             await InitPageAsync(page);
