@@ -196,9 +196,9 @@ namespace Dorbetor.Prileno.Framework.Xamarin.Views
             base.OnDisappearing();
             if (this.Detail != null)
             {
-                // Unlike GetDetailView, a detail wrapped in a NavigationPage is not unwrapped
-                // here, so its view model gets no notice.
-                IView otherView = this.Detail as IView;
+                // Like GetDetailView, a detail wrapped in a NavigationPage resolves to the page
+                // it currently shows.
+                IView otherView = GetDetailView();
                 if (otherView != null && otherView.ViewModel != null)
                 {
                     otherView.ViewModel?.ViewDisappearing();
