@@ -115,15 +115,17 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             spots.Skip(spots.FindIndex(s => s.Text == label)).First(s => s.Element is Switch).Touch();
         });
 
-        [Fact]
-        public void PersonalInformationIsChangedAndSaved()
+        [Theory]
+        [InlineData("Téléphone mobile", "0611223344", "0611223344")]
+        [InlineData("Poids (kg)", "", "0")]
+        public void PersonalInformationIsChangedAndSaved(string field, string value, string shown)
         {
             SignIn();
             AppHost.Do("tap Mes informations personnelles");
-            AppHost.Do("type \"Téléphone mobile\" 0611223344");
+            AppHost.Do($"type \"{field}\" {value}");
             Assert.Contains("Votre profil a bien été mis à jour.", AppHost.Do("tap Je valide"));
             AppHost.Do("tap OK");
-            Assert.Contains("Téléphone mobile: [0611223344]", AppHost.Do("tap Mes informations personnelles"));
+            Assert.Contains($"{field}: [{shown}]", AppHost.Do("tap Mes informations personnelles"));
         }
 
         [Theory]
