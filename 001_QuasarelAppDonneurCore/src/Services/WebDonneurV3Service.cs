@@ -238,7 +238,7 @@ namespace Quasarel.AppDonneur.Core.Services
             {
                 Profile = donneur;
             }
-            else // les donations sont affectés au profile "Principal"
+            else if (donneur != null) // les donations sont affectés au profile "Principal"
             {
                 // The cached instance is kept so that holders of the reference see new donation
                 // data. Only these three donation parts are copied, and no other field is
