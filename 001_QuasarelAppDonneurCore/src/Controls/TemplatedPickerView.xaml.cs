@@ -77,10 +77,10 @@ namespace Quasarel.AppDonneur.Core.Controls
 		static void ItemSourceProperty_Changed(BindableObject bindable, object oldValue, object newValue)
 		{
 			// A null list is ignored, so the picker keeps its previous items.
-			if (newValue is IList ln &&
+			if (newValue is IList newItems &&
 				bindable is TemplatedPickerView instance)
 			{
-				instance.pickerDummy.ItemsSource = ln;
+				instance.pickerDummy.ItemsSource = newItems;
 			}
 		}
 
@@ -122,12 +122,12 @@ namespace Quasarel.AppDonneur.Core.Controls
 		static void ItemDisplayBindingProperty_Changed(BindableObject bindable, object oldValue, object newValue)
 		{
 			if(oldValue != newValue
-				&& newValue is string ibp
+				&& newValue is string bindingPath
 				&& bindable is TemplatedPickerView instance)
 			{
 				// The string is a property path on each item, used to label it in the native
 				// chooser.
-				BindingBase binding = new Binding(ibp);
+				BindingBase binding = new Binding(bindingPath);
 				instance.pickerDummy.ItemDisplayBinding = binding;
 			}
 		}

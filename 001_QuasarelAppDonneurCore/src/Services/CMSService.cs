@@ -118,8 +118,8 @@ namespace Quasarel.AppDonneur.Core.Services
 					// Every title node must carry an ezxhtml:level attribute holding an integer,
 					// otherwise this throws; levels outside 1 to 6 keep the LabelNormal style but
 					// still get the title colour.
-					var i = int.Parse(item.Attributes["ezxhtml:level"].Value);
-					switch (i)
+					var level = int.Parse(item.Attributes["ezxhtml:level"].Value);
+					switch (level)
 					{
 						case 1:
 							formatted.StyleLabel = (Style)labelStyle["Title1"];

@@ -98,7 +98,7 @@ namespace Quasarel.AppDonneur.Core.ViewModels
         {
             FrequentlyAskedQuestion = await _FAQService.GetFAQ();
             // The result is not used by this screen.
-            var lsiction = await _FAQService.GetNewFAQ();
+            await _FAQService.GetNewFAQ();
             // Opens on the first tab once the FAQ has loaded.
             TabClicked("0");
         }

@@ -17,7 +17,7 @@ namespace Quasarel.AppDonneur.Core.Views
     public partial class QuizDonationView : ViewBase<QuizDonationViewModel, RootViewControl>
     {
         private IInteraction<List<QuizStep>> _interactionQuizStep;
-        private IInteraction<Tuple<int, IList<QuizQuestion>>> _currentStepIndex;
+        private IInteraction<Tuple<int, IList<QuizQuestion>>> _currentStepIndexInteraction;
 
         public QuizDonationView()
         {
@@ -34,8 +34,8 @@ namespace Quasarel.AppDonneur.Core.Views
         }
         public IInteraction<Tuple<int, IList<QuizQuestion>>> CurrentStepIndexInteraction
         {
-            get => _currentStepIndex;
-            set => SetInteraction(ref _currentStepIndex, vm => vm.CurrentStepIndexInteraction, value,
+            get => _currentStepIndexInteraction;
+            set => SetInteraction(ref _currentStepIndexInteraction, vm => vm.CurrentStepIndexInteraction, value,
                                   OnCurrentStepChanged);
         }
 

@@ -23,15 +23,15 @@ namespace Quasarel.AppDonneur.Core.ViewModels.Core
         /// <summary>
         /// Gets or sets is data load error
         /// </summary>
-        private bool _isDataError;
+        private bool _isDataLoadError;
         /// <summary>
         /// Same contract as the non-generic base; a change in one of the two classes should be made
         /// in the other too.
         /// </summary>
         public bool IsDataLoadError
         {
-            get => _isDataError;
-            set => SetProperty(ref _isDataError, value);
+            get => _isDataLoadError;
+            set => SetProperty(ref _isDataLoadError, value);
         }
 
         /// <summary>
@@ -47,22 +47,22 @@ namespace Quasarel.AppDonneur.Core.ViewModels.Core
         /// <summary>
         /// Retry Command to make a new request
         /// </summary>
-        private ICommand _retyCommand;
+        private ICommand _retryCommand;
         public ICommand RetryCommand
         {
-            get => _retyCommand;
+            get => _retryCommand;
             // Set by the component on failure and cleared to null after a retry finishes.
-            set => SetProperty(ref _retyCommand, value);
+            set => SetProperty(ref _retryCommand, value);
         }
 
         /// <summary>
         /// Gets or sets is data available
         /// </summary>
-        private bool _isDataAvailable;
+        private bool _isDataLoaded;
         public bool IsDataLoaded
         {
-            get => _isDataAvailable;
-            set => SetProperty(ref _isDataAvailable, value);
+            get => _isDataLoaded;
+            set => SetProperty(ref _isDataLoaded, value);
         }
 
         public virtual bool IsProfileVisible => true;

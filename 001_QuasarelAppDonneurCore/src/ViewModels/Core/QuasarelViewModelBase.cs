@@ -22,35 +22,33 @@ namespace Quasarel.AppDonneur.Core.ViewModels.Core
         /// <summary>
         /// Gets or sets is data load error
         /// </summary>
-        private bool _isDataError;
+        private bool _isDataLoadError;
         public bool IsDataLoadError
         {
-            // The field is named _isDataError but backs IsDataLoadError, which the shared
-            // component sets.
-            get => _isDataError;
-            set => SetProperty(ref _isDataError, value);
+            get => _isDataLoadError;
+            set => SetProperty(ref _isDataLoadError, value);
         }
 
         /// <summary>
         /// Retry Command to make a new request
         /// </summary>
-        private ICommand _retyCommand;
+        private ICommand _retryCommand;
         public ICommand RetryCommand
         {
             // Set by the component when a load fails and cleared to null after a retry has run, so
             // a view can bind to it to show or hide a retry control.
-            get => _retyCommand;
-            set => SetProperty(ref _retyCommand, value);
+            get => _retryCommand;
+            set => SetProperty(ref _retryCommand, value);
         }
 
         /// <summary>
         /// Gets or sets is data available
         /// </summary>
-        private bool _isDataAvailable;
+        private bool _isDataLoaded;
         public bool IsDataLoaded
         {
-            get => _isDataAvailable;
-            set => SetProperty(ref _isDataAvailable, value);
+            get => _isDataLoaded;
+            set => SetProperty(ref _isDataLoaded, value);
         }
 
         /// <summary>
