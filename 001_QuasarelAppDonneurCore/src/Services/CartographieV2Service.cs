@@ -453,8 +453,8 @@ namespace Quasarel.AppDonneur.Core.Services
                                                                             int limit)
         {
             // Both dates use the shared format, for example 2024-03-01T00:00:00Z.
-            string dateString1 = filter.StartDate.ToString(_dateFormat);
-            string dateString2 = filter.EndDate.ToString(_dateFormat);
+            string startDateString = filter.StartDate.ToString(_dateFormat);
+            string endDateString = filter.EndDate.ToString(_dateFormat);
 
             return new Dictionary<string, string>
             {
@@ -480,10 +480,10 @@ namespace Quasarel.AppDonneur.Core.Services
                     "UserLongitude", userPosition.LongitudeInvariant
                 },
                 {
-                    "MinDate", dateString1
+                    "MinDate", startDateString
                 },
                 {
-                    "MaxDate", dateString2
+                    "MaxDate", endDateString
                 },
                 {
                     "GiveBlood", filter.GiveBlood.ToString()
@@ -515,8 +515,8 @@ namespace Quasarel.AppDonneur.Core.Services
                                              bool hideNonPubliableCollects,
                                              int limit)
         {
-            string dateString1 = filter.StartDate.ToString(_dateFormat);
-            string dateString2 = filter.EndDate.ToString(_dateFormat);
+            string startDateString = filter.StartDate.ToString(_dateFormat);
+            string endDateString = filter.EndDate.ToString(_dateFormat);
 
             // This search sends a centre point and a span in each direction instead of two
             // corners.
@@ -544,10 +544,10 @@ namespace Quasarel.AppDonneur.Core.Services
                     "UserLongitude", userPosition.LongitudeInvariant
                 },
                 {
-                    "MinDate", dateString1
+                    "MinDate", startDateString
                 },
                 {
-                    "MaxDate", dateString2
+                    "MaxDate", endDateString
                 },
                 {
                     "GiveBlood", filter.GiveBlood.ToString()
@@ -580,8 +580,8 @@ namespace Quasarel.AppDonneur.Core.Services
             bool hideNonPubliableCollects,
             int limit)
         {
-            string dateString1 = filter.StartDate.ToString(_dateFormat);
-            string dateString2 = filter.EndDate.ToString(_dateFormat);
+            string startDateString = filter.StartDate.ToString(_dateFormat);
+            string endDateString = filter.EndDate.ToString(_dateFormat);
 
             return new Dictionary<string, string>
             {
@@ -598,10 +598,10 @@ namespace Quasarel.AppDonneur.Core.Services
                     "UserLongitude", userPosition.LongitudeInvariant
                 },
                 {
-                    "MinDate", dateString1
+                    "MinDate", startDateString
                 },
                 {
-                    "MaxDate", dateString2
+                    "MaxDate", endDateString
                 },
                 {
                     "GiveBlood", filter.GiveBlood.ToString()
@@ -633,16 +633,16 @@ namespace Quasarel.AppDonneur.Core.Services
                                                                             Point userPosition,
                                                                             int placeId)
         {
-            string dateString1 = filter.StartDate.ToString(_dateFormat);
-            string dateString2 = filter.EndDate.ToString(_dateFormat);
+            string startDateString = filter.StartDate.ToString(_dateFormat);
+            string endDateString = filter.EndDate.ToString(_dateFormat);
 
             return new Dictionary<string, string>
             {
                 {
-                    "MinDate", dateString1
+                    "MinDate", startDateString
                 },
                 {
-                    "MaxDate", dateString2
+                    "MaxDate", endDateString
                 },
                 {
                     "UserLatitude", userPosition.LatitudeInvariant

@@ -1,3 +1,4 @@
+using Quasarel.AppDonneur.Core.Enums;
 using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.Models.Parameters;
 using Quasarel.AppDonneur.Core.Services.Contracts;
@@ -101,9 +102,7 @@ namespace Quasarel.AppDonneur.Core.ViewModels
                       {
                             { "Action", "Carte"},
                       });
-                      // Tab index 0 is the map tab; the index must follow the tab order set up in
-                      // App.
-                      await ((App)Application.Current).NavigateIntoTabbedPage(0);
+                      await ((App)Application.Current).NavigateIntoTabbedPage(TabbedPageItems.Map);
                   }));
             }
         }

@@ -1,3 +1,4 @@
+using Quasarel.AppDonneur.Core.Enums;
 using Quasarel.AppDonneur.Core.Models;
 using Quasarel.AppDonneur.Core.Resources;
 using Quasarel.AppDonneur.Core.Services.Contracts;
@@ -319,8 +320,7 @@ namespace Quasarel.AppDonneur.Core.ViewModels
 
         private async Task GoToWhereToGive()
         {
-            // Tab 0 of the app's tabbed page is the destination for the "where to give" action.
-            await ((App)Application.Current).NavigateIntoTabbedPage(0);
+            await ((App)Application.Current).NavigateIntoTabbedPage(TabbedPageItems.Map);
 
 
         }
