@@ -156,7 +156,7 @@ namespace Quasarel.AppDonneur.Core.Views
 					// Stays "Plus" when the current page matches none of the first four children.
 					string analyticsTapName = "Plus";			
 
-					// Fix -> Issue #23621 - Selected tab icon on IOS not updating
+					// iOS does not update the selected tab's icon by itself, so it is set here.
 					this.SetTabIcons();
 					
 					// The analytics names follow the child order declared in the XAML: map, quiz,
@@ -183,7 +183,6 @@ namespace Quasarel.AppDonneur.Core.Views
 				}
 			}
 		}
-		// Fix -> Issue #23621 - Selected tab icon on IOS not updating
 		public override void OnViewModelAttached()
 		{
 			var viewModel = this.ViewModel;
@@ -213,7 +212,7 @@ namespace Quasarel.AppDonneur.Core.Views
 		{
 			if (Device.RuntimePlatform == "iOS") 
 			{
-				// Work Around - Java.Lang.IllegalArgumentException #28711 - Navigation getter on tabbed pages children brokes the forms.Setup Icon (Don't use Children Navigation if not existing)
+				// Icons are set on the children themselves: reading a child's Navigation on a tabbed page can throw Java.Lang.IllegalArgumentException (don't use Children Navigation if not existing).
 				this.Children[0].IconImageSource = this.CurrentPage == this.Children[0] ? "ic_ou_donner_selected.png" : "ic_ou_donner.png";
 				this.Children[1].IconImageSource = this.CurrentPage == this.Children[1] ? "ic_questionnaire_selected.png" : "ic_questionnaire.png";
 				this.Children[2].IconImageSource = this.CurrentPage == this.Children[2] ? "ic_rdv_selected.png" : "ic_rdv.png";

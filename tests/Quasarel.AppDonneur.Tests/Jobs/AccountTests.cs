@@ -24,7 +24,6 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             this.output = output;
         }
 
-        /// <summary>Waits (at most 15 s) until the screen shows the text; returns the screen.</summary>
         /// <summary>Starts the app, opens the sign-in screen from the header's profile icon, signs in on the browser's page.</summary>
         static string SignIn(string form = "username=1042QSRL&password=Claire-2026") => AppHost.SignIn(form);
 
