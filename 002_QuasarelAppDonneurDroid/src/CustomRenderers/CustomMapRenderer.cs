@@ -241,7 +241,7 @@ namespace Quasarel.AppDonneur.Droid.CustomRenderers
             {
                 // ajout d'un label sur les autres pin pour affichage du tarif
                 if (!String.IsNullOrEmpty(customPin.PinLabel))
-                    DrawTextOnPin(newBitmap, customPin.PinLabel, 0, (int)(-(double)(0.12 * (double)newBitmap.Height)), 11);
+                    DrawTextOnPin(newBitmap, customPin.PinLabel, 0, (int)(-0.12 * newBitmap.Height), 11);
                 
             }
 
@@ -291,7 +291,7 @@ namespace Quasarel.AppDonneur.Droid.CustomRenderers
             {
                // ajout d'un label sur les autres pin pour affichage du tarif
                if (!String.IsNullOrEmpty(customPin.PinLabel))
-                    DrawTextOnPin(newBitmap, customPin.PinLabel, 0, (int)(-(double)(0.2 * (double)newBitmap.Height)), 11);
+                    DrawTextOnPin(newBitmap, customPin.PinLabel, 0, (int)(-0.2 * newBitmap.Height), 11);
                 
             }
 
