@@ -713,13 +713,11 @@ namespace Quasarel.AppDonneur.Core.Services
                     {
                         continue;
                     }
-                    // A session is linked only when group, site and region codes all match, it is
-                    // not hidden, it is published or unset, its online date has passed, and its
+                    // A session whose codes match is linked only when it is not hidden, it is
+                    // published or unset, its online date has passed, and its
                     // offline date is not before today. An offline date earlier today still counts
                     // because the check compares against midnight.
-                    if (!string.IsNullOrEmpty(rdv.GroupCode) && rdv.GroupCode == place.GroupCode
-                        && rdv.LpCode == place.LpCode && rdv.RegionCode == place.RegionCode
-                        && !rdv.IsHidden && (!rdv.IsPublishedOnline.HasValue || rdv.IsPublishedOnline.Value)
+                    if (!rdv.IsHidden && (!rdv.IsPublishedOnline.HasValue || rdv.IsPublishedOnline.Value)
                         && rdv.OnlineDate.ToLocalTime() <= now
                         && rdv.OfflineDate.ToLocalTime() >= now.Date)
                     {
@@ -739,7 +737,7 @@ namespace Quasarel.AppDonneur.Core.Services
                     // Planning counts as unreachable only when publication is unset and the online
                     // date is still ahead; an explicit published or unpublished value never sets
                     // this flag.
-                    if (!string.IsNullOrEmpty(rdv.GroupCode) && !rdv.IsHidden
+                    if (!rdv.IsHidden
                         && !rdv.IsPublishedOnline.HasValue && rdv.OnlineDate.ToLocalTime() > now)
                     {
                         place.IsPlanningUnAccessible = true;
@@ -752,7 +750,7 @@ namespace Quasarel.AppDonneur.Core.Services
                     // Here the offline date is compared with the current time, not with midnight
                     // as in the match above. A session that went offline earlier today is
                     // therefore flagged here even though it could still be linked.
-                    if (!string.IsNullOrEmpty(rdv.GroupCode) && !rdv.IsHidden
+                    if (!rdv.IsHidden
                         && rdv.OfflineDate.ToLocalTime() < now)
                     {
                         place.DatesMauvaises = true;
