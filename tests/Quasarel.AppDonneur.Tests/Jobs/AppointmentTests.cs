@@ -30,19 +30,23 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             return AppHost.SignIn(form);
         }
 
-        /// <summary>Starts of the collect's booked slots, on the server.</summary>
-        static string[] Taken(int collect)
+        /// <summary>The collect's booked slots on the server, by id (slots of other donation types may start at the same time), with their starts.</summary>
+        static Dictionary<int, DateTime> Taken(int collect)
         {
             using var doc = JsonDocument.Parse(http.GetStringAsync($"{AppHost.ServerUrl}/rdv-api/v1/Collectes/{collect}").Result);
             return doc.RootElement.GetProperty("créneaux").EnumerateArray().Where(s => !s.GetProperty("estDisponible").GetBoolean())
-                .Select(s => s.GetProperty("dateHeureDébut").GetString()).ToArray();
+                .ToDictionary(s => s.GetProperty("ID").GetInt32(), s => DateTime.Parse(s.GetProperty("dateHeureDébut").GetString(), CultureInfo.InvariantCulture));
         }
 
-        /// <summary>On the calendar: taps its open day of this rank, then that day's first free slot; returns the slot's time.</summary>
+        const string OpenDay = @"^\[(\d+)\]$";
+
+        /// <summary>On the calendar: taps its open day of this rank (in the next month when the month shown, near its end, has too
+        /// few left), then that day's first free slot; returns the slot's time.</summary>
         static string PickSlot(int day = 0)
         {
-            var screen = AppHost.Until("dim.");
-            screen = AppHost.Do("tap " + Regex.Matches(screen, @"^\[(\d+)\]$", RegexOptions.Multiline)[day].Groups[1].Value);
+            var open = Regex.Matches(AppHost.Until("dim."), OpenDay, RegexOptions.Multiline);
+            if (open.Count <= day) open = Regex.Matches(AppHost.Do("tap ic_next_grey.png"), OpenDay, RegexOptions.Multiline);
+            var screen = AppHost.Do("tap " + open[day].Groups[1].Value);
             var time = Regex.Match(screen, @"^\d{1,2}:\d{2}$", RegexOptions.Multiline).Value;
             Assert.DoesNotContain("[Valider] (inactif)", AppHost.Do("tap " + time));
             return time;
@@ -55,28 +59,34 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             return AppHost.Do("pick datePicker 02/03/1990");
         }
 
+        /// <summary>The month the calendar shows, from its month picker.</summary>
+        static DateTime Month(string screen)
+            => DateTime.ParseExact(Regex.Match(screen, @"^champ: \[(.+)\] v$", RegexOptions.Multiline).Groups[1].Value, "MMMM yyyy", CultureInfo.CurrentCulture);
+
         /// <summary>Without signing in, books from its place on the map the first free slot of the third open day of collect 102 (its reminder,
-        /// the day before, still to come), of the donation type and in the next month when a type is given; returns its time and
-        /// its start on the server.</summary>
+        /// the day before, still to come), of the donation type and in the month after the one the calendar opens on when a type is
+        /// given; returns its time and its start on the server.</summary>
         static (string Time, DateTime Start) Book(string type = null)
         {
             AppHost.Start();
             var before = Taken(102);
             AppHost.Do("tap Maison du don Montparnasse");
             AppHost.Do("tap Prendre rendez-vous");
+            DateTime? month = null;
             if (type != null)
             {
-                AppHost.Until("dim.");
+                month = Month(AppHost.Until("dim.")).AddMonths(1);
                 Assert.Contains("pickerDummy: [" + type + "]", AppHost.Do("pick pickerDummy " + type));
-                Assert.Contains(DateTime.Today.AddMonths(1).ToString("MMMM yyyy"), AppHost.Do("tap ic_next_grey.png"), StringComparison.OrdinalIgnoreCase);
+                Assert.Equal(month, Month(AppHost.Do("tap ic_next_grey.png")));
             }
             var time = PickSlot(2);
             Assert.Contains("Demande de rendez-vous", AppHost.Do("tap Valider"));
             Fill("Durand", "marie@example.org", "06 11 22 33 44");
             Assert.Contains("Votre demande de rendez-vous a bien été envoyée.", AppHost.Do("tap Valider"));
             AppHost.Do("tap OK");
-            var start = DateTime.Parse(Assert.Single(Taken(102).Except(before)), CultureInfo.InvariantCulture);
+            var start = Assert.Single(Taken(102).Except(before)).Value;
             Assert.Equal(time, start.ToString("H:mm"));
+            if (month != null) Assert.Equal(month.Value.Month, start.Month);
             return (time, start);
         }
 
@@ -98,7 +108,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             var time = PickSlot(3);
             Assert.Contains("Votre rendez-vous a bien été modifié.", AppHost.Do("tap Valider"));
             Assert.Contains("à " + time, AppHost.Do("tap OK"));
-            var start = DateTime.Parse(Assert.Single(Taken(102).Except(before)), CultureInfo.InvariantCulture);
+            var start = Assert.Single(Taken(102).Except(before)).Value;
             Assert.Single(before.Except(Taken(102)));
             return start;
         }
@@ -107,7 +117,6 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         public void BookAPlasmaSlotNextMonthFromAPlaceThenItIsInMyAppointments()
         {
             var (time, start) = Book("Don de plasma");
-            Assert.Equal(DateTime.Today.AddMonths(1).Month, start.Month);
             Assert.Contains(Reminders()[start.AddDays(-1)], Pending());
             var screen = AppHost.Do("tap Rendez-vous");
             Assert.Contains("Maison du don Montparnasse (Paris) | [close.png] | Site fixe | Plasma", screen);
@@ -182,7 +191,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             Assert.Equal(taken, Taken(102));
             AppHost.Do("tap close.png");
             Assert.Contains("Vous n'avez aucun rendez-vous.", AppHost.Do("tap Oui"));
-            Assert.Equal(start.ToString("s"), Assert.Single(taken.Except(Taken(102))));
+            Assert.Equal(start, Assert.Single(taken.Except(Taken(102))).Value);
             Assert.DoesNotContain(reminder, Pending());
         }
 
@@ -210,7 +219,10 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         public void SignedInTheBirthdayReminderIsScheduledAndTheDueEligibilityOneShown()
         {
             SignIn(Thomas);
-            Assert.Contains(1, Pending());
+            // Thomas was born on 3 November: from 10:00 that day his birthday reminder is due, so shown at once.
+            var due = DateTime.Today.Month == 11 && DateTime.Today.Day == 3 && DateTime.Now.Hour >= 10;
+            Assert.Equal(!due, Pending().Contains(1));
+            Assert.Equal(due, AppHost.Outside().Contains("notification: Joyeux anniversaire !"));
             Assert.Contains("notification: Vous pouvez de nouveau donner — Vous êtes à nouveau éligible au don de sang, de plasma et de plaquettes.", AppHost.Outside());
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Autofac;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
@@ -26,6 +27,10 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         }
 
         static T Resolve<T>() => App.Container.Resolve<T>();
+
+        /// <summary>A text's {N:format} is the day N days from today, as the stand-in server's data counts its days.</summary>
+        static string FromToday(string text)
+            => Regex.Replace(text, @"\{(\d+):([^}]+)\}", m => DateTime.Today.AddDays(int.Parse(m.Groups[1].Value)).ToString(m.Groups[2].Value));
 
         [Theory]
         [InlineData("--status:InMaintenance=true", "L'application est en maintenance", false)]
@@ -112,7 +117,8 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         [InlineData("quasarel://login", "onglet: *Où donner ?*", "[Se connecter]")]
         [InlineData("quasarel://faq?Id_Question=sang-age", "Quel âge faut-il avoir pour donner son sang ?", "Il faut avoir entre 18 et 70 ans.")]
         [InlineData("quasarel://trouver-une-collecte?IdPlace=4", "1 résultat", "Espace Landowski")]
-        [InlineData("quasarel://rdv?IdCollecte=203&TypeDon=Sang", "[20]\n[21]\n", "[Valider] (inactif)")]
+        // Collect 203 opens 7 days from today: the calendar opens on that day's month, with that day active.
+        [InlineData("quasarel://rdv?IdCollecte=203&TypeDon=Sang", "\n{7:MMMM}\nlun.", "\n[{7:%d}]\n", "[Valider] (inactif)")]
         [InlineData("quasarel://contre-indications-voyage?CountryCode=TH", "onglet: *Menu*", "Thaïlande", "Paludisme (zones frontalières)")]
         [InlineData("quasarel://podcasts?Id=1701", "onglet: *Menu*", "Mon premier don", "Dans les coulisses d'une collecte | 13:00")]
         [InlineData("quasarel://news-details?NewsIndex=1", "Nouvelle maison du don à Créteil", "La maison du don de Créteil vous accueille")]
@@ -122,7 +128,7 @@ namespace Quasarel.AppDonneur.Tests.Jobs
             AppHost.Start();
             foreach (var screen in new[] { atStart, AppHost.Do("link " + link) })
             {
-                foreach (var text in shows) Assert.Contains(text, screen);
+                foreach (var text in shows) Assert.Contains(FromToday(text), screen);
                 Assert.Equal(!link.Contains("faq"), screen.Contains("onglet:"));
             }
         }
