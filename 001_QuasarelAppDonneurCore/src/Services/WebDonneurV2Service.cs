@@ -72,6 +72,7 @@ namespace Quasarel.AppDonneur.Core.Services
         private IEnumerable<Ref_DepartementRegionEmail> _ref_DepartementRegionEmails = null;
         private IEnumerable<Ref_Pays> _ref_Pays = null;
         private IEnumerable<Ref_Theme> _ref_Themes = null;
+        private bool _ref_ThemesIsConnected;
         private IEnumerable<Ref_Ville> _ref_Villes = null;
         private string _ref_VillesCp = null;
 
@@ -689,12 +690,13 @@ namespace Quasarel.AppDonneur.Core.Services
         }
         public async Task<IEnumerable<Ref_Theme>> GetRefThemes(bool isConnected)
         {
-            // Cached after the first call, so the list fetched for the connection state at that
-            // time is returned even after the user logs in or out.
-            if (_ref_Themes == null)
+            // Cached for the last connection state requested, so after the user logs in or out
+            // the list for the new state is fetched.
+            if (_ref_Themes == null || _ref_ThemesIsConnected != isConnected)
             {
                 // The flag is sent lower-cased as "true" or "false" in the path.
                 _ref_Themes = await GetRefRequest<IEnumerable<Ref_Theme>>(_getThemesActionName, isConnected.ToString().ToLower());
+                _ref_ThemesIsConnected = isConnected;
             }
 
             return _ref_Themes;

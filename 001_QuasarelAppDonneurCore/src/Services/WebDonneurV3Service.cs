@@ -52,6 +52,7 @@ namespace Quasarel.AppDonneur.Core.Services
         /// </summary>
         private IEnumerable<Ref_Pays> _ref_Pays = null;
         private IEnumerable<Ref_Theme> _ref_Themes = null;
+        private bool _ref_ThemesIsConnected;
         private IEnumerable<Ref_Ville> _ref_Villes = null;
 
         #endregion private fields
@@ -379,12 +380,12 @@ namespace Quasarel.AppDonneur.Core.Services
 
         public async Task<IEnumerable<Ref_Theme>> GetRefThemes(bool isConnected)
         {
-            if (_ref_Themes == null)
+            if (_ref_Themes == null || _ref_ThemesIsConnected != isConnected)
             {
-                // The first result is cached whatever the flag. A later call with the other
-                // isConnected value gets the first list back. The flag is sent as lowercase "true"
-                // or "false".
+                // Cached for the last isConnected value requested; a call with the other value
+                // fetches its own list. The flag is sent as lowercase "true" or "false".
                 _ref_Themes = await GetRefRequest<IEnumerable<Ref_Theme>>(_getThemesActionName, isConnected.ToString().ToLower());
+                _ref_ThemesIsConnected = isConnected;
             }
 
             return _ref_Themes;

@@ -607,6 +607,11 @@ namespace Quasarel.AppDonneur.Core.ViewModels
             try
             {
                 allPlaceGroups.AddRange(await _placeService.SearchInSquare(_filter, new SearchArea(zone), UserPosition.ToPoint(), limit: MAX_COLLECT_POINTS_ON_MAP));
+                // A newer search started while this one awaited: the newer zone's places win.
+                if (zone != _zoneSearch)
+                {
+                    return;
+                }
                 // On an exception the previous AllPlacesList is kept, and the message below is
                 // based on that old list.
                 AllPlacesList = new ObservableCollection<PlacesGroup>(allPlaceGroups);
@@ -631,9 +636,11 @@ namespace Quasarel.AppDonneur.Core.ViewModels
             });
         }
 
-        private async void RequestUpdatePlaceList_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
+        private void RequestUpdatePlaceList_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
-            await SearchInZone(_zoneSearchTimer);
+            // The timer fires on a pool thread; the search and the bound lists it edits run on the
+            // main thread.
+            Device.BeginInvokeOnMainThread(async () => await SearchInZone(_zoneSearchTimer));
         }
 
         async void CallBackFilter(Filter filter)

@@ -69,11 +69,10 @@ namespace Dorbetor.Prileno.Framework.Xamarin.Services
 
         public async Task AssociateToView<TViewModel>(TViewModel viewModel, IView<TViewModel> view) where TViewModel : ViewModelBase
         {
-            // The view is bound only when before-navigation initialization returns true; otherwise
-            // the page keeps no view model.
-            if (view != null &&
-                await viewModel.InitializeBeforeNavigationIfNecessaryAsync())
+            // A view model already initialized is bound too; it is not initialized again.
+            if (view != null)
             {
+                await viewModel.InitializeBeforeNavigationIfNecessaryAsync();
                 view.Init(viewModel);
             }
         }

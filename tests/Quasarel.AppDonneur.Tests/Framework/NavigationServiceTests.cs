@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Autofac;
+using Dorbetor.Prileno.Framework.Xamarin.Services;
 using Dorbetor.Prileno.Framework.Xamarin.Services.Contracts;
 using Quasarel.AppDonneur.Core;
 using Quasarel.AppDonneur.Core.ViewModels;
@@ -56,6 +57,23 @@ namespace Quasarel.AppDonneur.Tests.Framework
             Go(n => n.RemoveBackStackAsync());
             Assert.IsType<FAQHomeView>(Assert.Single(Sections).Navigation.NavigationStack.Single());
             Assert.False(Nav.CanGoBack);
+        }
+
+        [Fact]
+        public void AViewModelInitializedBeforeIsStillBoundToTheViewItIsAssociatedWith()
+        {
+            AppHost.Start();
+            var manager = (ViewModelManager)App.Container.Resolve<IViewModelManager>();
+            var viewModel = manager.CreateViewModel<AboutViewModel>(App.Container);
+            AboutView view = null;
+            UiThread.Run(() =>
+            {
+                view = new AboutView();
+                _ = viewModel.InitializeBeforeNavigationIfNecessaryAsync();
+                _ = manager.AssociateToView(viewModel, view);
+            });
+            Touch.Settle();
+            Assert.Same(viewModel, view.BindingContext);
         }
 
         [Theory]

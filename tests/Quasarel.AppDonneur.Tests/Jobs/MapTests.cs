@@ -52,12 +52,16 @@ namespace Quasarel.AppDonneur.Tests.Jobs
         {
             AppHost.Start();
             var map = UiThread.Run(() => Descendants(TextScreen.CurrentPage()).OfType<Xamarin.Forms.Maps.Map>().First());
+            // The bound lists change on the main thread only.
+            var offMainThread = new List<string>();
+            Map().PropertyChanged += (s, e) => { if (!UiThread.IsCurrent) lock (offMainThread) offMainThread.Add(e.PropertyName); };
             UiThread.Run(() => map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(48.8566, 2.3522), Distance.FromKilometers(20))));
             var screen = Screen();
             Assert.Contains("6 résultats", screen);
             Assert.Contains("Saint-Denis (Université Paris 8)", screen);
             UiThread.Run(() => map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(48.7904, 2.4556), Distance.FromKilometers(1))));
             Assert.Contains("1 résultat\n* Créteil (Maison du don Créteil)", Screen());
+            Assert.Empty(offMainThread);
         }
 
         [Fact]

@@ -35,7 +35,7 @@ namespace Quasarel.AppDonneur.Core.ViewModels.Core
         private ICommand _retryCommand;
         public ICommand RetryCommand
         {
-            // Set by the component when a load fails and cleared to null after a retry has run, so
+            // Set by the component when a load fails and cleared to null when a retry starts, so
             // a view can bind to it to show or hide a retry control.
             get => _retryCommand;
             set => SetProperty(ref _retryCommand, value);

@@ -51,7 +51,7 @@ namespace Quasarel.AppDonneur.Core.ViewModels.Core
         public ICommand RetryCommand
         {
             get => _retryCommand;
-            // Set by the component on failure and cleared to null after a retry finishes.
+            // Set by the component on failure and cleared to null when a retry starts.
             set => SetProperty(ref _retryCommand, value);
         }
 

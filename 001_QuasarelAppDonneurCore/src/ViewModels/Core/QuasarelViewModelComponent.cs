@@ -81,12 +81,11 @@ namespace Quasarel.AppDonneur.Core.ViewModels.Core
                 // runs.
                 HostViewModel.IsDataLoadError = false;
                 HostViewModel.IsNetworkUnavailable = false;
+                // Cleared before the retry runs, so the new RetryCommand that a failed
+                // ProcessDataLoad sets is kept.
+                HostViewModel.RetryCommand = null;
 
                 await retryAction();
-                // This line runs only if retryAction completes without throwing. When it is
-                // ProcessDataLoad, that method catches its own errors and sets a new RetryCommand
-                // first, so this line then replaces that new command with null.
-                HostViewModel.RetryCommand = null;
             });
         }
 
